@@ -1,0 +1,84 @@
+using System;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Markup.Xaml;
+using SkiaSharp;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using System.Threading;
+
+namespace CALRORIX
+{
+    /// <summary>
+    /// Splash window. It stops a second instance from running, then after four seconds hides itself
+    /// and opens MasterWindow.
+    /// </summary>
+    public class MainWindow : Window
+    {
+        const string MutexName = "BELBENEX";
+
+        private Mutex singleInstanceMutex;
+
+        private ContentControl? contentControl;
+        DispatcherTimer introTime = new DispatcherTimer();
+
+        public MainWindow()
+        {
+            bool createdNew;
+            // Requests initial ownership. createdNew is false when a mutex with this name already
+            // exists, and that start shuts down at once.
+            singleInstanceMutex = new Mutex(true, MutexName, out createdNew);
+
+            if (!createdNew)
+            {
+                AvaloniaLocator.Current.GetService<IClassicDesktopStyleApplicationLifetime>().Shutdown(0);
+            }
+            else
+            {
+                InitializeComponent();
+
+                var controlview2 = new ReviewStatisticsUC();
+                var panel = this.FindControl<Panel>("ContentPanel");
+                panel.Children.Add(controlview2);
+
+                introTime.Interval = TimeSpan.FromSeconds(4);
+                introTime.Tick += introTime_Tick;
+                introTime.Start();
+            }
+           
+        }
+
+        private void InitializeComponent()
+        {
+            contentControl = new ContentControl();
+            contentControl.Content = new ReviewStatisticsUC();
+            this.Content = contentControl;
+        }
+        public void NavigateToSettingsPage()
+        {
+            contentControl.Content = new SettingsUC();
+        }
+
+        public void NavigateToReviewStatisticsPage()
+        {
+            contentControl.Content = new ReviewStatisticsUC();
+        }
+
+        private void introTime_Tick(object sender, EventArgs e)
+        {
+            // Stopped first so the tick runs only once and only one MasterWindow opens.
+            introTime.Stop();
+            this.Hide();
+            MasterWindow m = new MasterWindow();
+            m.Show();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            // Releasing ownership lets a later start obtain the named mutex.
+            singleInstanceMutex.ReleaseMutex();
+            base.OnClosed(e);
+        }
+    }
+}

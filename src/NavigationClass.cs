@@ -1,0 +1,26 @@
+using Avalonia.Controls;
+
+namespace CALRORIX
+{
+    public class NavigationClass
+    {
+
+        /// <summary>
+        /// Only 1 acts; any other value does nothing.
+        /// </summary>
+        public void checkValue(int val)
+        {
+            if(val==1)
+            {
+                // Each call builds a new MasterWindow and a new HomeUC inside panel1.
+                MasterWindow masterWindow = new MasterWindow();
+                masterWindow.panel1.IsVisible = true;
+              HomeUC  homeUC= new HomeUC();
+                masterWindow.panel1.Children.Add(homeUC);
+                masterWindow.panel1.BringIntoView();
+            }
+        }
+    }
+
+   
+}

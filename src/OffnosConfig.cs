@@ -1,0 +1,27 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Input;
+using Avalonia.Media;
+using System.ComponentModel.DataAnnotations;
+
+namespace CALRORIX
+{
+    /// <summary>
+    /// Entity keyed by Id. The parameterless constructor lets Entity Framework Core create
+    /// instances.
+    /// </summary>
+    public class OffnosConfig
+    {
+        [Key]
+        public int Id { get; set; }
+        public string OffnosType { get; set; }
+       
+
+        public OffnosConfig()
+        {
+
+
+        }
+    }
+}

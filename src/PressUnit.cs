@@ -1,0 +1,15 @@
+using System.ComponentModel.DataAnnotations;
+using System.Security.Cryptography.X509Certificates;
+
+namespace CALRORIX
+{
+    /// <summary>
+    /// Lookup row for pressure units, with Id as primary key.
+    /// </summary>
+    public class PressUnit
+    {
+        [Key]
+        public int Id { get; set; }  
+        public string UnitName { get; set; }
+    }
+}

@@ -1,0 +1,334 @@
+using System;
+using System.Linq;
+using SDCSVsRead;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
+using Microsoft.EntityFrameworkCore;
+using ThingLing.Controls;
+using static NewImportcsvs.DataImporter;
+using System.Globalization;
+namespace CALRORIX 
+{
+    public partial class ReviewStatisticsUC : UserControl
+    {
+        /// <summary>
+        /// Start and end are parsed with DateTime.Parse in the current culture. An unparsable date
+        /// throws and lands in the catch below, so it is only logged to the console.
+        /// </summary>
+        async void button_Click(string startdate, string enddate)
+        {
+            try
+            {
+               // When start is after end, neither branch below runs and no message is shown. The
+               // validation message is reached only when a date lies in the future.
+               if (DateTime.Parse(startdate) <= DateTime.Parse(enddate))
+                {
+                    var currentDate = DateTime.Now;
+
+                    if ((DateTime.Parse(startdate) <= DateTime.Parse(enddate)) && (DateTime.Parse(startdate) <= currentDate) && (DateTime.Parse(enddate) <= currentDate) ){
+                        float totalAI = 0;
+                        float totalHI = 0;
+                        float totalAHI = 0;
+                        float totalOAI = 0;
+                        float totalCAI = 0;
+                        float totalRERA = 0;
+                        float totalSNI = 0;
+                        float totalODI = 0;
+                        float totalAvgUsed = 0;
+
+                        float maximumusedPerday = 0;
+                        float minimumusedPerday = 0;
+
+                        int totalcountday = 0;
+                        int dayCountGTfour = 0;
+                        int dayCountLTfour = 0;
+                        int xpress = 0;
+                        int xleak = 0;
+                        int xpulse = 0;
+                        int xresp = 0;
+
+                        using (DataContext cont = new DataContext())
+                        {
+                            // The join is materialised with ToList before filtering, so the
+                            // patient and date filter runs in memory over every joined row. Rows
+                            // whose DateTimeMarked does not match "dd-MM-yyyy hh:mm:ss tt" exactly
+                            // (12-hour clock with AM/PM) are dropped without notice.
+                            var combinedResult = cont.STRDaySumTable
+                            .Join(
+                            cont.ImportTable,
+                            s => s.ImportId,
+                            i => i.ImportId,
+                            (s, i) => new
+                            {
+                                ImportId = i.ImportId,
+                                ImportDate = i.ImportDate,
+                                PatientId = i.PatientId,
+                                DateTimeMarked = s.DateTimeMarked,
+                                AvgUsed = s.AvgUsed,
+                                AI = s.AI,
+                                HI = s.HI,
+                                AHI = s.AHI,
+                                OAI = s.OAI,
+                                CAI = s.CAI,
+                                RERA = s.RERA,
+                                SNI = s.SNI,
+                                ODI = s.ODI,
+                                Pressure = s.Pressure, 
+                                LeakRate = s.LeakRate,
+                                PulseRate = s.PulseRate,
+                                RespRate = s.RespRate,
+                            })
+                            .ToList()
+                            .Where(item =>
+                                item.PatientId == patientid &&
+                                DateTime.TryParseExact(item.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsedDate) &&
+                                parsedDate >= DateTime.Parse(startdate) &&
+                                parsedDate < DateTime.Parse(enddate).AddDays(1)
+                            )
+                            .ToList();
+
+                            // The arrays are sized to the row count. After the loop each x counter
+                            // equals totalCount, so the later loops cover exactly the filled
+                            // slots.
+                            var totalCount = combinedResult.Count;
+                            var Mpress = new float[totalCount];
+                            var Lpress = new float[totalCount];
+                            var PULpress = new int[totalCount];
+                            var RESPpress = new int[totalCount];
+
+                            // Step 2: Perform calculations based on the filtered data
+
+                            if (totalCount > 0) {
+                                // The minimum is seeded from the first row so it is not stuck at
+                                // its initial 0.
+                                minimumusedPerday = (float)combinedResult[0].AvgUsed;
+
+                                foreach (var item in combinedResult)
+                                {
+                                    totalAI += item.AI;
+                                    totalHI += item.HI;
+                                    totalAHI += item.AHI;
+                                    totalOAI += item.OAI;
+                                    totalCAI += item.CAI;
+                                    totalRERA += item.RERA;
+                                    totalSNI += item.SNI;
+                                    totalODI += item.ODI;
+                                    totalAvgUsed += (float)item.AvgUsed;
+                                    // AvgUsed is in minutes, and 240 minutes is four hours. Every
+                                    // row is counted in exactly one of the two day counts.
+                                    if(item.AvgUsed >= 240){
+                                        dayCountGTfour++;
+                                    }
+                                    if(item.AvgUsed < 240){
+                                        dayCountLTfour++;
+                                    }
+                                    if(maximumusedPerday < item.AvgUsed){
+                                        maximumusedPerday = (float)item.AvgUsed;
+                                    }
+                                    if(minimumusedPerday > item.AvgUsed){
+                                        minimumusedPerday = (float)item.AvgUsed;
+                                    }
+                                    Mpress[xpress++] = (float)item.Pressure;
+                                    Lpress[xleak++] = (float)item.LeakRate;
+                                    PULpress[xpulse++] = (int)item.PulseRate;
+                                    RESPpress[xresp++] = (int)item.RespRate;
+                                }
+                                AITxtBox.Text = totalAI.ToString();
+                                HITxtbox.Text = totalHI.ToString();
+                                AHITxtbox.Text = totalAHI.ToString();
+                                OAITxtbox.Text = totalOAI.ToString();
+                                CAITxtBox.Text = totalCAI.ToString();
+                                RERATxtbox.Text = totalRERA.ToString();
+                                SNITxtbox.Text = totalSNI.ToString();
+                                ODITxtbox.Text = totalODI.ToString();
+                                DaysSelectedTxt.Text = totalCount.ToString();
+                                // This is the mean daily use in hours. For example, 1500 minutes
+                                // over 5 days is 300 minutes, shown as "5.0  Hrs". The division is
+                                // safe because totalCount > 0.
+                                AvgDailyTxt.Text = ((totalAvgUsed/totalCount)/60).ToString("0.0") + "  Hrs";
+                                DayCountGTfourTxt.Text = dayCountGTfour.ToString();
+                                DayCountLTfourTxt.Text = dayCountLTfour.ToString();
+                                LongusedPerdayTxt.Text = (maximumusedPerday/60).ToString("0.0") + "  Hrs";
+                                ShortusedPerdayTxt.Text = (minimumusedPerday/60).ToString("0.0") + "  Hrs";
+                            // The maximum starts at 0, so if every value is at or below 0 the
+                            // result shows 0.
+                            float maxpress = 0;
+                            for(int ix = 0; ix < xpress; ix++){
+                                    if(Mpress[ix] > maxpress){
+                                        maxpress = Mpress[ix];
+                                    }
+                            }
+                            // Punit 0 shows the value as stored, and 1 multiplies it by hpa. Any
+                            // other value leaves the previous text in place.
+                            if(GlobalUnit.GetPunit() == 0){
+                                PressureMaxTxt.Text = maxpress.ToString();
+                            }else if(GlobalUnit.GetPunit() == 1){    // COnvert cmh2o to hpa
+                                PressureMaxTxt.Text = (maxpress * hpa).ToString();
+                            }
+
+                            float maxleak = 0;
+                            for(int ix1 = 0; ix1 < xleak; ix1++){
+                                if(Lpress[ix1] > maxleak){
+                                    maxleak = Lpress[ix1];
+                                }
+                            }
+                            // Lunit 0 shows the leak as stored, and 1 divides it by lsc. Any other
+                            // value leaves the previous text in place.
+                            if(GlobalUnit.GetLunit() == 0){
+                                LeakMaxTxt.Text = maxleak.ToString();
+                            }else if(GlobalUnit.GetLunit() == 1){   // convert l/min to l/sec
+                                LeakMaxTxt.Text = (maxleak / lsc).ToString();                            
+                            }
+                            // This loop keeps the smallest pressure, seeded from the last element,
+                            // and the result is written to PressMedianTxt. The index xpress - 1 is
+                            // valid because totalCount > 0 here.
+                            float presstotal = Mpress[xpress - 1];
+                            for(int ix2 = 0; ix2 < xpress; ix2++){
+                                if(Mpress[ix2] < presstotal){
+                                    presstotal = Mpress[ix2];
+                                }
+                            }
+                            if(GlobalUnit.GetPunit() == 0){
+                                PressureLBL.Content = "Pressure (cmH2O) :";
+                                PressMedianTxt.Text = presstotal.ToString();
+                            }else if(GlobalUnit.GetPunit() == 1){
+                                PressureLBL.Content = "Pressure (hPa) :";
+                                PressMedianTxt.Text = (presstotal * hpa).ToString();
+                            }
+
+
+                            // This is the smallest leak value, shown in LeakMedianTxt. It is
+                            // seeded the same way as the pressure minimum.
+                            float leaktotal = Lpress[xleak-1];
+                            for(int ix3 = 0; ix3 < xleak; ix3++){
+                                if(Lpress[ix3] < leaktotal){
+                                    leaktotal = Lpress[ix3];
+                                }
+                            }
+                            if(GlobalUnit.GetLunit() == 0){
+                                LeakLBL.Content = "Leak (L/min) :";
+                                LeakMedianTxt.Text = leaktotal.ToString();
+                            }else if(GlobalUnit.GetLunit() == 1){
+                                LeakLBL.Content = "Leak (L/sec) :";
+                                LeakMedianTxt.Text = (leaktotal / lsc).ToString();
+                            }
+                            if (GlobalUnit.GetPunit() == 0){
+                                ComfortPressTxt.Text = ComfortCalc(Mpress).ToString();
+                            }else if(GlobalUnit.GetPunit() == 1){
+                                ComfortPressTxt.Text = (ComfortCalc(Mpress) * hpa).ToString();
+                            }
+                            if(GlobalUnit.GetLunit() == 0){
+                                ComfortLeakTxt.Text = ComfortCalc(Lpress).ToString();
+                            }else if(GlobalUnit.GetLunit() == 1){
+                                ComfortLeakTxt.Text = (ComfortCalc(Lpress) / lsc).ToString();
+                            }
+                            // This is the smallest pulse. A minimum of 0 is shown as "--", as are
+                            // the average and maximum below when they are 0.
+                            int pulsetotal = PULpress[xpulse - 1];
+                            for(int ix4 = 0; ix4 < xpulse; ix4++){
+                                if(PULpress[ix4] < pulsetotal){
+                                    pulsetotal = PULpress[ix4];
+                                }
+                            }
+                            if(pulsetotal != 0){
+                                PulseMinimumTxt.Text = pulsetotal.ToString();
+                            }else{
+                                PulseMinimumTxt.Text = "--";
+                            }
+
+                            int averagevalpul = 0;
+                            for(int ix4 = 0; ix4 < xpulse; ix4++){
+                                averagevalpul += PULpress[ix4];
+                            }
+                            // Integer division truncates. For example, pulses 70 and 71 sum to
+                            // 141, and 141 / 2 gives 70.
+                            averagevalpul = averagevalpul / xpulse;
+                            if(averagevalpul != 0){
+                                AvgPulseTxt.Text = averagevalpul.ToString();
+                            }else{
+                                AvgPulseTxt.Text = "--";
+                            }    
+
+                            int maxpulse = 0;
+                            for(int ix4 = 0; ix4 < xpulse; ix4++){
+                                if(PULpress[ix4] > maxpulse){
+                                    maxpulse = PULpress[ix4];
+                                }
+                            }            
+                            if(maxpulse != 0){
+                                PulseMaxTxt.Text = maxpulse.ToString();
+                            }else{
+                                PulseMaxTxt.Text = "--";
+                            }
+
+                            // This is the smallest respiration rate, seeded from the last element
+                            // and shown as "--" when it is 0.
+                            int resptotal = RESPpress[xresp - 1];
+                            for(int ix5 = 0; ix5 < xresp; ix5++){
+                                if(RESPpress[ix5] < resptotal){
+                                    resptotal = RESPpress[ix5];
+                                }
+                            }
+                            if(resptotal != 0){
+                                RespMinimumTxt.Text = resptotal.ToString();
+                            }else{
+                                RespMinimumTxt.Text = "--";
+                            }
+
+                            int ave = 0;
+                            for(int ix5 = 0; ix5 < xresp; ix5++){
+                                ave += RESPpress[ix5];
+                            }
+                            // Like the pulse average, this truncates toward zero.
+                            ave = ave / xresp;
+                            if(ave != 0){
+                                AvgRespTxt.Text = ave.ToString();
+                            }else{
+                                AvgRespTxt.Text = "--";
+                            }
+                            int maxresp = 0;
+                            for(int ix5 = 0; ix5 < xresp; ix5++){
+                                if(RESPpress[ix5] > maxresp){
+                                    maxresp = RESPpress[ix5];
+                                }
+                            }
+                            if(maxresp != 0){
+                                RespMaxTxt.Text = maxresp.ToString();
+                            }else{
+                                RespMaxTxt.Text = "--";
+                            }
+                        }
+                        else {
+                            // When no rows match, nullfetch handles the display for this patient
+                            // in place of the figures above.
+                            nullfetch(patientid);
+                        }
+                        }
+                        
+                    }
+                    else {
+                        // A visible window is created to act as the owner of the validation
+                        // message box.
+                        var msgbox1 = new Window
+                        {
+                            IsVisible = true
+                        };
+                        var result1 = await MessageBox.Show(msgbox1, "Dates entered are incorrect", "Validation Error", MessageBox.MessageBoxButtons.Ok);
+                        msgbox1 = null;
+                    }
+
+                }
+            }
+                catch (Exception ex) {
+                // Any failure, including a date parse error or a database error, stops the update
+                // part way. Fields already written keep their new values.
+                var ErrorMsg = ex;
+                 Console.WriteLine("Error ==>" + ErrorMsg);
+               
+              }
+            }
+    }
+}
