@@ -63,17 +63,17 @@ namespace CALRORIX
 					Console.WriteLine(YesNoValues);
 				}
 				List<string> yesnolist = YesNoValues.Select(m => m.YesNoType).ToList();
-				preheatcombo.Items = yesnolist;
-				smartstartcombo.Items = yesnolist;
-				ezstartcombo.Items = yesnolist;
+				preheatcombo.ItemsSource = yesnolist;
+				smartstartcombo.ItemsSource = yesnolist;
+				ezstartcombo.ItemsSource = yesnolist;
 				using (DataContext context = new DataContext())
 				{
 					OffNumsValues = context.OffnosConfig.ToList();
 					Console.WriteLine(OffNumsValues);
 				}
 				List<string> offnoslist = OffNumsValues.Select(m => m.OffnosType).ToList();
-				HumidityCombo.Items = offnoslist;
-				EPRCombo.Items = offnoslist;
+				HumidityCombo.ItemsSource = offnoslist;
+				EPRCombo.ItemsSource = offnoslist;
 
 				using (DataContext context = new DataContext())
 				{
@@ -81,7 +81,7 @@ namespace CALRORIX
 					Console.WriteLine(MaskNames);
 				}
 				List<string> masklist = MaskNames.Select(m => m.MaskType).ToList();
-				MaskTypeCombo.Items = masklist;
+				MaskTypeCombo.ItemsSource = masklist;
 
 				using (DataContext context = new DataContext())
 				{
@@ -89,14 +89,14 @@ namespace CALRORIX
 					Console.WriteLine(DiaValues);
 				}
 				List<string> Diameterlist = DiaValues.Select(m => m.Diameter).ToList();
-				TubeDiameterCombo.Items = Diameterlist;
+				TubeDiameterCombo.ItemsSource = Diameterlist;
 
 				// Multiples of 5 from 0 through mainmaxramp inclusive. For example, 30 gives 0, 5,
 				// …, 30. mainmaxramp must be set through setmaxramp before this call, or only 0 is
 				// offered.
 				List<int> rampitems = Enumerable.Range(0, mainmaxramp + 1)
 								  .Where(x => x % 5 == 0).ToList();
-				Ramptimecombo.Items = rampitems;
+				Ramptimecombo.ItemsSource = rampitems;
 
 				
 				double startValue = 4.0;
@@ -107,7 +107,7 @@ namespace CALRORIX
 				List<double> startpressureitems = Enumerable.Range(0, (int)((mainminpressure - startValue - 1) * 2) + 1)
 				  .Select(x => startValue + x * 0.5)
 				  .ToList();
-				StartPressureCombo.Items = startpressureitems;
+				StartPressureCombo.ItemsSource = startpressureitems;
 			}
 			catch { }
 		}
@@ -117,7 +117,7 @@ namespace CALRORIX
 			{
 				List<int> rampitems = Enumerable.Range(0, mainmaxramp + 1)
 								  .Where(x => x % 5 == 0).ToList();
-				Ramptimecombo.Items = rampitems;
+				Ramptimecombo.ItemsSource = rampitems;
 			}
 			catch { }
 		}
@@ -129,7 +129,7 @@ namespace CALRORIX
 				List<double> startpressureitems = Enumerable.Range(0, (int)((mainminpressure - startValue - 1) * 2) + 1)
 				  .Select(x => startValue + x * 0.5)
 				  .ToList();
-				StartPressureCombo.Items = startpressureitems;
+				StartPressureCombo.ItemsSource = startpressureitems;
 			}
 			catch { }
 		}
@@ -139,7 +139,7 @@ namespace CALRORIX
 			// setmaxramp has no try block, so a maxrmp below -1 makes Range throw to the caller.
 			List<int> rampitems = Enumerable.Range(0, mainmaxramp + 1)
 								  .Where(x => x % 5 == 0).ToList();
-			Ramptimecombo.Items = rampitems;
+			Ramptimecombo.ItemsSource = rampitems;
 		}
 		public void setminpress(double minpress)
 		{
@@ -330,7 +330,7 @@ namespace CALRORIX
 							Console.WriteLine(TubeNames);
 						}
 						List<string> TubeDiameterlist = TubeNames.Select(m => m.Diameter).ToList();
-						TubeDiameterCombo.Items = TubeDiameterlist;
+						TubeDiameterCombo.ItemsSource = TubeDiameterlist;
 						// The stored value is used as an index into the TubeDiameter rows as
 						// loaded. Items is set first so the index refers to the new list.
 						TubeDiameterCombo.SelectedIndex = (int)latestAddedRow.TubeDiameter;
@@ -348,15 +348,15 @@ namespace CALRORIX
 							Console.WriteLine(YesNoTypes);
 						}
 						List<string> yesnolist = YesNoTypes.Select(m => m.YesNoType).ToList();
-						smartstartcombo.Items = yesnolist;
+						smartstartcombo.ItemsSource = yesnolist;
 						smartstartcombo.SelectedIndex = (int)latestAddedRow.SmartStart;
 						
 						//ezstart
-						ezstartcombo.Items = yesnolist;
+						ezstartcombo.ItemsSource = yesnolist;
 						ezstartcombo.SelectedIndex = (int)latestAddedRow.EZStart;
 
 						//preheat
-						preheatcombo.Items = yesnolist;
+						preheatcombo.ItemsSource = yesnolist;
 						preheatcombo.SelectedIndex = (int)latestAddedRow.Preheat;
 
 						//humidity
@@ -366,10 +366,10 @@ namespace CALRORIX
 							Console.WriteLine(OffnumsTypes);
 						}
 						List<string> offnoslist = OffnumsTypes.Select(m => m.OffnosType).ToList();
-						HumidityCombo.Items = offnoslist;
+						HumidityCombo.ItemsSource = offnoslist;
 						HumidityCombo.SelectedIndex = (int)latestAddedRow.Humidity;
 						//EPR
-						EPRCombo.Items = offnoslist;
+						EPRCombo.ItemsSource = offnoslist;
 						EPRCombo.SelectedIndex = (int)latestAddedRow.EPR;
 
 						//mask type
@@ -379,7 +379,7 @@ namespace CALRORIX
 							Console.WriteLine(MymaskTypes);
 						}
 						List<string> masktypelist = MymaskTypes.Select(m => m.MaskType).ToList();
-						MaskTypeCombo.Items = masktypelist;
+						MaskTypeCombo.ItemsSource = masktypelist;
 						MaskTypeCombo.SelectedIndex = (int)(latestAddedRow.MaskType);
 						
 					}

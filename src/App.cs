@@ -6,7 +6,6 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Threading;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
-using ThingLing.Controls;
 
 using System;
 using System.Linq;
@@ -22,7 +21,7 @@ namespace CALRORIX
         }
 
         /// <summary>
-        /// MasterWindow is created only under the classic desktop lifetime. Any other lifetime logs
+        /// D_MasterWindow is created only under the classic desktop lifetime. Any other lifetime logs
         /// a line and runs without a main window.
         /// </summary>
         public override void OnFrameworkInitializationCompleted()
@@ -34,7 +33,7 @@ namespace CALRORIX
                 DisableAvaloniaDataAnnotationValidation();
                 // MainWindow is assigned before the base call, so the desktop lifetime shows it at
                 // start-up.
-                desktop.MainWindow = new MasterWindow();
+                desktop.MainWindow = new D_MasterWindow();
             }
             else {
                 Console.WriteLine("UNABLE TO STARTUP MASTERWINDOW WHAT KIND OF DESKTOP IS THIS? " + (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime));

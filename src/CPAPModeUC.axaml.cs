@@ -1,7 +1,6 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
-using EFCommands;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,16 +58,16 @@ namespace CALRORIX
             {
             try
             {
-                cpapcheckcombo.Items = yesno;
-                smartstartstopcombo.Items = yesno;
-                humidifierpreheatcombo.Items = yesno;
-                autobrightnesscombo.Items = yesno;
-                ezstartcombo.Items = yesno;
-                senseawakecombo.Items = yesno;
-                optistartfeaturecombo.Items = yesno;
-                maxrampcombo.Items = MaxRampRange;
-                TubeDiameterCombo.Items = TubeDiaRange;
-                StartPressureCombo.Items = StartPressureRange;
+                cpapcheckcombo.ItemsSource = yesno;
+                smartstartstopcombo.ItemsSource = yesno;
+                humidifierpreheatcombo.ItemsSource = yesno;
+                autobrightnesscombo.ItemsSource = yesno;
+                ezstartcombo.ItemsSource = yesno;
+                senseawakecombo.ItemsSource = yesno;
+                optistartfeaturecombo.ItemsSource = yesno;
+                maxrampcombo.ItemsSource = MaxRampRange;
+                TubeDiameterCombo.ItemsSource = TubeDiaRange;
+                StartPressureCombo.ItemsSource = StartPressureRange;
                 using (DataContext dbContext = new DataContext())
                 {
                     MaskNames = dbContext.MaskConfig.ToList();
@@ -76,7 +75,7 @@ namespace CALRORIX
                     // The combo shows only the MaskType strings, while MaskNames keeps the full
                     // rows.
                     var MaskList2 = MaskNames.Select(m => m.MaskType).ToList();
-                    MaskTypeCombo.Items = MaskList2;
+                    MaskTypeCombo.ItemsSource = MaskList2;
                 }
             }
             catch(Exception ex)

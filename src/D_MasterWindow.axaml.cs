@@ -13,20 +13,17 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Controls;
 using Avalonia.Media;
 using Avalonia.Threading;
-using MessageBox;
+using static CALRORIX.MessageBox;
 using Avalonia.Interactivity;
 using static System.Net.WebRequestMethods;
 using File = System.IO.File;
-using OpenTK;
 using ScottPlot.Avalonia;
-using NightPro;
 using Microsoft.EntityFrameworkCore;
 using CsvHelper.Configuration;
 using CsvHelper;
 using SkiaSharp;
 using PdfSharp.Drawing;
 using Avalonia.Layout;
-using FastReport.Table;
 using System.Data.Common;
 using System.Collections.Generic;
 using static System.Math;
@@ -211,12 +208,12 @@ namespace CALRORIX
             // thread. MaxValue puts it ahead of other queued UI work.
             return await Dispatcher.UIThread.InvokeAsync(async () =>
             {
-                var msgbox = new MessageBox.MessageBox();
+                var msgbox = new MessageBox();
                 // The window's VisualRoot is the window itself. If there is no window, Cancel is
                 // returned and callers must treat it as neither Yes nor No.
                 if (this.VisualRoot is Window parentWindow)
                 {
-                    MessageBoxResult result = await MessageBox.MessageBox.Show(parentWindow, message, "Confirmation", MessageBox.MessageBox.MessageBoxButtons.YesNo);
+                    MessageBoxResult result = await MessageBox.Show(parentWindow, message, "Confirmation", MessageBox.MessageBoxButtons.YesNo);
                     parentWindow.Closing += (_, __) =>
                     {
                         msgbox.Close();
@@ -228,8 +225,8 @@ namespace CALRORIX
                 }
                 else
                 {
-                    MessageBox.MessageBox.Show(null, "Error: User control is not part of a window hierarchy.", "Error", MessageBox.MessageBox.MessageBoxButtons.Ok);
-                    return MessageBox.MessageBox.MessageBoxResult.Cancel;
+                    MessageBox.Show(null, "Error: User control is not part of a window hierarchy.", "Error", MessageBox.MessageBoxButtons.Ok);
+                    return MessageBox.MessageBoxResult.Cancel;
                 }
             }, DispatcherPriority.MaxValue);
         }
@@ -257,7 +254,7 @@ namespace CALRORIX
 
             // Reset button background colors
             ResetButtonBackgroundColors();
-            ((sender as Button).Background = new SolidColorBrush(Color.FromRgb(100, 181, 246), 1));
+            (sender as Button).Background = new SolidColorBrush(Color.FromRgb(100, 181, 246), 1);
         }
 
 
@@ -459,10 +456,10 @@ namespace CALRORIX
         {
             await Dispatcher.UIThread.InvokeAsync(async () =>
             {
-                var msgbox = new MessageBox.MessageBox();
+                var msgbox = new MessageBox();
                 if (this.VisualRoot is Window parentWindow)
                 {
-                    MessageBoxResult result = await MessageBox.MessageBox.Show(parentWindow, message, "Confirmation", MessageBox.MessageBox.MessageBoxButtons.Ok);
+                    MessageBoxResult result = await MessageBox.Show(parentWindow, message, "Confirmation", MessageBox.MessageBoxButtons.Ok);
                     // A new Closing handler is added on every call, so each shown message adds
                     // another handler to the window.
                     parentWindow.Closing += (_, __) =>
@@ -477,7 +474,7 @@ namespace CALRORIX
                 }
                 else
                 {
-                    MessageBox.MessageBox.Show(null, "Error: User control is not part of a window hierarchy.", "Error", MessageBox.MessageBox.MessageBoxButtons.Ok);
+                    MessageBox.Show(null, "Error: User control is not part of a window hierarchy.", "Error", MessageBox.MessageBoxButtons.Ok);
                 }
 
 

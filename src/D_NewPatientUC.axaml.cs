@@ -142,14 +142,14 @@ namespace CALRORIX
              // "General" is always first and selected by default, so a patient with no chosen
              // group is stored under it; database groups follow in query order.
              list.Insert(0, "General");
-            GroupCombo.Items=list;
+            GroupCombo.ItemsSource=list;
             
             GroupCombo.SelectedIndex=0;
             
 
 
              //insert val to title combo
-            TitleCombo.Items=new  List<string> {"Mr.","Ms.","Mrs." };
+            TitleCombo.ItemsSource=new  List<string> {"Mr.","Ms.","Mrs." };
             TitleCombo.SelectedIndex=0;
             
             }
@@ -1679,7 +1679,7 @@ public void newimport()
         {   
           try
          {
-            IControl ucp=(IControl)sender;
+            Control ucp=(Control)sender;
             var parentWindow = ucp?.GetVisualRoot() as D_MasterWindow;
              var layoutPanel = parentWindow.FindControl<Panel>("panel1");
             PatientUC pUC=new PatientUC();
@@ -2124,7 +2124,7 @@ else
 public  void gotoPatientUc()
 {   try
         {   
-           IControl ucp=(IControl)this;
+           Control ucp=(Control)this;
             // Navigation needs the root to be D_MasterWindow with a "panel1" panel; otherwise the
             // null dereference is caught and logged and nothing changes.
             var parentWindow = ucp?.GetVisualRoot() as D_MasterWindow;
@@ -2142,7 +2142,7 @@ public  void gotoPatientUc()
 {    
     try
         {
-             IControl ucp=(IControl)this;
+             Control ucp=(Control)this;
             var parentWindow = ucp?.GetVisualRoot() as D_MasterWindow;
             
             var layoutPanel = parentWindow.FindControl<Panel>("panel1");

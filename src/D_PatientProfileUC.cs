@@ -16,7 +16,6 @@ using Avalonia.Controls.Shapes;
 using Avalonia.Media;
 using Avalonia;
 using System.Globalization;
-using static CALRORIX.CsvProcess;
 using Microsoft.Win32;
 using Avalonia.OpenGL;
 using Avalonia.Controls.Presenters;
@@ -25,7 +24,6 @@ using CsvHelper;
 using System.Management;
 using CsvHelper.Configuration.Attributes;
 using System.Diagnostics.CodeAnalysis;
-using DryIoc.ImTools;
 using System.Collections;
 
 namespace CALRORIX
@@ -218,8 +216,8 @@ namespace CALRORIX
 
                     if (recentImportGroups.Count > 0)
                     {
-                        MyHistoryDataGrid.Items = reslist;
-                        MyHistoryDataGrid.Items = GetPage(0);
+                        MyHistoryDataGrid.ItemsSource = reslist;
+                        MyHistoryDataGrid.ItemsSource = GetPage(0);
 
                         // Rounds the page count up, e.g. 8 rows give 2 pages, 9 rows give 9 / 4 +
                         // 1 = 3.
@@ -306,7 +304,7 @@ namespace CALRORIX
 
                     if (filteredAndSortedList.Count > 0)
                     {
-                        MyHistoryDataGrid.Items = filteredAndSortedList;
+                        MyHistoryDataGrid.ItemsSource = filteredAndSortedList;
                     }
                 }
             }
@@ -331,7 +329,7 @@ namespace CALRORIX
             {
                 nxtpage.IsEnabled = true;
                 _currentPage--;
-                MyHistoryDataGrid.Items = GetPage(_currentPage);
+                MyHistoryDataGrid.ItemsSource = GetPage(_currentPage);
                 pageNumberLBL.Content = "Page " + (_currentPage + 1).ToString() + "/" + totalPage.ToString();
             }
             else
@@ -352,7 +350,7 @@ namespace CALRORIX
             {
                 _currentPage++;
                 System.Console.WriteLine(GetPage(_currentPage));
-                MyHistoryDataGrid.Items = GetPage(_currentPage);
+                MyHistoryDataGrid.ItemsSource = GetPage(_currentPage);
             }
             else
             {
@@ -586,7 +584,7 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (IControl)sender;
+                var clickedButton3 = (Control)sender;
                 // Only works when hosted in D_MasterWindow; any other root gives null and the next
                 // line throws into the catch.
                 D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
@@ -608,7 +606,7 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (IControl)sender;
+                var clickedButton3 = (Control)sender;
                 D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 D_NewPatientUC profileUC = new D_NewPatientUC();
@@ -625,7 +623,7 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (IControl)sender;
+                var clickedButton3 = (Control)sender;
                 D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 //navigate to ReviewMasterUC
@@ -649,7 +647,7 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (IControl)sender;
+                var clickedButton3 = (Control)sender;
                 D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 PatientReportUC Reportcontrol = new PatientReportUC();
@@ -696,7 +694,7 @@ namespace CALRORIX
                         Console.WriteLine("Start Date: " + startDateStr);
                         Console.WriteLine("End Date: " + endDateStr);
 
-                        var clickedButton3 = (IControl)sender;
+                        var clickedButton3 = (Control)sender;
                         D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
                         Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                         // Uses the field instance, so the date pickers set below belong to the
@@ -735,7 +733,7 @@ namespace CALRORIX
                 string stringreport = button.Tag.ToString();
                 if (stringreport != null)
                 {
-                    var clickedButton3 = (IControl)sender;
+                    var clickedButton3 = (Control)sender;
                     D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
                     Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                     reportcontrol.tagHeader(pId);

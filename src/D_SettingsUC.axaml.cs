@@ -6,7 +6,6 @@ using System.Linq;
 using Avalonia.Threading;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using ThingLing.Controls;
 
 
 namespace CALRORIX
@@ -40,7 +39,7 @@ namespace CALRORIX
             // The combo shows only the unit names. The entity at the same index stays in
             // PUnitNames.
             var namesListP = PUnitNames.Select(m => m.UnitName).ToList();
-            PressUnitCombo.Items = namesListP;
+            PressUnitCombo.ItemsSource = namesListP;
             // SelectedIndex is restored from a list position, not a unit Id, so it stays
             // meaningful only while the table returns rows in the same order.
             PressUnitCombo.SelectedIndex = GlobalUnit.GetPunit();
@@ -54,7 +53,7 @@ namespace CALRORIX
             }
 
             var namesListL = LUnitNames.Select(m => m.UnitName).ToList();
-            LeakUnitCombo.Items = namesListL;
+            LeakUnitCombo.ItemsSource = namesListL;
             LeakUnitCombo.SelectedIndex = GlobalUnit.GetLunit();
 
         }

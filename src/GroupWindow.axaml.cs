@@ -8,7 +8,6 @@ using Avalonia.Controls.Primitives;
 using System.Text.RegularExpressions;
 using Avalonia.Threading;
 using Avalonia.Markup.Xaml;
-using ThingLing.Controls;
 
 using System.ComponentModel;
 
@@ -147,7 +146,7 @@ namespace CALRORIX
             // first. These objects are not tracked once the context is disposed.
             DatabaseGroups = context.Groups.OrderByDescending(g => g.Id).ToList();
 
-            MyGroupDataGrid.Items = DatabaseGroups;
+            MyGroupDataGrid.ItemsSource = DatabaseGroups;
         }
 
         // close event

@@ -5,7 +5,6 @@ using Avalonia.Media;
 using System.Linq;
 using Avalonia.Media.Imaging;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using Avalonia.Controls.Shapes;
 using Avalonia.Interactivity;
 

@@ -3,15 +3,12 @@ using Avalonia.Controls;
 using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Microsoft.EntityFrameworkCore;
-using OpenTK.Graphics.OpenGL;
-using ScottPlot.Statistics.Interpolation;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using ThingLing.Controls;
 
 namespace CALRORIX
 {

@@ -12,7 +12,7 @@ namespace CALRORIX
 {
     /// <summary>
     /// Splash window. It stops a second instance from running, then after four seconds hides itself
-    /// and opens MasterWindow.
+    /// and opens D_MasterWindow.
     /// </summary>
     public class MainWindow : Window
     {
@@ -23,6 +23,11 @@ namespace CALRORIX
         private ContentControl? contentControl;
         DispatcherTimer introTime = new DispatcherTimer();
 
+        /// <summary>
+        /// The running program's main window, which owns the program's dialogs.
+        /// </summary>
+        public static Window Instance => (Application.Current.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
+
         public MainWindow()
         {
             bool createdNew;
@@ -32,7 +37,7 @@ namespace CALRORIX
 
             if (!createdNew)
             {
-                AvaloniaLocator.Current.GetService<IClassicDesktopStyleApplicationLifetime>().Shutdown(0);
+                (Application.Current.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime).Shutdown(0);
             }
             else
             {
@@ -51,13 +56,14 @@ namespace CALRORIX
 
         private void InitializeComponent()
         {
+            AvaloniaXamlLoader.Load(this);
             contentControl = new ContentControl();
             contentControl.Content = new ReviewStatisticsUC();
             this.Content = contentControl;
         }
         public void NavigateToSettingsPage()
         {
-            contentControl.Content = new SettingsUC();
+            contentControl.Content = new D_SettingsUC();
         }
 
         public void NavigateToReviewStatisticsPage()
@@ -67,10 +73,10 @@ namespace CALRORIX
 
         private void introTime_Tick(object sender, EventArgs e)
         {
-            // Stopped first so the tick runs only once and only one MasterWindow opens.
+            // Stopped first so the tick runs only once and only one D_MasterWindow opens.
             introTime.Stop();
             this.Hide();
-            MasterWindow m = new MasterWindow();
+            D_MasterWindow m = new D_MasterWindow();
             m.Show();
         }
 

@@ -135,7 +135,7 @@ namespace CALRORIX
         }
         public void SettingsButton_Click(object sender, RoutedEventArgs e)
         {
-            SettingsUC settingsUC = new SettingsUC();
+            D_SettingsUC settingsUC = new D_SettingsUC();
             if (panel1.Children.Count != 0)
             {
                 panel1.Children.Remove(panel1.Children[0]);

@@ -4,7 +4,6 @@ using Avalonia.Interactivity;
 using Avalonia.Media;
 using System;
 using System.Threading.Tasks;
-using static CALRORIX.ReviewUC;
 
 namespace CALRORIX
 {

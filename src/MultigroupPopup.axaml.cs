@@ -44,7 +44,7 @@ namespace CALRORIX
             // "Default" sits first and is offered even when the table has no groups.
             groupname.Insert(0, defaultgrp);
 
-            GroupComboBox.Items = groupname;
+            GroupComboBox.ItemsSource = groupname;
         }
 
         /// <summary>

@@ -12,8 +12,8 @@ namespace CALRORIX
         {
             if(val==1)
             {
-                // Each call builds a new MasterWindow and a new HomeUC inside panel1.
-                MasterWindow masterWindow = new MasterWindow();
+                // Each call builds a new D_MasterWindow and a new HomeUC inside panel1.
+                D_MasterWindow masterWindow = new D_MasterWindow();
                 masterWindow.panel1.IsVisible = true;
               HomeUC  homeUC= new HomeUC();
                 masterWindow.panel1.Children.Add(homeUC);

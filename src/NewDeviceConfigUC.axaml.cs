@@ -10,11 +10,8 @@ using System.Threading.Tasks;
 using System.Data.Common;
 using Microsoft.EntityFrameworkCore;
 using Avalonia.Media;
-using CALRORIX.Models;
 using System.IO;
 using Microsoft.VisualBasic;
-using DT_CPAP_APL.Views;
-using ThingLing.Controls;
 
 
 
@@ -107,7 +104,7 @@ namespace CALRORIX
                             Console.WriteLine(ModeNames);
                         }
                         var modevalues = ModeNames.Select(m => m.ModeName).ToList();
-                        ModeCombo.Items = modevalues;
+                        ModeCombo.ItemsSource = modevalues;
 
                         ModeCombo.SelectedItem = lastValue.Mode;
 
@@ -285,7 +282,7 @@ namespace CALRORIX
                     Console.WriteLine(ModeNames);
                 }
                 var modevalues = ModeNames.Select(m => m.ModeName).ToList();
-                ModeCombo.Items = modevalues;
+                ModeCombo.ItemsSource = modevalues;
 
                 // modeselect is static and is set outside this method; an out-of-range value
                 // leaves no mode selected.
@@ -312,7 +309,7 @@ namespace CALRORIX
             try
             {
                 // The ramp list is reset on every mode change.
-                MaxRampCombo.Items = MaxRampRange;
+                MaxRampCombo.ItemsSource = MaxRampRange;
 
                 // Names are matched literally; a mode other than "CPAP" or "APAP" changes only the
                 // ramp list.
@@ -323,7 +320,7 @@ namespace CALRORIX
                 {
                     // Range(10, 41) halved gives 5.0 to 25.0 in 0.5 steps.
                     var CPAPMinPressRange = Enumerable.Range(10, 41).Select(x => x * 0.5).ToList();
-                    MinPressCombo.Items = CPAPMinPressRange;
+                    MinPressCombo.ItemsSource = CPAPMinPressRange;
 
                     MinPressLBL.Content = ("Pressure :");
                     MaxPressLBL.IsVisible = false;
@@ -337,12 +334,12 @@ namespace CALRORIX
                 {
                     // Range(8, 41) halved gives 4.0 to 24.0. The max list below gives 5.0 to 25.0.
                     var APAPMinPressRange = Enumerable.Range(8, 41).Select(x => x * 0.5).ToList();
-                    MinPressCombo.Items = APAPMinPressRange;
+                    MinPressCombo.ItemsSource = APAPMinPressRange;
                     MinPressLBL.Content = ("Min Pressure :");
 
 
                     var APAPMaxPressRange = Enumerable.Range(10, 41).Select(x => x * 0.5).ToList();
-                    MaxPressCombo.Items = APAPMaxPressRange;
+                    MaxPressCombo.ItemsSource = APAPMaxPressRange;
                     
                     MaxPressLBL.IsVisible = true;
                     MaxPressCombo.IsVisible = true;
@@ -445,7 +442,7 @@ namespace CALRORIX
                     // 36 half steps from minpress + 1. For example, minpress 6.5 gives start 15,
                     // so the list runs 7.5 to 25.0.
                     var APAPMaxPressRange = Enumerable.Range((int)(RangeStart*2) ,36).Select(x => x * 0.5).ToList();
-                    MaxPressCombo.Items = APAPMaxPressRange;
+                    MaxPressCombo.ItemsSource = APAPMaxPressRange;
 
                     //Children panel loading
                     panelview(childobj);

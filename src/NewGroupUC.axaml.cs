@@ -9,8 +9,6 @@ using Avalonia.Data.Converters;
 using Avalonia.Media;
 using Avalonia.VisualTree;
 using System.Text.RegularExpressions;
-using ThingLing.Controls;
-using CALRORIX.Models;
 
 namespace CALRORIX
 {
@@ -104,7 +102,7 @@ namespace CALRORIX
                 if (DatabaseGroups.Count > 0)
                 {
                     // Bind the records to the DataGrid
-                    MyGroupDataGrid.Items = DatabaseGroups;
+                    MyGroupDataGrid.ItemsSource = DatabaseGroups;
                 }
             }
 

@@ -149,7 +149,7 @@ public partial class NewGroupWindow : Window
                 }
                 if (DatabaseGroups.Count > 0)
                 {
-                    MyDataGrid.Items = GetPage(0);
+                    MyDataGrid.ItemsSource = GetPage(0);
                     // Page count is the ceiling of Count / 5: 12 groups give 12 / 5 = 2 with a
                     // remainder, so 3 pages; 10 groups give exactly 2.
                     if (DatabaseGroups.Count % 5 == 0)
@@ -165,7 +165,7 @@ public partial class NewGroupWindow : Window
             }
             else
             {
-                MyDataGrid.Items = null;
+                MyDataGrid.ItemsSource = null;
                 MyDataGrid.InvalidateVisual();
                 // When the list is empty, the label shows "1" instead of the "Page x/y" form, and
                 // totalPage keeps its previous value.
@@ -227,13 +227,13 @@ public partial class NewGroupWindow : Window
             _currentPage--;
             if (GetPage(_currentPage).Any())
             {
-                MyDataGrid.Items = GetPage(_currentPage);
+                MyDataGrid.ItemsSource = GetPage(_currentPage);
                 pageNumberLBL.Content = "Page " + ((_currentPage + 1).ToString()) + "/" + totalPage.ToString();
             }
             else
             {
                 _currentPage--;
-                MyDataGrid.Items = GetPage(_currentPage);
+                MyDataGrid.ItemsSource = GetPage(_currentPage);
                 pageNumberLBL.Content = "Page " + ((_currentPage + 1).ToString()) + "/" + totalPage.ToString();
             }
         }
@@ -261,7 +261,7 @@ public partial class NewGroupWindow : Window
         if (_currentPage < totalPage - 1)
         {
             _currentPage++;
-            MyDataGrid.Items = GetPage(_currentPage);
+            MyDataGrid.ItemsSource = GetPage(_currentPage);
         }
         else
         {

@@ -3,14 +3,12 @@ using System.Linq;
 using Avalonia.Controls;
 using Avalonia.VisualTree;
 using CsvHelper.Configuration.Attributes;
-using ScottPlot.Drawing.Colormaps;
 using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using System.Data.Common;
 using System.Data;
-using ThingLing.Controls;
 
 namespace CALRORIX
 {

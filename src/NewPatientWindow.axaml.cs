@@ -19,7 +19,6 @@ public partial class NewPatientWindow : Window
     /// createPatient copies from it on save.
     /// </summary>
     private string selectedF ="";
-    private Avalonia.Controls.TextBlock NameValidationMessage;
         private string destinationPath;
     
     /// <summary>

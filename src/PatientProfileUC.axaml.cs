@@ -218,9 +218,9 @@ namespace CALRORIX
                     // their previous values.
                     if(results.Count>0)
                     {
-                        MyHistoryDataGrid.Items = reslist;
+                        MyHistoryDataGrid.ItemsSource = reslist;
 
-                        MyHistoryDataGrid.Items = GetPage(0);
+                        MyHistoryDataGrid.ItemsSource = GetPage(0);
 
                         // Rounds up: 9 rows give 3 pages, 8 rows give 2.
                         if (reslist.Count % 4 != 0)
@@ -297,7 +297,7 @@ namespace CALRORIX
                     // With no rows, the grid keeps its previous items.
                     if (sortedResults.Count > 0)
                     {
-                        MyHistoryDataGrid.Items = sortedResults;
+                        MyHistoryDataGrid.ItemsSource = sortedResults;
                         
                     }
                 }
@@ -328,7 +328,7 @@ namespace CALRORIX
             {
                 nxtpage.IsEnabled = true;
                 _currentPage--;
-                MyHistoryDataGrid.Items = GetPage(_currentPage);
+                MyHistoryDataGrid.ItemsSource = GetPage(_currentPage);
                 pageNumberLBL.Content = "Page " + (_currentPage + 1).ToString() + " of " + totalPage;
             }
             else
@@ -349,7 +349,7 @@ namespace CALRORIX
             {
                 _currentPage++;
                 Console.WriteLine(GetPage(_currentPage));
-                MyHistoryDataGrid.Items = GetPage(_currentPage);
+                MyHistoryDataGrid.ItemsSource = GetPage(_currentPage);
             }
             else
             {
@@ -591,9 +591,9 @@ namespace CALRORIX
             try
             {
                 Control currentControl = (Control)sender;
-                // If the visual root is not a MasterWindow, window is null and the next line
+                // If the visual root is not a D_MasterWindow, window is null and the next line
                 // throws into the catch.
-                var window = currentControl.GetVisualRoot() as MasterWindow;
+                var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 // New screens are added as children of the window's "panel1" panel.
                 var splitpanel = window.FindControl<Panel>("panel1");
                 var PatientsUC = new NewDeviceConfigUC(pId);
@@ -611,7 +611,7 @@ namespace CALRORIX
             try
             {
                 Control currentControl = (Control)sender;
-                var window = currentControl.GetVisualRoot() as MasterWindow;
+                var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 var splitpanel = window.FindControl<Panel>("panel1"); 
                 var PatientsUC = new NewPatientUC();
                 // patientData is null after a failed lookup, and this line then throws into the
@@ -630,7 +630,7 @@ namespace CALRORIX
             try
             {
                 Control currentControl = (Control)sender;
-                var window = currentControl.GetVisualRoot() as MasterWindow;
+                var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 var splitpanel = window.FindControl<Panel>("panel1");
 
                 // Create an instance of ReviewStatisticsUC and set the patient ID
@@ -662,7 +662,7 @@ namespace CALRORIX
             try
             {
                 Control currentControl = (Control)sender;
-                var window = currentControl.GetVisualRoot() as MasterWindow;
+                var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 var splitpanel = window.FindControl<Panel>("panel1");
                 var rept = new PatientReportUC();
                 rept.tagHeader(pId);
@@ -699,7 +699,7 @@ namespace CALRORIX
                         Console.WriteLine("Start Date: " + startDate);
                         Console.WriteLine("End Date: " + endDate);
                         Control currentControl = (Control)sender;
-                        var window = currentControl.GetVisualRoot() as MasterWindow;
+                        var window = currentControl.GetVisualRoot() as D_MasterWindow;
                         var splitpanel = window.FindControl<Panel>("panel1");
                         userControl.tagHeader(pId);
                         splitpanel.Children.Add(userControl);
@@ -741,7 +741,7 @@ namespace CALRORIX
                     if (name != null)
                     {
                         Control currentControl = (Control)sender;
-                        var window = currentControl.GetVisualRoot() as MasterWindow;
+                        var window = currentControl.GetVisualRoot() as D_MasterWindow;
                         var splitpanel = window.FindControl<Panel>("panel1");
                         reportcontrol.tagHeader(pId);
                         reportcontrol.reportcompliance(pId);

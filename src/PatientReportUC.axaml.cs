@@ -1583,7 +1583,7 @@ namespace CALRORIX
             // On .NET, PdfSharp needs the code-pages provider registered before it can use WinAnsi
             // font encoding. Otherwise creating the font below fails.
             System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
-            PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Calibri", 20, PdfSharp.Drawing.XFontStyle.Regular, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.WinAnsi));
+            PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Calibri", 20, PdfSharp.Drawing.XFontStyleEx.Regular, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.WinAnsi));
 
 
 
@@ -1761,7 +1761,7 @@ namespace CALRORIX
                 {
                     string text123 = $"{dr.Name}\n{dr.Specialisation}\n{dr.PhoneNo}\n{dr.Qualification}";
                     // Draw labels
-                    PdfSharp.Drawing.XFont labelFont = new PdfSharp.Drawing.XFont("Calibri", 40, XFontStyle.Bold); 
+                    PdfSharp.Drawing.XFont labelFont = new PdfSharp.Drawing.XFont("Calibri", 40, XFontStyleEx.Bold); 
                     // The doctor block goes on page 1 (gfx), in that page's scaled and translated
                     // space.
                     PdfSharp.Drawing.XRect rect11 = new PdfSharp.Drawing.XRect(pdfPageWidth- 250, 50, 2800, pdfPageHeight - 100);
@@ -1840,7 +1840,7 @@ namespace CALRORIX
         private void RenderSummaryHeader(XGraphics gfx, double pageWidth, double pageHeight)
         {
             // Title
-            PdfSharp.Drawing.XFont headerFont = new PdfSharp.Drawing.XFont("Calibri", 28, PdfSharp.Drawing.XFontStyle.Regular, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.WinAnsi));
+            PdfSharp.Drawing.XFont headerFont = new PdfSharp.Drawing.XFont("Calibri", 28, PdfSharp.Drawing.XFontStyleEx.Regular, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.WinAnsi));
 
             // Draw  title rect
 
@@ -1959,7 +1959,7 @@ namespace CALRORIX
         private void RenderTextBlocks(XGraphics gfx, double pageWidth, double pageHeight)
         {
             double blockHeight = 24; // Adjust as needed
-            PdfSharp.Drawing.XFont blockFont1 = new PdfSharp.Drawing.XFont("Calibri", blockHeight, PdfSharp.Drawing.XFontStyle.Regular, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.WinAnsi));
+            PdfSharp.Drawing.XFont blockFont1 = new PdfSharp.Drawing.XFont("Calibri", blockHeight, PdfSharp.Drawing.XFontStyleEx.Regular, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.WinAnsi));
             double textX = 250;
             double textY = 600;
 

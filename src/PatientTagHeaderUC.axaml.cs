@@ -39,7 +39,7 @@ public partial class PatientTagHeaderUC : UserControl
     }
     public void MainPatPageClick(object sender, RoutedEventArgs e)
     {
-        var control = (IControl)sender;
+        var control = (Control)sender;
         // Requires this control to sit inside a D_MasterWindow containing a Panel named "panel1".
         var window = control.GetVisualRoot() as D_MasterWindow;
         var profile = window.FindControl<Panel>("panel1");

@@ -4,7 +4,6 @@ using System.Linq;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
-using ThingLing.Controls;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Data;
@@ -98,7 +97,7 @@ namespace CALRORIX
 
             List<string> groups = GroupNames.Select(p => p.GroupName).ToList();
             groups.Insert(0, "General");
-            GroupViewCombo.Items = groups;
+            GroupViewCombo.ItemsSource = groups;
         }
 
         // To Delete multible Records
@@ -348,7 +347,7 @@ namespace CALRORIX
                 // On an empty group the grid and page label are left as they were.
                 if (DatabasePatients.Count > 0)
                 {
-                    MyDataGrid.Items = GetPage(_currentPage);
+                    MyDataGrid.ItemsSource = GetPage(_currentPage);
                     this.totalPage = (DatabasePatients.Count / 8) + 1;
                     pageNumberLBL.Content = "Page " + (_currentPage + 1).ToString() + "/" + this.totalPage.ToString();
                 }
@@ -385,7 +384,7 @@ namespace CALRORIX
             {
                 nxtpage.IsEnabled = true;
                 _currentPage--;
-                MyDataGrid.Items = GetPage(_currentPage);
+                MyDataGrid.ItemsSource = GetPage(_currentPage);
                 int tpage = _currentPage + 1;
                 pageNumberLBL.Content = "Page " + tpage.ToString() + "/" + this.totalPage.ToString();
             }
@@ -407,7 +406,7 @@ namespace CALRORIX
             {
                 _currentPage++;
                 Console.WriteLine(GetPage(_currentPage));
-                MyDataGrid.Items = GetPage(_currentPage);
+                MyDataGrid.ItemsSource = GetPage(_currentPage);
             }
             else
             {
@@ -423,7 +422,7 @@ namespace CALRORIX
         /// </summary>
         public void AddPatientButton_Click(object sender, RoutedEventArgs args)
         {
-            var control = (IControl)sender;
+            var control = (Control)sender;
             // Requires the visual root to be D_MasterWindow. Any other root gives null and the
             // next line throws.
             var mainWindow = control.GetVisualRoot() as D_MasterWindow;
@@ -477,7 +476,7 @@ namespace CALRORIX
             }
             if (isGridEmpty)
             {
-                MyDataGrid.Items = GetPage(0);
+                MyDataGrid.ItemsSource = GetPage(0);
             }
             emptyGridTextBlock.IsVisible = isGridEmpty;
         }
@@ -514,7 +513,7 @@ namespace CALRORIX
             try
             {
                 {
-                    var control = (IControl)sender;
+                    var control = (Control)sender;
                     var mainWindow = control.GetVisualRoot() as D_MasterWindow;
                     var panel1 = mainWindow.FindControl<Panel>("panel1");
                     D_NewPatientUC newPatient = new D_NewPatientUC();
@@ -634,7 +633,7 @@ namespace CALRORIX
                 var cell2Value = row.FirstName;
                 var cell3Value = row.Age;
 
-                var control = (IControl)sender;
+                var control = (Control)sender;
                 var mainWindow = control.GetVisualRoot() as D_MasterWindow;
                 var panel1 = mainWindow.FindControl<Panel>("panel1");
                 var existingPatientUC = panel1.Children.OfType<PatientUC>().FirstOrDefault();
@@ -660,7 +659,7 @@ namespace CALRORIX
                 var cell2Value = row.FirstName;
                 var cell3Value = row.Age;
 
-                var control = (IControl)sender;
+                var control = (Control)sender;
                 var mainWindow = control.GetVisualRoot() as D_MasterWindow;
                 var panel1 = mainWindow.FindControl<Panel>("panel1");
                 var existingPatientUC = panel1.Children.OfType<PatientUC>().FirstOrDefault();
@@ -675,6 +674,28 @@ namespace CALRORIX
             }
         }
 
+        /// <summary>
+        /// Loads the patients of the group chosen in GroupViewCombo (every patient while none is
+        /// chosen) and shows the first page.
+        /// </summary>
+        public void Read()
+        {
+            using (DataContext context = new DataContext())
+            {
+                DatabasePatients = GetPatientsForGroup(context, (string)GroupViewCombo.SelectedItem);
+            }
+            _currentPage = 0;
+            this.totalPage = (DatabasePatients.Count / 8) + 1;
+            MyDataGrid.ItemsSource = GetPage(_currentPage);
+            pageNumberLBL.Content = "Page 1/" + this.totalPage.ToString();
+            CheckGridEmpty(DatabasePatients);
+        }
+
+        public List<Patient> GetPatientsForGroup(DataContext context, string groupName)
+        {
+            return context.Patients.Where(p => groupName == null || p.GroupName == groupName).ToList();
+        }
+
         public List<string> People { get; set; }
 
         // Current search result
@@ -686,7 +707,7 @@ namespace CALRORIX
         /// </summary>
         public void gotorefresh(object senderold)
         {
-            var control = (IControl)senderold;
+            var control = (Control)senderold;
             var mainWindow = control.GetVisualRoot() as D_MasterWindow;
             var panel1 = mainWindow.FindControl<Panel>("panel1");
             PatientUC ucNewPatient = new PatientUC();

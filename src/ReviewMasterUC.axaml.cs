@@ -320,7 +320,7 @@ public partial class ReviewMasterUC : UserControl
             }
 
             List<string> periodTypes = PeriodList.Select(m => m.PeriodType).ToList();
-            PeriodCombo.Items = periodTypes;
+            PeriodCombo.ItemsSource = periodTypes;
 
             // Set the default selected index if needed
             PeriodCombo.SelectedIndex = 0;

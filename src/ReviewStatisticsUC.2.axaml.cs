@@ -1,14 +1,11 @@
 using System;
 using System.Linq;
-using SDCSVsRead;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Threading;
 using Microsoft.EntityFrameworkCore;
-using ThingLing.Controls;
-using static NewImportcsvs.DataImporter;
 using System.Globalization;
 namespace CALRORIX 
 {
@@ -18,7 +15,7 @@ namespace CALRORIX
         /// Start and end are parsed with DateTime.Parse in the current culture. An unparsable date
         /// throws and lands in the catch below, so it is only logged to the console.
         /// </summary>
-        async void button_Click(string startdate, string enddate)
+        public async void StartdateSelection(string startdate, string enddate)
         {
             try
             {

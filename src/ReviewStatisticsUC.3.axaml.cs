@@ -5,8 +5,6 @@ using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Media;
 using Microsoft.EntityFrameworkCore;
-using NewImportcsvs;
-using SDCSVsRead;
 
 namespace CALRORIX;
 
@@ -16,7 +14,7 @@ public partial class ReviewStatisticsUC : UserControl
     /// Any exception, including an unparsable date string, is caught below and discarded, so the
     /// fields keep whatever they showed before.
     /// </summary>
-    private async void fetchdfromdb(string startdate, string enddate)
+    public async void EnddateSelection(string startdate, string enddate)
     {
         try
         {

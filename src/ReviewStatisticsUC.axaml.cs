@@ -3,8 +3,7 @@ using Avalonia.Interactivity;
 using Avalonia.Media;
 using Avalonia.Threading;
 using Microsoft.EntityFrameworkCore;
-using NewImportcsvs;
-using SDCSVsRead;
+using static CALRORIX.SDCSVsRead;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -38,6 +37,11 @@ namespace CALRORIX
         /// Divisor applied to stored leak to show L/sec instead of L/min.
         /// </summary>
         float lsc = 60.0f;
+        private TextBox DaysSelectedTxt, AvgDailyTxt, DayCountGTfourTxt, DayCountLTfourTxt, LongusedPerdayTxt, ShortusedPerdayTxt,
+            AITxtBox, HITxtbox, AHITxtbox, OAITxtbox, CAITxtBox, ODITxtbox, RERATxtbox, SNITxtbox, PressMedianTxt, LeakMedianTxt,
+            ComfortPressTxt, ComfortLeakTxt, PressureMaxTxt, LeakMaxTxt, RespMinimumTxt, PulseMinimumTxt, AvgRespTxt, AvgPulseTxt,
+            RespMaxTxt, PulseMaxTxt;
+        private Label PressureLBL, LeakLBL, RespLBL, PulseLBL;
         private ReviewSummaryUC summary = new ReviewSummaryUC();
         private ReviewTrendCharts trend = new ReviewTrendCharts();
         private PatientReportUC report = new PatientReportUC();
@@ -93,7 +97,7 @@ namespace CALRORIX
                 defaultfetch(patientid);
             }
         }
-        public IControl? sender { get; private set; }
+        public Control? sender { get; private set; }
 
         public void setpatid(int pid)
         {

@@ -9,9 +9,8 @@ using Avalonia.Markup.Xaml;
 using SkiaSharp;
 using ScottPlot;
 using System.Diagnostics;
-using NewImportcsvs;
 using ScottPlot.Avalonia;
-using SDCSVsRead;
+using static CALRORIX.SDCSVsRead;
 using ScottPlot.Plottable;
 
 
