@@ -1,5 +1,7 @@
 using System.Linq;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
 using Xunit;
 
 namespace CALRORIX.Tests
@@ -12,6 +14,26 @@ namespace CALRORIX.Tests
             var window = new D_MasterWindow();
             window.Show();
 
+            Assert.IsType<D_HomeUC>(window.panel1.Children.Single());
+            window.Close();
+        }
+
+        [AvaloniaFact]
+        public void EachMenuButtonOpensItsScreen()
+        {
+            var window = new D_MasterWindow();
+            window.Show();
+
+            void Click(Button button) => button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Click(window.PatientButton);
+            Assert.IsType<PatientUC>(window.panel1.Children.Single());
+            Click(window.HistoryButton);
+            Assert.IsType<HistoryUC>(window.panel1.Children.Single());
+            Click(window.SettingsButton);
+            Assert.IsType<D_SettingsUC>(window.panel1.Children.Single());
+            Click(window.HelpButton);
+            Assert.IsType<D_HelpUC>(window.panel1.Children.Single());
+            Click(window.HomeButton);
             Assert.IsType<D_HomeUC>(window.panel1.Children.Single());
             window.Close();
         }
