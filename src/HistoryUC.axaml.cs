@@ -6,8 +6,6 @@ namespace CALRORIX
 {
     public partial class HistoryUC : UserControl
     {
-        public List<PatientList> HistoryRows { get; set; } = new List<PatientList>();
-
         public HistoryUC()
         {
             InitializeComponent();
@@ -21,7 +19,7 @@ namespace CALRORIX
         public List<PatientList> Read()
         {
             using var context = new DataContext();
-            HistoryRows = new List<PatientList>();
+            var rows = new List<PatientList>();
 
             foreach (var import in context.ImportTable.OrderByDescending(i => i.ImportId).ToList())
             {
@@ -31,7 +29,7 @@ namespace CALRORIX
                     .Join(context.ModeConfig, s => s.Mode, m => m.Id, (s, m) => m.ModeName)
                     .FirstOrDefault();
 
-                HistoryRows.Add(new PatientList
+                rows.Add(new PatientList
                 {
                     CurrentDate = import.ImportDate ?? "",
                     PatientId = patient?.PatientId ?? "",
@@ -41,7 +39,7 @@ namespace CALRORIX
                     Mode = mode ?? ""
                 });
             }
-            return HistoryRows;
+            return rows;
         }
     }
 }
