@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Xunit;
+
+namespace CALRORIX.Tests
+{
+    /// <summary>
+    /// The SD card's arrival and check in D_MasterWindow, and its import through NewImportcsvs.
+    /// </summary>
+    public class ImportTests
+    {
+        // Text of every MessageBox opened; each box is closed once it is open.
+        public static readonly List<string> Shown = new List<string>();
+
+        static ImportTests()
+        {
+            Window.WindowOpenedEvent.AddClassHandler<MessageBox>((box, e) =>
+            {
+                Shown.Add(box.FindControl<TextBlock>("Text").Text);
+                Dispatcher.UIThread.Post(box.Close);
+            });
+        }
+
+        /// <summary>The culture Program.cs sets on the UI thread.</summary>
+        public static void ProgramCulture()
+        {
+            var culture = new CultureInfo("en-US");
+            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
+            culture.DateTimeFormat.ShortTimePattern = "hh:mm:ss tt";
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+
+        /// <summary>Writes the sample card of NOTES.md into a new folder and returns its path.</summary>
+        public static string WriteCard(string name)
+        {
+            string card = Path.Combine(Path.GetTempPath(), "calrorix-cards-" + Environment.ProcessId, name, "SDCARD");
+            void Write(string file, params string[] lines)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(card, file)));
+                File.WriteAllLines(Path.Combine(card, file), lines);
+            }
+            Write("IDENTIFICATION.csv", "#SRN CX123456,#PRN CALRORIX,#PCN PCB00042,#MDN MDL00001");
+            Write("SETTINGS/SETTINGS.csv", "1,4.0,20.0,45,4.0,15,1,1,2,3,1,0,1,2");
+            string day = "DATALOG/2024/01/15/";
+            Write(day + "20240115_220000_BRP.csv", "20.1;22.4;18.9,10.0;10.2;10.1,0", "19.8;21.7;17.5,10.1;10.3;10.2,1");
+            Write(day + "20240115_220000_EVE.csv", "1,0,2,0");
+            Write(day + "20240115_220000_PLD.csv", "0.5,10.0,11.2,14,480.0,12.0,0.1,9.8;10.0;10.2,8.5,0.5,20240115_220000,20240116_060000,470.0");
+            Write(day + "STR.csv", "20240115_220000,10.2,25.0,12.0,2.5,1.0,1.5,0.8,0.2,0.1,0.3,1.2,96.0,3.0,62,480.0,470.0,480.0,14");
+            day = "DATALOG/2024/01/16/";
+            Write(day + "20240116_213000_BRP.csv", "21.0;23.1;19.2,10.4;10.6;10.5,0");
+            Write(day + "20240116_213000_EVE.csv", "0,1,1,1");
+            Write(day + "20240116_213000_PLD.csv", "0.4,10.5,11.5,15,470.0,10.0,0.2,10.1;10.3;10.4,8.8,0.6,20240116_213000,20240117_053000,450.0");
+            Write(day + "STR.csv", "20240116_213000,10.6,24.0,10.0,1.8,0.6,1.2,0.4,0.2,0.0,0.2,0.9,97.0,3.0,60,480.0,450.0,480.0,15");
+            return card;
+        }
+
+        public static int AddPatient(string patientId)
+        {
+            using var db = new DataContext();
+            var patient = new Patient { PatientId = patientId, FirstName = "Ann", LastName = patientId, GroupName = "General", Gender = "Female", Age = 50, PatientImage = "BELBENEX/uppicture.jpg" };
+            db.Patients.Add(patient);
+            db.SaveChanges();
+            return patient.Id;
+        }
+
+        public static void WaitFor(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Dispatcher.UIThread.RunJobs();
+                Thread.Sleep(50);
+            }
+            Dispatcher.UIThread.RunJobs();
+        }
+
+        const string Valid = "#SRN CX123456,#PRN CALRORIX,#PCN PCB00042,#MDN MDL00001";
+
+        [AvaloniaTheory]
+        [InlineData(true, Valid, "Identification files are valid")]
+        [InlineData(false, Valid, "The following items are missing on the SD card:\nSETTINGS folder is missing, ")]
+        [InlineData(true, "#SRN CX123456,#PRN CALRORIX,#PCN PCB00042", "Constant parameters are missing:\n#MDN")]
+        [InlineData(true, "#SRN CX123456,#PRN CALRORIX,#PCN P42,#MDN MDL00001", "Invalid value found for #PCN. It should have at least 4 letters or numbers.")]
+        public void ArrivingCardIsChecked(bool withSettings, string identification, string expected)
+        {
+            string name = Guid.NewGuid().ToString("N");
+            string card = WriteCard(name);
+            File.WriteAllText(Path.Combine(card, "IDENTIFICATION.csv"), identification);
+            if (!withSettings)
+            {
+                Directory.Delete(Path.Combine(card, "SETTINGS"), true);
+            }
+            string watched = Path.Combine(Path.GetTempPath(), "calrorix-watch-" + name);
+            Directory.CreateDirectory(watched);
+            Environment.SetEnvironmentVariable("VOLUME_WATCH_DIR", watched);
+            var window = new D_MasterWindow();
+            Environment.SetEnvironmentVariable("VOLUME_WATCH_DIR", null);
+            window.Show();
+            Shown.Clear();
+
+            Directory.Move(card, Path.Combine(watched, "SDCARD"));
+            WaitFor(() => Shown.Contains("SD card is inserted"));
+
+            Assert.Contains("SD card is inserted", Shown);
+            Assert.Contains(expected, Shown);
+            Assert.Equal(identification == Valid, Shown.Contains("Identification files are valid"));
+            Assert.Equal(Path.Combine(watched, "SDCARD"), D_MasterWindow.driveLetterCopy);
+            window.Close();
+        }
+
+        [AvaloniaFact]
+        public void ImportDataStoresTheSampleCard()
+        {
+            ProgramCulture();
+            int pid = AddPatient("IMP-" + Guid.NewGuid().ToString("N"));
+            D_MasterWindow.driveLetterCopy = WriteCard(Guid.NewGuid().ToString("N"));
+            D_MasterWindow.areRequiredFilesPresent = true;
+            var window = new D_MasterWindow();
+            window.Show();
+            var profile = new D_PatientProfileUC();
+            profile.ReadPatientDetails(pid);
+            window.panel1.Children.Add(profile);
+            Shown.Clear();
+
+            profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            WaitFor(() => Shown.Count > 0);
+
+            Assert.Equal(new[] { "Data Import has been completed successfully" }, Shown);
+            using (var db = new DataContext())
+            {
+                int importId = db.ImportTable.Single(i => i.PatientId == pid).ImportId;
+                var settings = db.SettingsTable.Single(s => s.ImportId == importId);
+                Assert.Equal((1, 4.0f, 20.0f, 2, pid, "Import"), (settings.Mode, settings.MinPressure.Value, settings.MaxPressure.Value, settings.MaskType.Value, settings.PatientId, settings.WriteType));
+                var machine = db.IdentificationTable.Single(d => d.ImportId == importId);
+                Assert.Equal(("#SRN CX123456", "#PRN CALRORIX", "#PCN PCB00042", "#MDN MDL00001"), (machine.SerialNo, machine.PartName, machine.PcbNo, machine.ModelNo));
+                Assert.Equal(new[] { "15-01-2024 10:00:00 PM", "15-01-2024 10:00:00 PM", "16-01-2024 09:30:00 PM" },
+                    db.BRPTable.Where(b => b.ImportId == importId).OrderBy(b => b.BRPId).Select(b => b.DateTimeMarked));
+                Assert.Equal(new[] { 2f, 1f }, db.EVETable.Where(e => e.ImportId == importId).OrderBy(e => e.EVEId).Select(e => e.OA));
+                Assert.Equal(new[] { "16-01-2024 06:00:00 AM", "17-01-2024 05:30:00 AM" },
+                    db.PLDTable.Where(p => p.ImportId == importId).OrderBy(p => p.PLDId).Select(p => p.EndTime));
+                Assert.Equal(new[] { "15-01-2024 10:00:00 PM", "16-01-2024 09:30:00 PM" },
+                    db.STRDaySumTable.Where(r => r.ImportId == importId).OrderBy(r => r.STRId).Select(r => r.DateTimeMarked));
+            }
+            Assert.Equal("2", profile.TherapyDaysUsedTxtbox.Text);
+            Assert.Equal("APAP", profile.TherapyModeTxtbox.Text);
+            Assert.Equal("8.0  Hrs", profile.TherapyAvgUsgTxtbox.Text);
+            Assert.Single(profile.MyHistoryDataGrid.ItemsSource.Cast<object>());
+            window.Close();
+        }
+    }
+}
