@@ -154,7 +154,40 @@ namespace CALRORIX.Tests
             Assert.Equal("APAP", profile.TherapyModeTxtbox.Text);
             Assert.Equal("8.0  Hrs", profile.TherapyAvgUsgTxtbox.Text);
             Assert.Single(profile.MyHistoryDataGrid.ItemsSource.Cast<object>());
+
+            // A second import of the card, a second later, finds no file newer than the first.
+            Thread.Sleep(1100);
+            Shown.Clear();
+            profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            WaitFor(() => Shown.Count > 0);
+            using (var db = new DataContext())
+            {
+                int second = db.ImportTable.Where(i => i.PatientId == pid).Max(i => i.ImportId);
+                Assert.Single(db.SettingsTable.Where(s => s.ImportId == second));
+                Assert.False(db.BRPTable.Any(b => b.ImportId == second) || db.STRDaySumTable.Any(r => r.ImportId == second));
+            }
             window.Close();
+        }
+
+        [AvaloniaTheory]
+        [InlineData(false, true, "SD card is not inserted")]
+        [InlineData(true, false, " Data will not be imported.")]
+        public void ImportStopsWithoutACheckedCard(bool inserted, bool present, string expected)
+        {
+            int pid = AddPatient("STOP-" + Guid.NewGuid().ToString("N"));
+            D_MasterWindow.driveLetterCopy = inserted ? WriteCard(Guid.NewGuid().ToString("N")) : null;
+            D_MasterWindow.areRequiredFilesPresent = present;
+            var profile = new D_PatientProfileUC();
+            profile.ReadPatientDetails(pid);
+            new Window { Content = profile }.Show();
+            Shown.Clear();
+
+            profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            WaitFor(() => Shown.Count > 0);
+
+            Assert.Equal(new[] { expected }, Shown);
+            using var db = new DataContext();
+            Assert.False(db.ImportTable.Any(i => i.PatientId == pid));
         }
     }
 }
