@@ -78,6 +78,7 @@ namespace CALRORIX
             // The text block is looked up inside the grid, not on the control.
             emptyGridTextBlock = MyDataGrid.FindControl<TextBlock>("EmptyGridTextBlock");
             emptyGridTextBlock.IsVisible = false;
+            GroupViewCombo.SelectionChanged += (_, _) => Read();
 
             Read(); //Initial
 
