@@ -365,7 +365,7 @@ public partial class NewGroupWindow : Window
 
         string grouptextname = GroupnameText.Text;
 
-        if (newText != null)
+        if (!string.IsNullOrWhiteSpace(newText))
         {
             // Remove spaces from the text
             newText = newText.Trim();
@@ -403,7 +403,7 @@ public partial class NewGroupWindow : Window
 
         string descriptiontextname = DescriptionText.Text;
 
-        if (newText != null)
+        if (!string.IsNullOrWhiteSpace(newText))
         {
             // Remove spaces from the text
             newText = newText.Trim();
