@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Avalonia.Controls;
@@ -10,8 +9,6 @@ namespace CALRORIX.Tests
 {
     public class GroupTests
     {
-        private static int seq = Environment.TickCount % 100000;
-
         private static NewGroupWindow Show()
         {
             var window = new NewGroupWindow();
@@ -42,20 +39,15 @@ namespace CALRORIX.Tests
         {
             Dialogs.Start();
             var window = Show();
-            for (int i = 0; i < 5; i++) Save(window, "Ward " + (++seq), "Night clinic");
-            string name = "Ward " + (++seq);
+            for (int i = 0; i < 5; i++) Save(window, PatientTests.Unique("Ward "), "Night clinic");
+            string name = PatientTests.Unique("Ward ");
 
             Save(window, name, "Night clinic");
 
             Assert.Equal(Enumerable.Repeat("New group created", 6), Dialogs.Texts);
-            Assert.Equal(1, Count(name));
             var page = ((IEnumerable<Group>)window.MyDataGrid.ItemsSource).ToList();
-            Assert.Equal(5, page.Count);
-            Assert.Equal((1, name), (page[0].SerialNo, page[0].GroupName));
-            int total = window.DatabaseGroups.Count;
-            Assert.Equal("Page 1/" + ((total + 4) / 5), window.pageNumberLBL.Content);
-            Assert.Equal("", window.GroupnameText.Text);
-            window.Close();
+            Assert.Equal((1, 5, 1, name, ""), (Count(name), page.Count, page[0].SerialNo, page[0].GroupName, window.GroupnameText.Text));
+            Assert.Equal("Page 1/" + ((window.DatabaseGroups.Count + 4) / 5), window.pageNumberLBL.Content);
         }
 
         [AvaloniaFact]
@@ -63,7 +55,7 @@ namespace CALRORIX.Tests
         {
             Dialogs.Start();
             var window = Show();
-            string name = "Ward " + (++seq);
+            string name = PatientTests.Unique("Ward ");
             Save(window, name, "Day clinic");
             int before = window.DatabaseGroups.Count;
 
@@ -76,7 +68,6 @@ namespace CALRORIX.Tests
 
             Assert.Equal(new[] { "New group created", "Enter the group name", "Enter the description", "Group name already exists", "Enter the group name" }, Dialogs.Texts);
             using (var c = new DataContext()) Assert.Equal(before, c.Groups.Count());
-            window.Close();
         }
 
         [AvaloniaFact]
@@ -84,7 +75,7 @@ namespace CALRORIX.Tests
         {
             Dialogs.Start();
             var window = Show();
-            string name = "Ward " + (++seq), other = "Ward " + (++seq);
+            string name = PatientTests.Unique("Ward "), other = PatientTests.Unique("Ward ");
             Save(window, other, "Other");
             Save(window, name, "Day clinic");
 
@@ -95,7 +86,6 @@ namespace CALRORIX.Tests
 
             Assert.Equal(new[] { "New group created", "New group created", "Group name already exists", "Group updated successfully" }, Dialogs.Texts);
             Assert.Equal((0, 1, 1), (Count(name), Count(name + "b"), Count(other)));
-            window.Close();
         }
 
         [AvaloniaTheory]
@@ -105,45 +95,24 @@ namespace CALRORIX.Tests
         {
             Dialogs.Start(answer);
             var window = Show();
-            string name = "Ward " + (++seq);
+            string name = PatientTests.Unique("Ward ");
             Save(window, name, "Day clinic");
 
             Dialogs.Click(RowButton(window, "Delete", name));
 
             Assert.Equal(new[] { "New group created", "Do you confirm to Delete ?" }, Dialogs.Texts);
-            Assert.Equal(left, Count(name));
-            Assert.Equal(left, window.DatabaseGroups.Count(g => g.GroupName == name));
-            window.Close();
+            Assert.Equal((left, left), (Count(name), window.DatabaseGroups.Count(g => g.GroupName == name)));
         }
 
         [AvaloniaFact]
         public void MultigroupMovesExactlyTheTickedPatients()
         {
             Dialogs.Start();
-            string from = "From " + (++seq), to = "To " + (++seq);
-            var groups = Show();
-            Save(groups, from, "Source");
-            Save(groups, to, "Target");
-            groups.Close();
-            var ids = new List<int>();
-            using (var c = new DataContext())
-            {
-                for (int i = 0; i < 3; i++)
-                {
-                    var p = new Patient { FirstName = "Ann", LastName = "Lee", PatientId = "M" + seq + i, GroupName = from, Gender = "Female" };
-                    c.Patients.Add(p);
-                    c.SaveChanges();
-                    ids.Add(p.Id);
-                }
-            }
-            var window = new D_MasterWindow();
-            window.Show();
-            var list = new PatientUC();
-            window.panel1.Children.Add(list);
-            Dialogs.Pump();
-            list.GroupViewCombo.SelectedItem = from;
-            Dialogs.Pump();
-            foreach (var box in list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Where(b => b.DataContext is Patient p && p.Id != ids[1]))
+            string from = PatientTests.Unique("From "), to = PatientTests.Unique("To ");
+            PatientTests.AddGroup(to);
+            var ids = Enumerable.Range(0, 3).Select(_ => PatientTests.Store(from).PatientId).ToList();
+            var (window, list) = PatientTests.ShowList(from);
+            foreach (var box in list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Where(b => b.DataContext is Patient p && p.PatientId != ids[1]))
                 box.IsChecked = true;
 
             Dialogs.Click(list.MultigroupBtn);
@@ -152,15 +121,11 @@ namespace CALRORIX.Tests
             Dialogs.Click(Dialogs.Find(popup, "OK"));
 
             Assert.Contains("Do you confirm to update ?", Dialogs.Texts);
-            using (var c = new DataContext())
-            {
-                Assert.Equal(new[] { ids[0], ids[2] }, c.Patients.Where(p => p.GroupName == to).Select(p => p.Id).OrderBy(i => i).ToArray());
-                Assert.Equal(new[] { ids[1] }, c.Patients.Where(p => p.GroupName == from).Select(p => p.Id).ToArray());
-            }
+            Assert.Equal(new[] { ids[0], ids[2] }, PatientTests.Ids(to));
+            Assert.Equal(new[] { ids[1] }, PatientTests.Ids(from));
             var shown = window.panel1.Children.OfType<PatientUC>().Last();
             Assert.NotSame(list, shown);
-            Assert.Equal(to, shown.DatabasePatients.Single(p => p.Id == ids[0]).GroupName);
-            window.Close();
+            Assert.Equal(to, shown.DatabasePatients.Single(p => p.PatientId == ids[0]).GroupName);
         }
     }
 }

@@ -14,11 +14,7 @@ using Xunit;
 
 namespace CALRORIX.Tests
 {
-    /// <summary>
-    /// Answers the program's message boxes as a user would: records each text and clicks the
-    /// button named in Reply (the only button when the box has one). Also keeps other windows
-    /// that open, such as MultigroupPopup.
-    /// </summary>
+    /// <summary>Answers each message box with Reply (or its only button) and keeps its text and every opened window.</summary>
     internal static class Dialogs
     {
         public static readonly List<string> Texts = new();
@@ -43,7 +39,7 @@ namespace CALRORIX.Tests
             Reply = reply;
             Texts.Clear();
             Opened.Clear();
-            // The program's own culture (Program.cs): dates are written and read as dd-MM-yyyy.
+            // Program.cs's culture: dates are written and read as dd-MM-yyyy.
             var culture = new CultureInfo("en-US");
             culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
             CultureInfo.CurrentCulture = culture;
@@ -68,22 +64,37 @@ namespace CALRORIX.Tests
     {
         private static int seq = Environment.TickCount % 100000;
 
-        private static string Unique(string prefix) => prefix + (++seq);
+        internal static string Unique(string prefix) => prefix + (++seq);
 
-        private static Patient Store(string group, string pid = null)
+        internal static void AddGroup(string name)
         {
-            pid ??= Unique("T");
-            var p = new Patient { Title = "Mr.", FirstName = "Ann", LastName = "Lee", PatientId = pid, GroupName = group, Gender = "Female", Dob = "01-01-1990", City = "Chennai", Age = 36, Weight = 60, PatientImage = "Photos/" + pid + ".jpg" };
+            using var c = new DataContext();
+            c.Groups.Add(new Group { GroupName = name, Description = "t" });
+            c.SaveChanges();
+        }
+
+        internal static Patient Store(string group)
+        {
+            string pid = Unique("T");
+            var p = new Patient { FirstName = "Ann", LastName = "Lee", PatientId = pid, GroupName = group, Gender = "Female", Dob = "01-01-1990", City = "Chennai", Age = 36, Weight = 60, PatientImage = "Photos/" + pid + ".jpg" };
             using (var c = new DataContext()) { c.Patients.Add(p); c.SaveChanges(); }
             Directory.CreateDirectory("Photos");
             File.Copy("BELBENEX/uppicture.jpg", p.PatientImage, true);
             return p;
         }
 
-        /// <summary>The main window with the patient list of one group (a Groups row, so GroupViewCombo offers it).</summary>
-        private static (D_MasterWindow, PatientUC) ShowList(string group)
+        internal static string[] Ids(string group)
         {
-            using (var c = new DataContext()) { c.Groups.Add(new Group { GroupName = group, Description = "t" }); c.SaveChanges(); }
+            using var c = new DataContext();
+            return c.Patients.Where(p => p.GroupName == group).Select(p => p.PatientId).ToArray();
+        }
+
+        private static int Rows(PatientUC list) => ((IEnumerable<Patient>)list.MyDataGrid.ItemsSource).Count();
+
+        // The main window showing the list of one group; a Groups row makes GroupViewCombo offer it.
+        internal static (D_MasterWindow, PatientUC) ShowList(string group)
+        {
+            AddGroup(group);
             var window = new D_MasterWindow();
             window.Show();
             var list = new PatientUC();
@@ -94,28 +105,20 @@ namespace CALRORIX.Tests
             return (window, list);
         }
 
-        private static D_NewPatientUC OpenAddForm(D_MasterWindow window, PatientUC list)
+        private static D_NewPatientUC OpenFilledForm(string group, string pid, string phone1, string phone2, string weight)
         {
+            var (window, list) = ShowList(group);
             Dialogs.Click(Dialogs.Find(list, "Add Patient"));
-            return window.panel1.Children.OfType<D_NewPatientUC>().Single();
-        }
-
-        private static void Fill(D_NewPatientUC form, string pid, string phone1, string phone2, string weight)
-        {
-            form.FirstnameText.Text = "John";
-            form.LastnameText.Text = "Smith";
-            form.PatientidText.Text = pid;
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+            (form.FirstnameText.Text, form.LastnameText.Text, form.PatientidText.Text) = ("John", "Smith", pid);
             form.MaleRadio.IsChecked = true;
             form.DobText.SelectedDate = new DateTimeOffset(DateTime.Today.AddYears(-40).AddDays(-3));
-            form.HeightText.Text = "175";
+            (form.HeightText.Text, form.WeightText.Text) = ("175", weight);
             form.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
-            form.WeightText.Text = weight;
             form.WeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
-            form.AddressText.Text = "12 Main Road";
-            form.PostcodeText.Text = "600001";
-            form.Phone1Text.Text = phone1;
-            form.Phone2Text.Text = phone2;
-            form.EmailText.Text = pid + "@example.com";
+            (form.AddressText.Text, form.PostcodeText.Text, form.EmailText.Text) = ("12 Main Road", "600001", pid + "@example.com");
+            (form.Phone1Text.Text, form.Phone2Text.Text) = (phone1, phone2);
+            return form;
         }
 
         private static string Phone() => "9" + (++seq).ToString().PadLeft(9, '0');
@@ -126,39 +129,31 @@ namespace CALRORIX.Tests
             Dialogs.Start();
             string group = Unique("G"), empty = Unique("G");
             for (int i = 0; i < 10; i++) Store(group);
-            using (var c = new DataContext()) { c.Groups.Add(new Group { GroupName = empty, Description = "t" }); c.SaveChanges(); }
-            var (window, list) = ShowList(group);
+            AddGroup(empty);
+            var (_, list) = ShowList(group);
 
-            Assert.Equal(8, ((IEnumerable<Patient>)list.MyDataGrid.ItemsSource).Count());
-            Assert.Equal("Page 1/2", list.pageNumberLBL.Content);
-            Assert.False(list.EmptyGridTextBlock.IsVisible);
+            Assert.Equal((8, "Page 1/2", false), (Rows(list), list.pageNumberLBL.Content, list.EmptyGridTextBlock.IsVisible));
             Dialogs.Click(list.nxtpage);
-            Assert.Equal(2, ((IEnumerable<Patient>)list.MyDataGrid.ItemsSource).Count());
-            Assert.Equal("Page 2/2", list.pageNumberLBL.Content);
+            Assert.Equal((2, "Page 2/2"), (Rows(list), list.pageNumberLBL.Content));
             Dialogs.Click(list.PagearrowLBL);
-            Assert.Equal("Page 1/2", list.pageNumberLBL.Content);
+            Assert.Equal((8, "Page 1/2"), (Rows(list), list.pageNumberLBL.Content));
 
             list.GroupViewCombo.SelectedItem = empty;
             Dialogs.Pump();
-            Assert.Empty((IEnumerable<Patient>)list.MyDataGrid.ItemsSource);
-            Assert.True(list.EmptyGridTextBlock.IsVisible);
-            window.Close();
+            Assert.Equal((0, true), (Rows(list), list.EmptyGridTextBlock.IsVisible));
         }
 
         [AvaloniaFact]
         public void AddSavesThePatientWithItsPhotoAgeAndBmi()
         {
             Dialogs.Start();
-            string group = Unique("G"), pid = Unique("N");
-            var (window, list) = ShowList(group);
-            var form = OpenAddForm(window, list);
-            Fill(form, pid, Phone(), Phone(), "72");
+            string group = Unique("G"), pid = Unique("N"), photo = Path.GetFullPath(pid + "-chosen.jpg");
+            var form = OpenFilledForm(group, pid, Phone(), Phone(), "72");
             form.GroupCombo.SelectedItem = group;
-            File.WriteAllBytes("/tmp/" + pid + ".jpg", File.ReadAllBytes("BELBENEX/uppicture.jpg"));
-            typeof(D_NewPatientUC).GetField("selectedF", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(form, "/tmp/" + pid + ".jpg");
-            Assert.Equal("40", form.AgeText.Text);
-            Assert.Equal("23.51", form.BmiText.Text);
+            File.Copy("BELBENEX/uppicture.jpg", photo);
+            // The file picker's result: UploadButton_Click keeps the chosen path in selectedF.
+            typeof(D_NewPatientUC).GetField("selectedF", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, photo);
+            Assert.Equal(("40", "23.51"), (form.AgeText.Text, form.BmiText.Text));
 
             Dialogs.Click(form.SaveButton);
 
@@ -169,11 +164,8 @@ namespace CALRORIX.Tests
                 Assert.Equal((group, 40, 23.51f, 72f, "Photos/" + pid + ".jpg"), (p.GroupName, p.Age, p.BMI, p.Weight, p.PatientImage));
             }
             Assert.True(File.Exists("Photos/" + pid + ".jpg"));
-            var shown = window.panel1.Children.OfType<PatientUC>().Last();
-            shown.GroupViewCombo.SelectedItem = group;
-            Dialogs.Pump();
+            var shown = ((Panel)form.Parent).Children.OfType<PatientUC>().Last();
             Assert.Contains(shown.DatabasePatients, p => p.PatientId == pid);
-            window.Close();
         }
 
         [AvaloniaTheory]
@@ -185,10 +177,9 @@ namespace CALRORIX.Tests
         public void AddRefusesAnInvalidFormAndSavesNothing(string fault, string message)
         {
             Dialogs.Start();
-            string pid = Unique("V"), phone = Phone();
-            var (window, list) = ShowList(Unique("G"));
-            var form = OpenAddForm(window, list);
-            Fill(form, pid, phone, fault == "phones" ? phone : Phone(), fault == "weight" ? "20" : "72");
+            string group = Unique("G"), phone = Phone();
+            var form = OpenFilledForm(group, Unique("V"), phone, fault == "phones" ? phone : Phone(), fault == "weight" ? "20" : "72");
+            form.GroupCombo.SelectedItem = group;
             if (fault == "required") form.LastnameText.Text = " ";
             if (fault == "postcode") form.PostcodeText.Text = "6001";
             if (fault == "email") form.EmailText.Text = "john@";
@@ -196,9 +187,8 @@ namespace CALRORIX.Tests
             Dialogs.Click(form.SaveButton);
 
             Assert.Equal(new[] { message }, Dialogs.Texts);
-            using (var c = new DataContext()) Assert.False(c.Patients.Any(p => p.PatientId == pid));
-            Assert.False(File.Exists("Photos/" + pid + ".jpg"));
-            window.Close();
+            Assert.Empty(Ids(group));
+            Assert.False(File.Exists("Photos/" + form.PatientidText.Text + ".jpg"));
         }
 
         [AvaloniaTheory]
@@ -213,18 +203,14 @@ namespace CALRORIX.Tests
 
             Dialogs.Click(Dialogs.Find(list, "Edit", stored.PatientId));
             var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
-            Assert.Equal("Ann", form.FirstnameText.Text);
-            Assert.Equal(new DateTime(1990, 1, 1), form.DobText.SelectedDate.Value.Date);
+            Assert.Equal(("Ann", new DateTime(1990, 1, 1)), (form.FirstnameText.Text, form.DobText.SelectedDate.Value.Date));
             form.CityText.Text = "Madurai";
             Dialogs.Click(form.SaveButton);
 
             Assert.Equal(new[] { "Do You want to update?" }, Dialogs.Texts);
-            using (var c = new DataContext())
-            {
-                var p = c.Patients.Single(x => x.Id == stored.Id);
-                Assert.Equal((city, "Ann", "01-01-1990", "Photos/" + stored.PatientId + ".jpg"), (p.City, p.FirstName, p.Dob, p.PatientImage));
-            }
-            window.Close();
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.Id == stored.Id);
+            Assert.Equal((city, "Ann", "01-01-1990", stored.PatientImage), (p.City, p.FirstName, p.Dob, p.PatientImage));
         }
 
         [AvaloniaFact]
@@ -232,19 +218,15 @@ namespace CALRORIX.Tests
         {
             Dialogs.Start();
             string group = Unique("G");
-            var gone = Store(group);
-            var kept = Store(group);
-            var (window, list) = ShowList(group);
+            Patient gone = Store(group), kept = Store(group);
+            var (_, list) = ShowList(group);
 
             Dialogs.Click(Dialogs.Find(list, "Delete", gone.PatientId));
 
             Assert.Equal(new[] { "Are you sure you want to delete?" }, Dialogs.Texts);
-            using (var c = new DataContext())
-                Assert.Equal(new[] { kept.PatientId }, c.Patients.Where(p => p.GroupName == group).Select(p => p.PatientId).ToArray());
-            Assert.False(File.Exists(gone.PatientImage));
-            Assert.True(File.Exists(kept.PatientImage));
-            Assert.Equal(new[] { kept.PatientId }, list.DatabasePatients.Select(p => p.PatientId));
-            window.Close();
+            Assert.Equal(new[] { kept.PatientId }, Ids(group));
+            Assert.Equal((false, true), (File.Exists(gone.PatientImage), File.Exists(kept.PatientImage)));
+            Assert.Equal(1, Rows(list));
         }
 
         [AvaloniaFact]
@@ -253,10 +235,9 @@ namespace CALRORIX.Tests
             Dialogs.Start();
             string group = Unique("G");
             var stored = new[] { Store(group), Store(group), Store(group) };
-            var (window, list) = ShowList(group);
+            var (_, list) = ShowList(group);
 
-            var boxes = list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Where(b => b.DataContext is Patient).ToList();
-            foreach (var box in boxes.Where(b => ((Patient)b.DataContext).Id != stored[1].Id))
+            foreach (var box in list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Where(b => b.DataContext is Patient p && p.Id != stored[1].Id))
             {
                 box.IsChecked = true;
                 box.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
@@ -265,11 +246,8 @@ namespace CALRORIX.Tests
             Dialogs.Click(Dialogs.Find(list, "Delete Selected"));
 
             Assert.Equal(new[] { "Do you confirm to delete ?" }, Dialogs.Texts);
-            using (var c = new DataContext())
-                Assert.Equal(new[] { stored[1].Id }, c.Patients.Where(p => p.GroupName == group).Select(p => p.Id).ToArray());
-            Assert.False(File.Exists(stored[0].PatientImage));
-            Assert.True(File.Exists(stored[1].PatientImage));
-            window.Close();
+            Assert.Equal(new[] { stored[1].PatientId }, Ids(group));
+            Assert.Equal((false, true), (File.Exists(stored[0].PatientImage), File.Exists(stored[1].PatientImage)));
         }
     }
 }
