@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using System.Linq;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
+using Xunit;
+
+namespace CALRORIX.Tests
+{
+    public class GroupTests
+    {
+        private static NewGroupWindow Show()
+        {
+            var window = new NewGroupWindow();
+            window.Show();
+            Dialogs.Pump();
+            return window;
+        }
+
+        private static void Save(NewGroupWindow window, string name, string description)
+        {
+            window.GroupnameText.Text = name;
+            window.DescriptionText.Text = description;
+            Dialogs.Click(window.AddButton);
+        }
+
+        private static Button RowButton(NewGroupWindow window, string content, string group) =>
+            window.MyDataGrid.GetVisualDescendants().OfType<Button>()
+                .First(b => content.Equals(b.Content) && ((Group)b.DataContext).GroupName == group);
+
+        private static int Count(string name)
+        {
+            using var c = new DataContext();
+            return c.Groups.Count(g => g.GroupName == name);
+        }
+
+        [AvaloniaFact]
+        public void CreateListsTheNewGroupFiveToAPage()
+        {
+            Dialogs.Start();
+            var window = Show();
+            for (int i = 0; i < 5; i++) Save(window, PatientTests.Unique("Ward "), "Night clinic");
+            string name = PatientTests.Unique("Ward ");
+
+            Save(window, name, "Night clinic");
+
+            Assert.Equal(Enumerable.Repeat("New group created", 6), Dialogs.Texts);
+            var page = ((IEnumerable<Group>)window.MyDataGrid.ItemsSource).ToList();
+            Assert.Equal((1, 5, 1, name, ""), (Count(name), page.Count, page[0].SerialNo, page[0].GroupName, window.GroupnameText.Text));
+            Assert.Equal("Page 1/" + ((window.DatabaseGroups.Count + 4) / 5), window.pageNumberLBL.Content);
+        }
+
+        [AvaloniaFact]
+        public void EmptyFieldsAndDuplicateNamesAreRefused()
+        {
+            Dialogs.Start();
+            var window = Show();
+            string name = PatientTests.Unique("Ward ");
+            Save(window, name, "Day clinic");
+            int before = window.DatabaseGroups.Count;
+
+            Save(window, "", "");
+            Save(window, name + "x", "  ");
+            Save(window, name.ToUpperInvariant(), "Other");
+            window.GroupnameText.Text = null;
+            window.DescriptionText.Text = null;
+            Dialogs.Click(window.AddButton);
+
+            Assert.Equal(new[] { "New group created", "Enter the group name", "Enter the description", "Group name already exists", "Enter the group name" }, Dialogs.Texts);
+            using (var c = new DataContext()) Assert.Equal(before, c.Groups.Count());
+        }
+
+        [AvaloniaFact]
+        public void RowEditRenamesTheGroup()
+        {
+            Dialogs.Start();
+            var window = Show();
+            string name = PatientTests.Unique("Ward "), other = PatientTests.Unique("Ward ");
+            Save(window, other, "Other");
+            Save(window, name, "Day clinic");
+
+            Dialogs.Click(RowButton(window, "Edit", name));
+            Assert.Equal(("Day clinic", name), (window.DescriptionText.Text, window.GroupnameText.Text));
+            Save(window, other.ToLowerInvariant(), "Day clinic");
+            Save(window, name + "b", "Late clinic");
+
+            Assert.Equal(new[] { "New group created", "New group created", "Group name already exists", "Group updated successfully" }, Dialogs.Texts);
+            Assert.Equal((0, 1, 1), (Count(name), Count(name + "b"), Count(other)));
+        }
+
+        [AvaloniaTheory]
+        [InlineData("Yes", 0)]
+        [InlineData("No", 1)]
+        public void RowDeleteRemovesTheGroupAfterYes(string answer, int left)
+        {
+            Dialogs.Start(answer);
+            var window = Show();
+            string name = PatientTests.Unique("Ward ");
+            Save(window, name, "Day clinic");
+
+            Dialogs.Click(RowButton(window, "Delete", name));
+
+            Assert.Equal(new[] { "New group created", "Do you confirm to Delete ?" }, Dialogs.Texts);
+            Assert.Equal((left, left), (Count(name), window.DatabaseGroups.Count(g => g.GroupName == name)));
+        }
+
+        [AvaloniaFact]
+        public void MultigroupMovesExactlyTheTickedPatients()
+        {
+            Dialogs.Start();
+            string from = PatientTests.Unique("From "), to = PatientTests.Unique("To ");
+            PatientTests.AddGroup(to);
+            var ids = Enumerable.Range(0, 3).Select(_ => PatientTests.Store(from).PatientId).ToList();
+            var (window, list) = PatientTests.ShowList(from);
+            foreach (var box in list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Where(b => b.DataContext is Patient p && p.PatientId != ids[1]))
+                box.IsChecked = true;
+
+            Dialogs.Click(list.MultigroupBtn);
+            var popup = Dialogs.Opened.OfType<MultigroupPopup>().Single();
+            popup.GroupComboBox.SelectedItem = to;
+            Dialogs.Click(Dialogs.Find(popup, "OK"));
+
+            Assert.Contains("Do you confirm to update ?", Dialogs.Texts);
+            Assert.Equal(new[] { ids[0], ids[2] }, PatientTests.Ids(to));
+            Assert.Equal(new[] { ids[1] }, PatientTests.Ids(from));
+            var shown = window.panel1.Children.OfType<PatientUC>().Last();
+            Assert.NotSame(list, shown);
+            Assert.Equal(to, shown.DatabasePatients.Single(p => p.PatientId == ids[0]).GroupName);
+        }
+    }
+}

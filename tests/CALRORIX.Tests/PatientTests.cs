@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using Xunit;
+
+namespace CALRORIX.Tests
+{
+    /// <summary>Answers each message box with Reply (or its only button) and keeps its text and every opened window.</summary>
+    internal static class Dialogs
+    {
+        public static readonly List<string> Texts = new();
+        public static readonly List<Window> Opened = new();
+        public static string Reply = "Yes";
+
+        static Dialogs()
+        {
+            Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) =>
+            {
+                Opened.Add(w);
+                if (w is not MessageBox box) return;
+                Texts.Add(box.FindControl<TextBlock>("Text").Text);
+                var buttons = box.FindControl<StackPanel>("Buttons").Children.OfType<Button>().ToList();
+                var button = buttons.Count == 1 ? buttons[0] : buttons.First(b => b.Content.ToString().Trim() == Reply);
+                Dispatcher.UIThread.Post(() => button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent)));
+            });
+        }
+
+        public static void Start(string reply = "Yes")
+        {
+            Reply = reply;
+            Texts.Clear();
+            Opened.Clear();
+            // Program.cs's culture: dates are written and read as dd-MM-yyyy.
+            var culture = new CultureInfo("en-US");
+            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
+            CultureInfo.CurrentCulture = culture;
+        }
+
+        public static void Pump()
+        {
+            for (int i = 0; i < 20; i++) Dispatcher.UIThread.RunJobs();
+        }
+
+        public static void Click(Button button)
+        {
+            button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Pump();
+        }
+
+        public static Button Find(Visual root, string content, object tag = null) =>
+            root.GetVisualDescendants().OfType<Button>().First(b => content.Equals(b.Content) && (tag == null || tag.Equals(b.Tag)));
+    }
+
+    public class PatientTests
+    {
+        private static int seq = Environment.TickCount % 100000;
+
+        internal static string Unique(string prefix) => prefix + (++seq);
+
+        internal static void AddGroup(string name)
+        {
+            using var c = new DataContext();
+            c.Groups.Add(new Group { GroupName = name, Description = "t" });
+            c.SaveChanges();
+        }
+
+        internal static Patient Store(string group)
+        {
+            string pid = Unique("T");
+            var p = new Patient { FirstName = "Ann", LastName = "Lee", PatientId = pid, GroupName = group, Gender = "Female", Dob = "01-01-1990", City = "Chennai", Age = 36, Weight = 60, PatientImage = "Photos/" + pid + ".jpg" };
+            using (var c = new DataContext()) { c.Patients.Add(p); c.SaveChanges(); }
+            Directory.CreateDirectory("Photos");
+            File.Copy("BELBENEX/uppicture.jpg", p.PatientImage, true);
+            return p;
+        }
+
+        internal static string[] Ids(string group)
+        {
+            using var c = new DataContext();
+            return c.Patients.Where(p => p.GroupName == group).Select(p => p.PatientId).ToArray();
+        }
+
+        private static int Rows(PatientUC list) => ((IEnumerable<Patient>)list.MyDataGrid.ItemsSource).Count();
+
+        // The main window showing the list of one group; a Groups row makes GroupViewCombo offer it.
+        internal static (D_MasterWindow, PatientUC) ShowList(string group)
+        {
+            AddGroup(group);
+            var window = new D_MasterWindow();
+            window.Show();
+            var list = new PatientUC();
+            window.panel1.Children.Add(list);
+            Dialogs.Pump();
+            list.GroupViewCombo.SelectedItem = group;
+            Dialogs.Pump();
+            return (window, list);
+        }
+
+        private static D_NewPatientUC OpenFilledForm(string group, string pid, string phone1, string phone2, string weight)
+        {
+            var (window, list) = ShowList(group);
+            Dialogs.Click(Dialogs.Find(list, "Add Patient"));
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+            (form.FirstnameText.Text, form.LastnameText.Text, form.PatientidText.Text) = ("John", "Smith", pid);
+            form.MaleRadio.IsChecked = true;
+            form.DobText.SelectedDate = new DateTimeOffset(DateTime.Today.AddYears(-40).AddDays(-3));
+            (form.HeightText.Text, form.WeightText.Text) = ("175", weight);
+            form.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            form.WeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            (form.AddressText.Text, form.PostcodeText.Text, form.EmailText.Text) = ("12 Main Road", "600001", pid + "@example.com");
+            (form.Phone1Text.Text, form.Phone2Text.Text) = (phone1, phone2);
+            return form;
+        }
+
+        private static string Phone() => "9" + (++seq).ToString().PadLeft(9, '0');
+
+        [AvaloniaFact]
+        public void ListShowsEightPerPageWithPagingAndEmptyText()
+        {
+            Dialogs.Start();
+            string group = Unique("G"), empty = Unique("G");
+            for (int i = 0; i < 10; i++) Store(group);
+            AddGroup(empty);
+            var (_, list) = ShowList(group);
+
+            Assert.Equal((8, "Page 1/2", false), (Rows(list), list.pageNumberLBL.Content, list.EmptyGridTextBlock.IsVisible));
+            Dialogs.Click(list.nxtpage);
+            Assert.Equal((2, "Page 2/2"), (Rows(list), list.pageNumberLBL.Content));
+            Dialogs.Click(list.PagearrowLBL);
+            Assert.Equal((8, "Page 1/2"), (Rows(list), list.pageNumberLBL.Content));
+
+            list.GroupViewCombo.SelectedItem = empty;
+            Dialogs.Pump();
+            Assert.Equal((0, true), (Rows(list), list.EmptyGridTextBlock.IsVisible));
+        }
+
+        [AvaloniaFact]
+        public void AddSavesThePatientWithItsPhotoAgeAndBmi()
+        {
+            Dialogs.Start();
+            string group = Unique("G"), pid = Unique("N"), photo = Path.GetFullPath(pid + "-chosen.jpg");
+            var form = OpenFilledForm(group, pid, Phone(), Phone(), "72");
+            form.GroupCombo.SelectedItem = group;
+            File.Copy("BELBENEX/uppicture.jpg", photo);
+            // The file picker's result: UploadButton_Click keeps the chosen path in selectedF.
+            typeof(D_NewPatientUC).GetField("selectedF", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, photo);
+            Assert.Equal(("40", "23.51"), (form.AgeText.Text, form.BmiText.Text));
+
+            Dialogs.Click(form.SaveButton);
+
+            Assert.Equal(new[] { "New record added" }, Dialogs.Texts);
+            using (var c = new DataContext())
+            {
+                var p = c.Patients.Single(x => x.PatientId == pid);
+                Assert.Equal((group, 40, 23.51f, 72f, "Photos/" + pid + ".jpg"), (p.GroupName, p.Age, p.BMI, p.Weight, p.PatientImage));
+            }
+            Assert.True(File.Exists("Photos/" + pid + ".jpg"));
+            var shown = ((Panel)form.Parent).Children.OfType<PatientUC>().Last();
+            Assert.Contains(shown.DatabasePatients, p => p.PatientId == pid);
+        }
+
+        [AvaloniaTheory]
+        [InlineData("required", "Enter all required fields")]
+        [InlineData("weight", "Weight should be at least 30 kg.")]
+        [InlineData("phones", "Phone 1 and Phone 2 \n cannot have the same number.")]
+        [InlineData("postcode", "Invalid Postcode")]
+        [InlineData("email", "Invalid email address format.")]
+        public void AddRefusesAnInvalidFormAndSavesNothing(string fault, string message)
+        {
+            Dialogs.Start();
+            string group = Unique("G"), phone = Phone();
+            var form = OpenFilledForm(group, Unique("V"), phone, fault == "phones" ? phone : Phone(), fault == "weight" ? "20" : "72");
+            form.GroupCombo.SelectedItem = group;
+            if (fault == "required") form.LastnameText.Text = " ";
+            if (fault == "postcode") form.PostcodeText.Text = "6001";
+            if (fault == "email") form.EmailText.Text = "john@";
+
+            Dialogs.Click(form.SaveButton);
+
+            Assert.Equal(new[] { message }, Dialogs.Texts);
+            Assert.Empty(Ids(group));
+            Assert.False(File.Exists("Photos/" + form.PatientidText.Text + ".jpg"));
+        }
+
+        [AvaloniaTheory]
+        [InlineData("Yes", "Madurai")]
+        [InlineData("No", "Chennai")]
+        public void EditChangesThePatientOnlyAfterYes(string answer, string city)
+        {
+            Dialogs.Start(answer);
+            string group = Unique("G");
+            var stored = Store(group);
+            var (window, list) = ShowList(group);
+
+            Dialogs.Click(Dialogs.Find(list, "Edit", stored.PatientId));
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+            Assert.Equal(("Ann", new DateTime(1990, 1, 1)), (form.FirstnameText.Text, form.DobText.SelectedDate.Value.Date));
+            form.CityText.Text = "Madurai";
+            Dialogs.Click(form.SaveButton);
+
+            Assert.Equal(new[] { "Do You want to update?" }, Dialogs.Texts);
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.Id == stored.Id);
+            Assert.Equal((city, "Ann", "01-01-1990", stored.PatientImage), (p.City, p.FirstName, p.Dob, p.PatientImage));
+        }
+
+        [AvaloniaFact]
+        public void DeleteOnARowRemovesThatPatientAndItsPhoto()
+        {
+            Dialogs.Start();
+            string group = Unique("G");
+            Patient gone = Store(group), kept = Store(group);
+            var (_, list) = ShowList(group);
+
+            Dialogs.Click(Dialogs.Find(list, "Delete", gone.PatientId));
+
+            Assert.Equal(new[] { "Are you sure you want to delete?" }, Dialogs.Texts);
+            Assert.Equal(new[] { kept.PatientId }, Ids(group));
+            Assert.Equal((false, true), (File.Exists(gone.PatientImage), File.Exists(kept.PatientImage)));
+            Assert.Equal(1, Rows(list));
+        }
+
+        [AvaloniaFact]
+        public void MultiDeleteRemovesExactlyTheTickedPatients()
+        {
+            Dialogs.Start();
+            string group = Unique("G");
+            var stored = new[] { Store(group), Store(group), Store(group) };
+            var (_, list) = ShowList(group);
+
+            foreach (var box in list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Where(b => b.DataContext is Patient p && p.Id != stored[1].Id))
+            {
+                box.IsChecked = true;
+                box.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            }
+            Assert.Equal(2, list.SelectedCountTxt.Content);
+            Dialogs.Click(Dialogs.Find(list, "Delete Selected"));
+
+            Assert.Equal(new[] { "Do you confirm to delete ?" }, Dialogs.Texts);
+            Assert.Equal(new[] { stored[1].PatientId }, Ids(group));
+            Assert.Equal((false, true), (File.Exists(stored[0].PatientImage), File.Exists(stored[1].PatientImage)));
+        }
+    }
+}
