@@ -234,14 +234,14 @@ public partial class ReviewMasterUC : UserControl
             {
                 panelreview.Children.Remove(panelreview.Children[0]);
                 panelreview.IsVisible = true;
-                panelreview.Children.Add(new ReviewStatisticsUC());
+                panelreview.Children.Add(stat);
                 panelreview.BringIntoView();
             }
         }
         else
         {
             panelreview.IsVisible = true;
-            panelreview.Children.Add(new ReviewStatisticsUC());
+            panelreview.Children.Add(stat);
             panelreview.BringIntoView();
         }
 

@@ -36,9 +36,9 @@ public partial class ReviewStatisticsUC : UserControl
                     int dayCountGTfour = 0,dayCountLTfour = 0,pressindex=0,leakindex=0,pulseindex=0,respindex=0;
                     using (var dbcontext = new DataContext())
                     {
-                        // The join is loaded into memory before filtering, and only day-summary
-                        // rows whose DateTimeMarked exactly equals their import's ImportDate are
-                        // kept.
+                        // The join is loaded into memory before filtering, and only this patient's
+                        // day-summary rows marked from the start date up to the end of the end date
+                        // are kept.
                         var importdates = dbcontext.STRDaySumTable
                             .Join(dbcontext.ImportTable,
                                 s => s.ImportId,
@@ -62,7 +62,7 @@ public partial class ReviewStatisticsUC : UserControl
                                     s.LeakRate,
                                     s.PulseRate,
                                     s.RespRate
-                                }).ToList().Where(i => i.ImportDate == i.DateTimeMarked).ToList();
+                                }).ToList().Where(i => i.PatientId == patientid && DateTime.TryParseExact(i.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var marked) && marked >= DateTime.Parse(startdate) && marked < DateTime.Parse(enddate).AddDays(1)).ToList();
                         // Each array is sized to the row count, so every index counter ends equal
                         // to dayCount after the loop.
                         dayCount = importdates.Count; 
@@ -102,6 +102,7 @@ public partial class ReviewStatisticsUC : UserControl
                                 Pressurearray[pressindex++] = importquery.Pressure;
                                 Leakarray[leakindex++] = importquery.LeakRate;
                                 Pulsearray[pulseindex++] = importquery.PulseRate;
+                                Resparray[respindex++] = importquery.RespRate;
                             }
 
                             AITxtBox.Text = totalai.ToString();

@@ -365,8 +365,8 @@ namespace CALRORIX
         /// <summary>
         /// Draws the leak chart. It first chooses the highest ImportId among this patient's
         /// STRDaySumTable rows, keeping only rows dated on selectedDate when one is given. It then
-        /// groups all rows of that import by date part, takes the greatest key, and plots one point
-        /// per distinct HH:mm.
+        /// groups the rows of that import (those on selectedDate when one is given) by date part,
+        /// takes the greatest key, and plots one point per distinct HH:mm.
         /// </summary>
         public void graph3(int patientId, DateTime selectedDate = default)
         {
@@ -438,7 +438,7 @@ namespace CALRORIX
                 // Query the second table to check if data exists for the same ImportId
                 var strDetailData = _context.STRDaySumTable
                    .Where(str => str.ImportId == lastMatchingImportId)
-                   .ToList();
+                   .ToList().Where(str => selectedDate == default || DateTime.Parse(str.DateTimeMarked).Date == selectedDate.Date).ToList();
 
                 // With no rows for the chosen import, the chart is reset the way DisplayEmptyChart
                 // does it, without the console message.
@@ -586,7 +586,7 @@ namespace CALRORIX
                 // Query the second table to check if data exists for the same ImportId
                 var strDetailData = _context.STRDaySumTable
                    .Where(str => str.ImportId == lastMatchingImportId)
-                   .ToList();
+                   .ToList().Where(str => selectedDate == default || DateTime.Parse(str.DateTimeMarked).Date == selectedDate.Date).ToList();
 
                 if (!strDetailData.Any())
                 {
@@ -767,7 +767,7 @@ namespace CALRORIX
                 // Query the second table to check if data exists for the same ImportId
                 var strDetailData = _context.STRDaySumTable
                     .Where(str => str.ImportId == lastMatchingImportId)
-                    .ToList();
+                    .ToList().Where(str => selectedDate == default || DateTime.Parse(str.DateTimeMarked).Date == selectedDate.Date).ToList();
 
                 if (!strDetailData.Any())
                 {
