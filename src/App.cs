@@ -18,6 +18,7 @@ namespace CALRORIX
         public override void Initialize()
         {
             AvaloniaXamlLoader.Load(this);
+            PdfSharp.Fonts.GlobalFontSettings.FontResolver = new CarlitoFontResolver();
         }
 
         /// <summary>

@@ -1,0 +1,111 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.LogicalTree;
+using Avalonia.Threading;
+using Xunit;
+
+namespace CALRORIX.Tests
+{
+    public class ReportTests
+    {
+        /// <summary>
+        /// The rows the import makes for the sample card of NOTES.md: one import, its settings and
+        /// identification stamped with the import time, and the two STR day rows.
+        /// </summary>
+        private static Patient AddSampleCardPatient(string code)
+        {
+            var culture = new CultureInfo("en-US");
+            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
+            culture.DateTimeFormat.ShortTimePattern = "hh:mm:ss tt";
+            Thread.CurrentThread.CurrentCulture = culture;
+            GlobalUnit.SetPunit(0);
+            GlobalUnit.SetLunit(0);
+            string now = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss tt");
+            using var db = new DataContext();
+            var patient = new Patient { FirstName = "Rita", LastName = "Report", PatientId = code, Gender = "Female", Dob = "02-03-1970" };
+            db.Patients.Add(patient);
+            db.SaveChanges();
+            var import = new NewImportcsvs.ImportTab { ImportDate = now, PatientId = patient.Id };
+            db.ImportTable.Add(import);
+            db.SaveChanges();
+            db.SettingsTable.Add(new SettingsTable { ImportId = import.ImportId, Mode = 1, MinPressure = 4.0f, MaxPressure = 20.0f, MaxRamp = 45, StartPressure = 4.0f, RampTime = 15, SmartStart = 1, TubeDiameter = 1, EPR = 2, Humidity = 3, Preheat = 1, EZStart = 0, SenseAwake = 1, MaskType = 2, WriteDate = now, PatientId = patient.Id, WriteType = "Import" });
+            db.IdentificationTable.Add(new IdentificationTable { ImportId = import.ImportId, SerialNo = "#SRN CX123456", PartName = "#PRN CALRORIX", PcbNo = "#PCN PCB00042", ModelNo = "#MDN MDL00001", WriteDate = now, PatientId = patient.Id });
+            db.STRDaySumTable.Add(new SDCSVsRead.STR { DateTimeMarked = "15-01-2024 10:00:00 PM", Pressure = 10.2f, Flow = 25.0f, LeakRate = 12.0f, AHI = 2.5f, AI = 1.0f, HI = 1.5f, OAI = 0.8f, CAI = 0.2f, RERA = 0.1f, SNI = 0.3f, ODI = 1.2f, SPO = 96.0f, Humidity = 3.0f, PulseRate = 62, TotalDuration = 480.0f, SleepDuration = 470.0f, AvgUsed = 480.0f, ImportId = import.ImportId, RespRate = 14 });
+            db.STRDaySumTable.Add(new SDCSVsRead.STR { DateTimeMarked = "16-01-2024 09:30:00 PM", Pressure = 10.6f, Flow = 24.0f, LeakRate = 10.0f, AHI = 1.8f, AI = 0.6f, HI = 1.2f, OAI = 0.4f, CAI = 0.2f, RERA = 0.0f, SNI = 0.2f, ODI = 0.9f, SPO = 97.0f, Humidity = 3.0f, PulseRate = 60, TotalDuration = 480.0f, SleepDuration = 450.0f, AvgUsed = 480.0f, ImportId = import.ImportId, RespRate = 15 });
+            if (!db.Doctor.Any())
+            {
+                db.Doctor.Add(new Doctor { Name = "Dr. Test", Specialisation = "Sleep", PhoneNo = "12345", Qualification = "MD" });
+            }
+            db.SaveChanges();
+            return patient;
+        }
+
+        /// <summary>Opens the patient's profile in the main window and presses its Report button.</summary>
+        private static PatientReportUC OpenReport(D_MasterWindow window, Patient patient)
+        {
+            var profile = new D_PatientProfileUC();
+            profile.ReadPatientDetails(patient.Id);
+            window.panel1.Children.Clear();
+            window.panel1.Children.Add(profile);
+            window.UpdateLayout();
+            profile.PatientReportBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            return window.panel1.Children.OfType<PatientReportUC>().Single();
+        }
+
+        [AvaloniaFact]
+        public void ReportShowsTheSampleCardFigures()
+        {
+            var patient = AddSampleCardPatient("REP-FIG");
+            var window = new D_MasterWindow();
+            window.Show();
+            var report = OpenReport(window, patient);
+
+            Assert.Equal("Rita Report", report.FullnameLBL.Content);
+            Assert.Equal("APAP", report.ModeLBL.Content);
+            Assert.Equal(4.0f, report.MinPressLBL.Content);
+            Assert.Equal(20.0f, report.MaxPressLBL.Content);
+            Assert.Equal("2", report.DaysUsedLBL.Content);
+            Assert.Equal("8.0  Hrs", report.AvgDailyLBL.Content);
+            Assert.Equal("2", report.UsedGEfourLBL.Content);
+            Assert.Equal("0", report.UsedLTfourLBL.Content);
+            Assert.Equal("4.3", report.AHITxtbox.Content);
+            Assert.Equal("10.6", report.PressureMaxTxt.Content);
+            Assert.Equal("10.2", report.PressMedianTxt.Content);
+            Assert.Equal("12", report.LeakMaxTxt.Content);
+            Assert.Equal("10", report.LeakMedianTxt.Content);
+            Assert.Equal(250, report.AvaPlot1.Height);
+            Assert.Equal(250, report.AvaPlot6.Height);
+            window.Close();
+        }
+
+        [AvaloniaFact]
+        public void GeneratePdfWritesThreePages()
+        {
+            var patient = AddSampleCardPatient("REP-PDF");
+            var window = new D_MasterWindow();
+            window.Show();
+            var report = OpenReport(window, patient);
+            report.commentsTextBlock.Text = "Uses the mask well.";
+            File.Delete("PatientReport.pdf");
+            // The program opens the PDF with the desktop's opener (xdg-open); a silent one stands in.
+            File.WriteAllText("xdg-open", "#!/bin/sh\n");
+            File.SetUnixFileMode("xdg-open", UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            Environment.SetEnvironmentVariable("PATH", Directory.GetCurrentDirectory() + ":" + Environment.GetEnvironmentVariable("PATH"));
+
+            var generate = report.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Generate PDF");
+            generate.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+            using var pdf = PdfSharp.Pdf.IO.PdfReader.Open("PatientReport.pdf", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+            Assert.Equal(3, pdf.PageCount);
+            Assert.True(File.Exists("chart6.png"));
+            window.Close();
+        }
+    }
+}
