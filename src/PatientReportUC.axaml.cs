@@ -1683,7 +1683,7 @@ namespace CALRORIX
             gfx3.DrawRectangle(PdfSharp.Drawing.XBrushes.White, rect);
 
             // Your comment text
-            string commentText =  commentsTextBlock.Text;
+            string commentText =  commentsTextBlock.Text ?? "";
 
             // Set up formatting options
             double paddingX = 25; // Horizontal padding for text inside the rectangle

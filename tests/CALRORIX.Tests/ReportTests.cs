@@ -92,7 +92,6 @@ namespace CALRORIX.Tests
             var window = new D_MasterWindow();
             window.Show();
             var report = OpenReport(window, patient);
-            report.commentsTextBlock.Text = "Uses the mask well.";
             File.Delete("PatientReport.pdf");
             // The program opens the PDF with the desktop's opener (xdg-open); a silent one stands in.
             File.WriteAllText("xdg-open", "#!/bin/sh\n");
