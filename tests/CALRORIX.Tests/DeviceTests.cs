@@ -33,6 +33,7 @@ namespace CALRORIX.Tests
                 });
                 db.SaveChanges();
             }
+            Dialogs.Start();
             var window = new D_MasterWindow();
             window.Show();
             var profile = new D_PatientProfileUC();
@@ -101,10 +102,8 @@ namespace CALRORIX.Tests
             child.FindControl<ComboBox>(field).SelectedIndex = -1;
 
             Assert.Equal(kept, child.getApapCpapvalues().Count);
-            Dispatcher.UIThread.RunJobs();
-            var box = window.OwnedWindows.OfType<MessageBox>().Single();
-            Assert.Equal(message, box.FindControl<TextBlock>("Text").Text);
-            box.Close();
+            Dialogs.Pump();
+            Assert.Equal(new[] { message }, Dialogs.Texts);
             window.Close();
         }
 
@@ -116,15 +115,13 @@ namespace CALRORIX.Tests
 
             device.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Export")
                 .RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            Dispatcher.UIThread.RunJobs();
+            Dialogs.Pump();
 
-            var box = window.OwnedWindows.OfType<MessageBox>().Single();
-            Assert.Equal("SD card is not detected", box.FindControl<TextBlock>("Text").Text);
+            Assert.Equal(new[] { "SD card is not detected" }, Dialogs.Texts);
             using (var db = new DataContext())
             {
                 Assert.Equal(1, db.SettingsTable.Count(s => s.PatientId == pid));
             }
-            box.Close();
             window.Close();
         }
 

@@ -94,14 +94,13 @@ namespace CALRORIX.Tests
                 Assert.Equal(new[] { "cmH2O", "hPa" }, settings.PressUnitCombo.ItemsSource.Cast<string>());
                 Assert.Equal(new[] { "L/min", "L/sec" }, settings.LeakUnitCombo.ItemsSource.Cast<string>());
 
+                Dialogs.Texts.Clear();
                 settings.PressUnitCombo.SelectedIndex = 1;
                 settings.LeakUnitCombo.SelectedIndex = 1;
                 settings.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Save").RaiseEvent(Click);
-                Dispatcher.UIThread.RunJobs();
+                Dialogs.Pump();
 
-                var box = window.OwnedWindows.OfType<MessageBox>().Single();
-                Assert.Equal("Settings saved successfully", box.FindControl<TextBlock>("Text").Text);
-                box.Close();
+                Assert.Equal(new[] { "Settings saved successfully" }, Dialogs.Texts);
                 Assert.Equal((1, 1), (GlobalUnit.GetPunit(), GlobalUnit.GetLunit()));
                 // Settings opened again shows the kept units.
                 var again = new D_SettingsUC();

@@ -18,18 +18,6 @@ namespace CALRORIX.Tests
     /// </summary>
     public class ImportTests
     {
-        // Text of every MessageBox opened; each box is closed once it is open.
-        public static readonly List<string> Shown = new List<string>();
-
-        static ImportTests()
-        {
-            Window.WindowOpenedEvent.AddClassHandler<MessageBox>((box, e) =>
-            {
-                Shown.Add(box.FindControl<TextBlock>("Text").Text);
-                Dispatcher.UIThread.Post(box.Close);
-            });
-        }
-
         /// <summary>The culture Program.cs sets on the UI thread.</summary>
         public static void ProgramCulture()
         {
@@ -105,14 +93,14 @@ namespace CALRORIX.Tests
             var window = new D_MasterWindow();
             Environment.SetEnvironmentVariable("VOLUME_WATCH_DIR", null);
             window.Show();
-            Shown.Clear();
+            Dialogs.Texts.Clear();
 
             Directory.Move(card, Path.Combine(watched, "SDCARD"));
-            WaitFor(() => Shown.Contains("SD card is inserted"));
+            WaitFor(() => Dialogs.Texts.Contains("SD card is inserted"));
 
-            Assert.Contains("SD card is inserted", Shown);
-            Assert.Contains(expected, Shown);
-            Assert.Equal(identification == Valid, Shown.Contains("Identification files are valid"));
+            Assert.Contains("SD card is inserted", Dialogs.Texts);
+            Assert.Contains(expected, Dialogs.Texts);
+            Assert.Equal(identification == Valid, Dialogs.Texts.Contains("Identification files are valid"));
             Assert.Equal(Path.Combine(watched, "SDCARD"), D_MasterWindow.driveLetterCopy);
             window.Close();
         }
@@ -129,12 +117,12 @@ namespace CALRORIX.Tests
             var profile = new D_PatientProfileUC();
             profile.ReadPatientDetails(pid);
             window.panel1.Children.Add(profile);
-            Shown.Clear();
+            Dialogs.Texts.Clear();
 
             profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            WaitFor(() => Shown.Count > 0);
+            WaitFor(() => Dialogs.Texts.Count > 0);
 
-            Assert.Equal(new[] { "Data Import has been completed successfully" }, Shown);
+            Assert.Equal(new[] { "Data Import has been completed successfully" }, Dialogs.Texts);
             using (var db = new DataContext())
             {
                 int importId = db.ImportTable.Single(i => i.PatientId == pid).ImportId;
@@ -157,9 +145,9 @@ namespace CALRORIX.Tests
 
             // A second import of the card, a second later, finds no file newer than the first.
             Thread.Sleep(1100);
-            Shown.Clear();
+            Dialogs.Texts.Clear();
             profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            WaitFor(() => Shown.Count > 0);
+            WaitFor(() => Dialogs.Texts.Count > 0);
             using (var db = new DataContext())
             {
                 int second = db.ImportTable.Where(i => i.PatientId == pid).Max(i => i.ImportId);
@@ -180,12 +168,12 @@ namespace CALRORIX.Tests
             var profile = new D_PatientProfileUC();
             profile.ReadPatientDetails(pid);
             new Window { Content = profile }.Show();
-            Shown.Clear();
+            Dialogs.Texts.Clear();
 
             profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            WaitFor(() => Shown.Count > 0);
+            WaitFor(() => Dialogs.Texts.Count > 0);
 
-            Assert.Equal(new[] { expected }, Shown);
+            Assert.Equal(new[] { expected }, Dialogs.Texts);
             using var db = new DataContext();
             Assert.False(db.ImportTable.Any(i => i.PatientId == pid));
         }

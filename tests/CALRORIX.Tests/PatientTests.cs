@@ -14,52 +14,6 @@ using Xunit;
 
 namespace CALRORIX.Tests
 {
-    /// <summary>Answers each message box with Reply (or its only button) and keeps its text and every opened window.</summary>
-    internal static class Dialogs
-    {
-        public static readonly List<string> Texts = new();
-        public static readonly List<Window> Opened = new();
-        public static string Reply = "Yes";
-
-        static Dialogs()
-        {
-            Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) =>
-            {
-                Opened.Add(w);
-                if (w is not MessageBox box) return;
-                Texts.Add(box.FindControl<TextBlock>("Text").Text);
-                var buttons = box.FindControl<StackPanel>("Buttons").Children.OfType<Button>().ToList();
-                var button = buttons.Count == 1 ? buttons[0] : buttons.First(b => b.Content.ToString().Trim() == Reply);
-                Dispatcher.UIThread.Post(() => button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent)));
-            });
-        }
-
-        public static void Start(string reply = "Yes")
-        {
-            Reply = reply;
-            Texts.Clear();
-            Opened.Clear();
-            // Program.cs's culture: dates are written and read as dd-MM-yyyy.
-            var culture = new CultureInfo("en-US");
-            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
-            CultureInfo.CurrentCulture = culture;
-        }
-
-        public static void Pump()
-        {
-            for (int i = 0; i < 20; i++) Dispatcher.UIThread.RunJobs();
-        }
-
-        public static void Click(Button button)
-        {
-            button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            Pump();
-        }
-
-        public static Button Find(Visual root, string content, object tag = null) =>
-            root.GetVisualDescendants().OfType<Button>().First(b => content.Equals(b.Content) && (tag == null || tag.Equals(b.Tag)));
-    }
-
     public class PatientTests
     {
         private static int seq = Environment.TickCount % 100000;

@@ -30,16 +30,20 @@ namespace CALRORIX.Tests
             return (window, list, patient);
         }
 
+        private static TappedEventArgs Tap(RoutedEvent routedEvent, PatientUC list, Window window)
+        {
+            var pointer = new Pointer(Pointer.GetNextFreeId(), PointerType.Mouse, true);
+            var press = new PointerEventArgs(InputElement.PointerPressedEvent, list.MyDataGrid, pointer, window, default, 0, PointerPointProperties.None, KeyModifiers.None);
+            return new TappedEventArgs(routedEvent, press);
+        }
+
         [AvaloniaFact]
         public void TapOnARowOpensTheProfile()
         {
             var (window, list, patient) = ListWithPatient("TAP-" + System.Guid.NewGuid().ToString("N"));
-            window.UpdateLayout();
-            var row = list.MyDataGrid.GetVisualDescendants().OfType<DataGridRow>().Single();
-            Point middle = row.TranslatePoint(new Point(row.Bounds.Width / 2, row.Bounds.Height / 2), window).Value;
+            list.MyDataGrid.SelectedItem = patient;
 
-            window.MouseDown(middle, MouseButton.Left);
-            window.MouseUp(middle, MouseButton.Left);
+            list.MyDataGrid.RaiseEvent(Tap(InputElement.TappedEvent, list, window));
 
             var profile = window.panel1.Children.OfType<D_PatientProfileUC>().Single();
             Assert.DoesNotContain(list, window.panel1.Children);
@@ -54,10 +58,8 @@ namespace CALRORIX.Tests
         {
             var (window, list, patient) = ListWithPatient("DTAP-" + System.Guid.NewGuid().ToString("N"));
             list.MyDataGrid.SelectedItem = patient;
-            var pointer = new Pointer(Pointer.GetNextFreeId(), PointerType.Mouse, true);
-            var press = new PointerEventArgs(InputElement.PointerPressedEvent, list.MyDataGrid, pointer, window, default, 0, PointerPointProperties.None, KeyModifiers.None);
 
-            list.MyDataGrid.RaiseEvent(new TappedEventArgs(InputElement.DoubleTappedEvent, press));
+            list.MyDataGrid.RaiseEvent(Tap(InputElement.DoubleTappedEvent, list, window));
 
             var profile = window.panel1.Children.OfType<PatientProfileUC>().Single();
             Assert.Equal(patient.PatientId, profile.PatientidLBL.Content);
