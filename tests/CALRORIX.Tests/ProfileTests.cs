@@ -42,8 +42,10 @@ namespace CALRORIX.Tests
         {
             var (window, list, patient) = ListWithPatient("TAP-" + System.Guid.NewGuid().ToString("N"));
             list.MyDataGrid.SelectedItem = patient;
+            window.UpdateLayout();
+            var id = list.MyDataGrid.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Text == patient.PatientId);
 
-            list.MyDataGrid.RaiseEvent(Tap(InputElement.TappedEvent, list, window));
+            id.RaiseEvent(Tap(InputElement.TappedEvent, list, window));
 
             var profile = window.panel1.Children.OfType<D_PatientProfileUC>().Single();
             Assert.DoesNotContain(list, window.panel1.Children);
