@@ -198,13 +198,13 @@ namespace CALRORIX
                             string maxDay = maxDateTimeMarked;
                             maxDay = maxDay.Split(' ')[0];
                             // ReviewPicBtn_Click reads the first two dd-dd-dddd matches out of
-                            // FirstValue as start and end dates, and ReportPicBtn_Click passes the
-                            // whole text on, so changing this format changes what those buttons
-                            // get.
+                            // FirstValue as start and end dates, so changing this format changes
+                            // what that button gets. ReportPicBtn_Click gets ImportDate, the
+                            // import's own text, which the report compares with the stored dates.
                             recentImportGroups.Add(new HistoryData
                             {
                                 ImportId = group.Key,
-                                ImportDate = DateTime.Parse(settingtableDate).ToString("dd-MM-yyyy"),
+                                ImportDate = settingtableDate,
                                 FirstValue = $"{currentmachine} Therapy : {minDay} - {maxDay}",
                                 Mode = modeconfig
                             });
@@ -739,7 +739,7 @@ namespace CALRORIX
                     reportcontrol.tagHeader(pId);
                     reportcontrol.reportcompliance(pId);
                     panel1.Children.Add(reportcontrol);
-                    // Receives the full FirstValue text of the row, after the report control has
+                    // Receives the row's full ImportDate text, after the report control has
                     // been added to the panel.
                     reportcontrol.periodwisereport(pId, stringreport);
                 }

@@ -1575,10 +1575,11 @@ namespace CALRORIX
                 GeneratePDF_Click(sender, e);
                 return;
             }
-            // Pages are added without setting a size, so they keep PdfSharp's default size.
-            // pdfPageWidth and pdfPageHeight only feed the layout arithmetic.
+            // Each page is set to A4, PdfSharp 1.x's default size; PdfSharp 6 takes Letter in some
+            // regions. pdfPageWidth and pdfPageHeight only feed the layout arithmetic.
             PdfSharp.Pdf.PdfDocument pdfDocument = new PdfSharp.Pdf.PdfDocument();
             PdfSharp.Pdf.PdfPage page = pdfDocument.AddPage();
+            page.Size = PdfSharp.PageSize.A4;
             PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
             // On .NET, PdfSharp needs the code-pages provider registered before it can use WinAnsi
             // font encoding. Otherwise creating the font below fails.
@@ -1594,9 +1595,11 @@ namespace CALRORIX
 
 
             double scaleX = pdfPageWidth / contentGrid.Bounds.Width;
-            double scaleY = pdfPageHeight / contentGrid.Bounds.Height;
-            // Using the smaller factor keeps the aspect ratio. For example, a 1200 × 2400 grid
-            // gives scaleX 0.498 and scaleY 0.333, so 0.333 is used. The offset on the next lines
+            // The footers of pages 1 and 2 are drawn down to pdfPageHeight + 2450 in scaled units,
+            // so a shorter grid is scaled as if it were that tall.
+            double scaleY = pdfPageHeight / Math.Max(contentGrid.Bounds.Height, pdfPageHeight + 2450);
+            // Using the smaller factor keeps the aspect ratio. For example, a 1200 × 3600 grid
+            // gives scaleX 0.498 and scaleY 0.222, so 0.222 is used. The offset on the next lines
             // centres the scaled grid and then shifts it 200 units right.
             double scale = Math.Min(scaleX, scaleY);
 
@@ -1621,6 +1624,7 @@ namespace CALRORIX
 
             // Add a new page for page 2
             PdfSharp.Pdf.PdfPage page2 = pdfDocument.AddPage();
+            page2.Size = PdfSharp.PageSize.A4;
             PdfSharp.Drawing.XGraphics gfx2 = PdfSharp.Drawing.XGraphics.FromPdfPage(page2);
             // Page 2 gets the same scale as page 1 but no translation, so its coordinates start at
             // the page's top-left corner in scaled units.
@@ -1630,6 +1634,7 @@ namespace CALRORIX
 
 
             PdfSharp.Pdf.PdfPage page3 = pdfDocument.AddPage();
+            page3.Size = PdfSharp.PageSize.A4;
             PdfSharp.Drawing.XGraphics gfx3 = PdfSharp.Drawing.XGraphics.FromPdfPage(page3);
 
             // Page 3 has no transform, so every position on it is in plain points.

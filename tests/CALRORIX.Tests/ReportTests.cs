@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -59,6 +60,14 @@ namespace CALRORIX.Tests
             return window.panel1.Children.OfType<PatientReportUC>().Single();
         }
 
+        /// <summary>The program opens the PDF with the desktop's opener (xdg-open); a silent one stands in.</summary>
+        private static void SilentOpener()
+        {
+            File.WriteAllText("xdg-open", "#!/bin/sh\n");
+            File.SetUnixFileMode("xdg-open", UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            Environment.SetEnvironmentVariable("PATH", Directory.GetCurrentDirectory() + ":" + Environment.GetEnvironmentVariable("PATH"));
+        }
+
         [AvaloniaFact]
         public void ReportShowsTheSampleCardFigures()
         {
@@ -93,10 +102,7 @@ namespace CALRORIX.Tests
             window.Show();
             var report = OpenReport(window, patient);
             File.Delete("PatientReport.pdf");
-            // The program opens the PDF with the desktop's opener (xdg-open); a silent one stands in.
-            File.WriteAllText("xdg-open", "#!/bin/sh\n");
-            File.SetUnixFileMode("xdg-open", UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
-            Environment.SetEnvironmentVariable("PATH", Directory.GetCurrentDirectory() + ":" + Environment.GetEnvironmentVariable("PATH"));
+            SilentOpener();
 
             var generate = report.GetLogicalDescendants().OfType<Button>().Single(b => b.Content as string == "Generate PDF");
             generate.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
@@ -104,6 +110,46 @@ namespace CALRORIX.Tests
             using var pdf = PdfSharp.Pdf.IO.PdfReader.Open("PatientReport.pdf", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
             Assert.Equal(3, pdf.PageCount);
             Assert.True(File.Exists("chart6.png"));
+            window.Close();
+        }
+
+        /// <summary>
+        /// A history row's Report opens the report for that import: its settings and its days. Its
+        /// Generate PDF writes three A4 pages, and page 1 shows the doctor within the page.
+        /// </summary>
+        [AvaloniaFact]
+        public void HistoryRowReportShowsThatImportAndItsPdf()
+        {
+            var patient = AddSampleCardPatient("REP-ROW");
+            using var db = new DataContext();
+            string importDate = db.ImportTable.Single(i => i.PatientId == patient.Id).ImportDate;
+            string doctor = db.Doctor.First().Name;
+            var window = new D_MasterWindow();
+            window.Show();
+            var profile = new D_PatientProfileUC();
+            profile.ReadPatientDetails(patient.Id);
+            window.panel1.Children.Add(profile);
+            Dialogs.Pump();
+
+            Dialogs.Click(Dialogs.Find(window, "Report", importDate));
+            var report = window.panel1.Children.OfType<PatientReportUC>().Single();
+            Assert.Equal("APAP", report.ModeLBL.Content);
+            Assert.Equal(20.0f, report.MaxPressLBL.Content);
+            Assert.Equal("2", report.DaysUsedLBL.Content);
+            Assert.Equal(new DateTime(2024, 1, 15, 22, 0, 0), PatientReportUC.sdate);
+            Assert.Equal(new DateTime(2024, 1, 16, 21, 30, 0), PatientReportUC.edate);
+
+            File.Delete("PatientReport.pdf");
+            SilentOpener();
+            Dialogs.Click(Dialogs.Find(report, "Generate PDF"));
+            using (var pdf = PdfSharp.Pdf.IO.PdfReader.Open("PatientReport.pdf", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+            {
+                Assert.Equal(3, pdf.PageCount);
+                Assert.All(pdf.Pages.Cast<PdfSharp.Pdf.PdfPage>(), p => Assert.Equal((595, 842), ((int)p.Width.Point, (int)p.Height.Point)));
+            }
+            // pdftotext leaves out text drawn outside the page.
+            var text = Process.Start(new ProcessStartInfo("pdftotext", "-f 1 -l 1 PatientReport.pdf -") { RedirectStandardOutput = true });
+            Assert.Contains(doctor, text.StandardOutput.ReadToEnd());
             window.Close();
         }
     }
