@@ -627,6 +627,8 @@ namespace CALRORIX
                     Console.WriteLine(Importdetails);
                     if (Importdetails != null)
                     {
+                        // Only this period's import counts, not the ones reportcompliance collected.
+                        latestImportIds.Clear();
 
                         foreach (var importDetail in Importdetails)
                         {

@@ -124,6 +124,12 @@ namespace CALRORIX.Tests
             using var db = new DataContext();
             string importDate = db.ImportTable.Single(i => i.PatientId == patient.Id).ImportDate;
             string doctor = db.Doctor.First().Name;
+            // A later import of another day: the older row's report still shows its own import.
+            var later = new NewImportcsvs.ImportTab { ImportDate = "01-01-2099 10:00:00 AM", PatientId = patient.Id };
+            db.ImportTable.Add(later);
+            db.SaveChanges();
+            db.STRDaySumTable.Add(new SDCSVsRead.STR { DateTimeMarked = "20-01-2024 10:00:00 PM", ImportId = later.ImportId, AvgUsed = 60 });
+            db.SaveChanges();
             var window = new D_MasterWindow();
             window.Show();
             var profile = new D_PatientProfileUC();
