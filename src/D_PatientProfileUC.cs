@@ -566,12 +566,11 @@ namespace CALRORIX
             try
             {
                 NewImportcsvs newImport = new NewImportcsvs();
-                // The history grid and the compliance summary are reloaded afterwards so a new
-                // import shows at once.
+                // The machine, the history grid and the compliance summary are reloaded afterwards
+                // so a new import shows at once.
                 newImport.GetFolderNames(pId);
 
-                newhistoryread(pId);
-                readmycompliance(pId);
+                ReadPatientDetails(pId);
             }
             catch (Exception e)
             {

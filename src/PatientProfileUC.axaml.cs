@@ -577,8 +577,7 @@ namespace CALRORIX
                 NewImportcsvs nm = new NewImportcsvs();
                 nm.GetFolderNames(pId);
 
-                newhistoryread(pId);
-                readmycompliance(pId);
+                ReadPatientDetails(pId);
             }
             catch (Exception e)
             {

@@ -138,6 +138,7 @@ namespace CALRORIX.Tests
                 Assert.Equal(new[] { "15-01-2024 10:00:00 PM", "16-01-2024 09:30:00 PM" },
                     db.STRDaySumTable.Where(r => r.ImportId == importId).OrderBy(r => r.STRId).Select(r => r.DateTimeMarked));
             }
+            Assert.Equal(("#PRN CALRORIX", "#SRN CX123456"), (profile.TherapymachineLBL.Content, profile.TherapysnLBL.Content));
             Assert.Equal("2", profile.TherapyDaysUsedTxtbox.Text);
             Assert.Equal("APAP", profile.TherapyModeTxtbox.Text);
             Assert.Equal("8.0  Hrs", profile.TherapyAvgUsgTxtbox.Text);
