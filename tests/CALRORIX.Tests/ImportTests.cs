@@ -18,15 +18,6 @@ namespace CALRORIX.Tests
     /// </summary>
     public class ImportTests
     {
-        /// <summary>The culture Program.cs sets on the UI thread.</summary>
-        public static void ProgramCulture()
-        {
-            var culture = new CultureInfo("en-US");
-            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
-            culture.DateTimeFormat.ShortTimePattern = "hh:mm:ss tt";
-            Thread.CurrentThread.CurrentCulture = culture;
-        }
-
         /// <summary>Writes the sample card of NOTES.md into a new folder and returns its path.</summary>
         public static string WriteCard(string name)
         {
@@ -108,7 +99,6 @@ namespace CALRORIX.Tests
         [AvaloniaFact]
         public void ImportDataStoresTheSampleCard()
         {
-            ProgramCulture();
             int pid = AddPatient("IMP-" + Guid.NewGuid().ToString("N"));
             D_MasterWindow.driveLetterCopy = WriteCard(Guid.NewGuid().ToString("N"));
             D_MasterWindow.areRequiredFilesPresent = true;

@@ -21,10 +21,6 @@ namespace CALRORIX.Tests
         /// </summary>
         private static Patient AddSampleCardPatient(string code)
         {
-            var culture = new CultureInfo("en-US");
-            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
-            culture.DateTimeFormat.ShortTimePattern = "hh:mm:ss tt";
-            Thread.CurrentThread.CurrentCulture = culture;
             GlobalUnit.SetPunit(0);
             GlobalUnit.SetLunit(0);
             string now = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss tt");

@@ -18,11 +18,6 @@ namespace CALRORIX.Tests
         /// <summary>A patient with the sample card's two days, stored as the import stores them (the first one daysAgo if given).</summary>
         private static int SampleCard(string name, int daysAgo = -1)
         {
-            var culture = new CultureInfo("en-US");
-            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
-            culture.DateTimeFormat.ShortTimePattern = "hh:mm:ss tt";
-            // As Program.cs sets it; the default too, for the dispatcher jobs that run in other contexts.
-            Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = culture;
             GlobalUnit.SetPunit(0);
             GlobalUnit.SetLunit(0);
             DateTime d1 = daysAgo < 0 ? new DateTime(2024, 1, 15, 22, 0, 0) : DateTime.Today.AddDays(-daysAgo).AddHours(22);

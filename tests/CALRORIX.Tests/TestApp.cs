@@ -27,7 +27,12 @@ namespace CALRORIX.Tests
             Directory.CreateDirectory(dir);
             CopyFolder(Path.Combine(System.AppContext.BaseDirectory, "BELBENEX"), Path.Combine(dir, "BELBENEX"));
             Directory.SetCurrentDirectory(dir);
-            return Program.BuildAvaloniaApp().UseHeadless(new AvaloniaHeadlessPlatformOptions()).AfterSetup(_ => Dialogs.Register());
+            return Program.BuildAvaloniaApp().UseHeadless(new AvaloniaHeadlessPlatformOptions()).AfterSetup(_ =>
+            {
+                // Program.cs sets its culture on the setup thread; every other thread gets it too.
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture;
+                Dialogs.Register();
+            });
         }
 
         private static void CopyFolder(string from, string to)
@@ -69,10 +74,6 @@ namespace CALRORIX.Tests
             Reply = reply;
             Texts.Clear();
             Opened.Clear();
-            // Program.cs's culture: dates are written and read as dd-MM-yyyy.
-            var culture = new CultureInfo("en-US");
-            culture.DateTimeFormat.ShortDatePattern = "dd-MM-yyyy";
-            CultureInfo.CurrentCulture = culture;
         }
 
         public static void Pump()
