@@ -568,7 +568,7 @@ namespace CALRORIX
         }
 
         /// <summary>
-        /// Reloads history and totals once GetFolderNames returns.
+        /// Imports the inserted card for this patient, then reloads the patient's details.
         /// </summary>
         public void ImportDataBtn_Click(object sender, Avalonia.Interactivity.RoutedEventArgs args)
         {

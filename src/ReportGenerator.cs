@@ -1,5 +1,4 @@
 using FastReport;
-using FastReport.Utils;
 using Xamarin.Forms.Xaml;
 
 namespace CALRORIX

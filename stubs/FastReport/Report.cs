@@ -1,6 +1,5 @@
 // Stand-in for FastReport that CALRORIX uses (only ReportGenerator.cs), holding only the members the
-// program calls: Report with Pages.Add and Save(fileName), ReportPage, and the namespace
-// FastReport.Utils that ReportGenerator.cs names in a using line. The package is not served here.
+// program calls: Report with Pages.Add and Save(fileName), and ReportPage. The package is not served here.
 // On this machine Save writes a small XML file (.frx-like) that lists the report's pages by name,
 // in order; nothing else of FastReport (layout, printing, export) is there.
 using System.Collections.ObjectModel;
@@ -35,15 +34,6 @@ namespace FastReport
     }
 
     public class PageCollection : Collection<ReportPage>
-    {
-    }
-}
-
-namespace FastReport.Utils
-{
-    // Keeps the namespace in the assembly so that `using FastReport.Utils;` compiles; nothing in it
-    // is used.
-    internal static class Placeholder
     {
     }
 }

@@ -12,9 +12,7 @@ using SP5Plot = SP5::ScottPlot.Plot;
 
 namespace ScottPlot
 {
-    public enum MarkerShape { none, filledCircle }
-
-    public enum LineStyle { None, Solid }
+    public enum MarkerShape { filledCircle }
 
     public class Plot
     {
@@ -44,11 +42,9 @@ namespace ScottPlot
         public BarPlot AddBar(int[] values) => Add(new BarPlot(() => Array.ConvertAll(values, v => (double)v)));
 
         public ScatterPlot AddScatter(double[] xs, double[] ys, Color? color = null, float lineWidth = 1,
-            float markerSize = 5, MarkerShape markerShape = MarkerShape.filledCircle,
-            LineStyle lineStyle = LineStyle.Solid, string label = null)
+            float markerSize = 5, MarkerShape markerShape = MarkerShape.filledCircle)
         {
-            // The label only shows in a legend, which the program never turns on.
-            return Add(new ScatterPlot(xs, ys, color, lineStyle == LineStyle.None ? 0 : lineWidth, markerSize, markerShape));
+            return Add(new ScatterPlot(xs, ys, color, lineWidth, markerSize));
         }
 
         public SignalPlot AddSignal(double[] ys, double sampleRate = 1) => Add(new SignalPlot(ys, sampleRate));
@@ -161,14 +157,12 @@ namespace ScottPlot.Plottable
     {
         private readonly double[] xs, ys;
         private readonly Color? color;
-        private readonly MarkerShape markerShape;
 
-        internal ScatterPlot(double[] xs, double[] ys, Color? color, double lineWidth, float markerSize, MarkerShape markerShape)
+        internal ScatterPlot(double[] xs, double[] ys, Color? color, double lineWidth, float markerSize)
         {
             this.xs = xs;
             this.ys = ys;
             this.color = color;
-            this.markerShape = markerShape;
             LineWidth = lineWidth;
             MarkerSize = markerSize;
         }
@@ -183,9 +177,7 @@ namespace ScottPlot.Plottable
             var scatter = plot.Add.Scatter(xs, ys, color.HasValue ? Plot.ToSP5(color.Value) : null);
             scatter.LineWidth = (float)LineWidth;
             scatter.MarkerSize = MarkerSize;
-            scatter.MarkerShape = markerShape == MarkerShape.none
-                ? SP5::ScottPlot.MarkerShape.None
-                : SP5::ScottPlot.MarkerShape.FilledCircle;
+            scatter.MarkerShape = SP5::ScottPlot.MarkerShape.FilledCircle;
         }
     }
 

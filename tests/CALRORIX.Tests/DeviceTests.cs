@@ -129,7 +129,7 @@ namespace CALRORIX.Tests
         public void ExportWritesSettingsCsvThatTheImporterReadsBack()
         {
             var (window, device, child) = OpenMachineConfig();
-            string card = Path.Combine(Path.GetTempPath(), "i9-card-" + Guid.NewGuid().ToString("N"));
+            string card = Path.Combine(Path.GetTempPath(), "calrorix-card-" + Guid.NewGuid().ToString("N"));
             D_MasterWindow.driveLetterCopy = card;
 
             device.csvSettingsWrite(child.getApapCpapvalues(), device.ModeCombo.SelectedIndex, 4.0f, 20.0f, 45);

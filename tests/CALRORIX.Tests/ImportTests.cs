@@ -17,7 +17,7 @@ namespace CALRORIX.Tests
     /// </summary>
     public class ImportTests
     {
-        /// <summary>Writes the sample card of NOTES.md into a new folder and returns its path.</summary>
+        /// <summary>Writes the sample card into a new folder and returns its path.</summary>
         public static string WriteCard(string name)
         {
             string card = Path.Combine(Path.GetTempPath(), "calrorix-cards-" + Environment.ProcessId, name, "SDCARD");

@@ -14,7 +14,7 @@ namespace CALRORIX.Tests
     public class ReportTests
     {
         /// <summary>
-        /// The rows the import makes for the sample card of NOTES.md: one import, its settings and
+        /// The rows the import makes for the sample card: one import, its settings and
         /// identification stamped with the import time, and the two STR day rows.
         /// </summary>
         private static Patient AddSampleCardPatient(string code)
