@@ -75,7 +75,7 @@ namespace CALRORIX
                 List<string> yearfolderlist = new List<string>();
                 try
                 {
-                    List<string> folderNames = new List<string>(Directory.EnumerateDirectories(path));
+                    List<string> folderNames = new List<string>(Directory.EnumerateDirectories(path).OrderBy(n => n, StringComparer.Ordinal));
                     Console.WriteLine(folderNames);
 
                     if (folderNames != null)
@@ -167,7 +167,7 @@ namespace CALRORIX
                     List<string> monthfolderlist = new List<string>();
                     try
                     {
-                        List<string> folderNames = new List<string>(Directory.EnumerateDirectories(path));
+                        List<string> folderNames = new List<string>(Directory.EnumerateDirectories(path).OrderBy(n => n, StringComparer.Ordinal));
                         // Collect folder names
                         foreach (string folderName in folderNames)
                         {
@@ -186,7 +186,7 @@ namespace CALRORIX
                         List<string> dayfolderlist = new List<string>();
                         try
                         {
-                            List<string> folderNames = new List<string>(Directory.EnumerateDirectories(path));
+                            List<string> folderNames = new List<string>(Directory.EnumerateDirectories(path).OrderBy(n => n, StringComparer.Ordinal));
 
                             // Collect folder names
                             foreach (string folderName in folderNames)
@@ -207,7 +207,7 @@ namespace CALRORIX
                             List<string> filelist = new List<string>();
                             try
                             {
-                                List<string> fileNames = new List<string>(Directory.EnumerateFiles(path));
+                                List<string> fileNames = new List<string>(Directory.EnumerateFiles(path).OrderBy(n => n, StringComparer.Ordinal));
 
                                 // Process each file
                                 foreach (string fileName in fileNames)

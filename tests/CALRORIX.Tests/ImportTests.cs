@@ -147,6 +147,41 @@ namespace CALRORIX.Tests
             window.Close();
         }
 
+        [AvaloniaFact]
+        public void ImportReadsTheDaysAndFilesInNameOrder()
+        {
+            int pid = AddPatient("ORD-" + Guid.NewGuid().ToString("N"));
+            using (var db = new DataContext())
+            {
+                db.ImportTable.Add(new NewImportcsvs.ImportTab { PatientId = pid, ImportDate = "20-11-2026 11:00:00 PM" });
+                db.SaveChanges();
+            }
+            string card = WriteCard(Guid.NewGuid().ToString("N"));
+            Directory.Delete(Path.Combine(card, "DATALOG"), true);
+            foreach (string day in new[] { "20261211", "20261120", "20261210", "20261209" })
+            {
+                string folder = Path.Combine(card, "DATALOG", day[..4], day[4..6], day[6..]);
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "STR.csv"), day + "_220000,10.2,25.0,12.0,2.5,1.0,1.5,0.8,0.2,0.1,0.3,1.2,96.0,3.0,62,480.0,470.0,480.0,14");
+                File.WriteAllText(Path.Combine(folder, day + "_220000_EVE.csv"), "1,0,2,0");
+            }
+            D_MasterWindow.driveLetterCopy = card;
+            D_MasterWindow.areRequiredFilesPresent = true;
+            var profile = new D_PatientProfileUC();
+            profile.ReadPatientDetails(pid);
+            new Window { Content = profile }.Show();
+            Dialogs.Texts.Clear();
+
+            profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            WaitFor(() => Dialogs.Texts.Count > 0);
+
+            // The day of the earlier import is skipped; each later day keeps its STR row, in date order.
+            using var check = new DataContext();
+            int importId = check.ImportTable.Where(i => i.PatientId == pid).Max(i => i.ImportId);
+            Assert.Equal(new[] { "09-12-2026 10:00:00 PM", "10-12-2026 10:00:00 PM", "11-12-2026 10:00:00 PM" },
+                check.STRDaySumTable.Where(r => r.ImportId == importId).OrderBy(r => r.STRId).Select(r => r.DateTimeMarked));
+        }
+
         [AvaloniaTheory]
         [InlineData(false, true, "SD card is not inserted")]
         [InlineData(true, false, " Data will not be imported.")]
