@@ -87,7 +87,8 @@ namespace CALRORIX
                     SettingVal = dbContext.SettingsTable.ToList();
                     Console.WriteLine(SettingVal);
                     // Loads the whole table and takes the last matching row in returned order as
-                    // the patient's current settings. With no row the combos stay unselected.
+                    // the patient's current settings. With no row the mode list is filled and the
+                    // other combos stay unselected.
                     var lastValue = SettingVal.LastOrDefault(row => row.PatientId == targetPatientId);
 
                     Console.WriteLine(lastValue);
@@ -128,6 +129,10 @@ namespace CALRORIX
 
                         MaxRampCombo.SelectedItem = lastValue.MaxRamp;
 
+                    }
+                    else
+                    {
+                        getModeCombovalues();
                     }
 
 
@@ -439,9 +444,10 @@ namespace CALRORIX
                         RangeStart = minpress + 1;
                     }
 
-                    // 36 half steps from minpress + 1. For example, minpress 6.5 gives start 15,
-                    // so the list runs 7.5 to 25.0.
-                    var APAPMaxPressRange = Enumerable.Range((int)(RangeStart*2) ,36).Select(x => x * 0.5).ToList();
+                    // Half steps from minpress + 1 up to 25.0 (half step 50). For example, minpress
+                    // 6.5 gives start 15, so the list runs 7.5 to 25.0 in 36 items; a CPAP pressure
+                    // above 24.0 gives an empty list.
+                    var APAPMaxPressRange = Enumerable.Range((int)(RangeStart*2) ,Math.Max(0, 51 - (int)(RangeStart*2))).Select(x => x * 0.5).ToList();
                     MaxPressCombo.ItemsSource = APAPMaxPressRange;
 
                     //Children panel loading

@@ -14,9 +14,9 @@ namespace CALRORIX.Tests
     {
         /// <summary>
         /// A patient with the sample card's settings row `1,4.0,20.0,45,4.0,15,1,1,2,3,1,0,1,2`
-        /// stored as NewImportcsvs.importSettings stores it; the profile's Machine Config opens the screen.
+        /// stored as NewImportcsvs.importSettings stores it (none when not imported); the profile's Machine Config opens the screen.
         /// </summary>
-        private static (D_MasterWindow window, NewDeviceConfigUC device, ApapCpapModeUC child) OpenMachineConfig()
+        private static (D_MasterWindow window, NewDeviceConfigUC device, ApapCpapModeUC child) OpenMachineConfig(bool imported = true)
         {
             int pid;
             using (var db = new DataContext())
@@ -25,7 +25,7 @@ namespace CALRORIX.Tests
                 db.Patients.Add(patient);
                 db.SaveChanges();
                 pid = patient.Id;
-                db.SettingsTable.Add(new SettingsTable
+                if (imported) db.SettingsTable.Add(new SettingsTable
                 {
                     ImportId = 1, Mode = 1, MinPressure = 4.0f, MaxPressure = 20.0f, MaxRamp = 45, StartPressure = 4.0f,
                     RampTime = 15, SmartStart = 1, TubeDiameter = 1, EPR = 2, Humidity = 3, Preheat = 1, EZStart = 0,
@@ -89,6 +89,32 @@ namespace CALRORIX.Tests
             Assert.Equal(Steps(4.0, 24.0), Shown(device.MinPressCombo));
             Assert.Equal(Steps(5.0, 25.0), Shown(device.MaxPressCombo));
             Assert.True(device.MaxPressCombo.IsVisible);
+            window.Close();
+        }
+
+        [AvaloniaFact]
+        public void APatientWithNoImportChoosesAModeAndTheChildSettingsFill()
+        {
+            var (window, device, _) = OpenMachineConfig(imported: false);
+
+            Assert.Equal(new[] { "CPAP", "APAP" }, Shown(device.ModeCombo));
+            device.ModeCombo.SelectedItem = "CPAP";
+            device.MinPressCombo.SelectedItem = 10.0;
+            device.MaxRampCombo.SelectedItem = 30;
+            var child = (ApapCpapModeUC)device.ModePanel.Children.Single();
+            Assert.Equal(Steps(4.0, 9.0), Shown(child.StartPressureCombo));
+            Assert.Equal(Enumerable.Range(0, 7).Select(i => (i * 5).ToString()), Shown(child.Ramptimecombo));
+            Assert.Equal(new[] { "Full Face", "Nasal", "Nasal Pillows" }, Shown(child.MaskTypeCombo));
+            window.Close();
+        }
+
+        [AvaloniaFact]
+        public void TheApapMaxPressureListEndsAt25ForAnotherMinimum()
+        {
+            var (window, device, _) = OpenMachineConfig();
+
+            device.MinPressCombo.SelectedItem = 10.0;
+            Assert.Equal(Steps(11.0, 25.0), Shown(device.MaxPressCombo));
             window.Close();
         }
 
