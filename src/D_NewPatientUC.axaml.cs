@@ -261,9 +261,8 @@ namespace CALRORIX
                 else
                 {
                      if (string.IsNullOrWhiteSpace(lastname)) 
-                    { var mainWindow = new Window();
-                            mainWindow.IsVisible=false;
-                            await ShowPopupMessages(mainWindow, "Please enter the Last Name", true);
+                    {
+                            await ShowPopupMessages((Window)VisualRoot, "Please enter the Last Name", true);
                            
                            return;
                     }
@@ -271,9 +270,8 @@ namespace CALRORIX
 
                 lastname=LastnameText.Text;
                      if (string.IsNullOrWhiteSpace(lastname)) 
-                    { var mainWindow = new Window();
-                            mainWindow.IsVisible=false;
-                            await ShowPopupMessages(mainWindow, "Please enter the Last Name", true);
+                    {
+                            await ShowPopupMessages((Window)VisualRoot, "Please enter the Last Name", true);
                            
                            return;
                     }
@@ -1546,7 +1544,7 @@ string lastName = LastnameText.Text?.Trim();
                 
 
 
-                    context.Patients.Add(new Patient {
+                    var added=context.Patients.Add(new Patient {
                         Title=(title).ToString(), 
                         FirstName= firstname,
                         LastName=lastname,
@@ -1572,6 +1570,7 @@ string lastName = LastnameText.Text?.Trim();
                         isSelected=checkselected
                     });
                     context.SaveChanges();
+                    SetPatientId(added.Entity.Id);
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("New record added", "Confirmation");
@@ -1606,8 +1605,8 @@ public void newimport()
         
         
          NewImportcsvs GetNewData= new NewImportcsvs();
-        // pId is whatever SetPatientId last stored, 0 until then; it is not taken from the record
-        // newsave adds.
+        // pId is the Id of the record newsave has just added (it calls SetPatientId after
+        // SaveChanges); it is still 0 when a check stopped the save.
         GetNewData.GetFolderNames(pId);
 
     }
@@ -1763,7 +1762,7 @@ public void newimport()
                 BmiText.Text = "";
             }
 
-            if( patientData.Dob!=null)
+            if(!string.IsNullOrEmpty(patientData.Dob))
             {string serverDateStr =patientData.Dob+",0,0,0," ;
         string littleEndianPatternStr = "dd-MM-yyyy,H,m,s,";
 

@@ -33,7 +33,7 @@ namespace CALRORIX
 
         public void Insert_value_toCombobox()
         {
-            var defaultgrp = "Default";
+            var defaultgrp = "General";
             using (var context = new DataContext())
             {
                 // ToList loads the groups before the context is disposed.
@@ -41,7 +41,7 @@ namespace CALRORIX
             }
               
             var groupname = GroupNames.Select(p => p.GroupName).ToList();
-            // "Default" sits first and is offered even when the table has no groups.
+            // "General" sits first and is offered even when the table has no groups.
             groupname.Insert(0, defaultgrp);
 
             GroupComboBox.ItemsSource = groupname;

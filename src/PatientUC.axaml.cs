@@ -690,6 +690,10 @@ namespace CALRORIX
             MyDataGrid.ItemsSource = GetPage(_currentPage);
             pageNumberLBL.Content = "Page 1/" + this.totalPage.ToString();
             CheckGridEmpty(DatabasePatients);
+            // A fresh list has no ticked rows.
+            num = 0;
+            SelectedCountTxt.Content = num;
+            chkSelectAll.IsChecked = false;
         }
 
         public List<Patient> GetPatientsForGroup(DataContext context, string groupName)

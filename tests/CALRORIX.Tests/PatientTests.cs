@@ -27,10 +27,10 @@ namespace CALRORIX.Tests
             c.SaveChanges();
         }
 
-        internal static Patient Store(string group)
+        internal static Patient Store(string group, string dob = "01-01-1990")
         {
             string pid = Unique("T");
-            var p = new Patient { FirstName = "Ann", LastName = "Lee", PatientId = pid, GroupName = group, Gender = "Female", Dob = "01-01-1990", City = "Chennai", Age = 36, Weight = 60, PatientImage = "Photos/" + pid + ".jpg" };
+            var p = new Patient { FirstName = "Ann", LastName = "Lee", PatientId = pid, GroupName = group, Gender = "Female", Dob = dob, City = "Chennai", Age = 36, Weight = 60, PatientImage = "Photos/" + pid + ".jpg" };
             using (var c = new DataContext()) { c.Patients.Add(p); c.SaveChanges(); }
             Directory.CreateDirectory("Photos");
             File.Copy("BELBENEX/uppicture.jpg", p.PatientImage, true);
@@ -73,6 +73,17 @@ namespace CALRORIX.Tests
             (form.AddressText.Text, form.PostcodeText.Text, form.EmailText.Text) = ("12 Main Road", "600001", pid + "@example.com");
             (form.Phone1Text.Text, form.Phone2Text.Text) = (phone1, phone2);
             return form;
+        }
+
+        // The profile a double tap opens (PatientProfileUC), and the form its Edit opens.
+        private static NewPatientUC EditInProfile(D_MasterWindow window, int id)
+        {
+            var profile = new PatientProfileUC();
+            profile.ReadPatientDetails(id);
+            window.panel1.Children.Add(profile);
+            Dialogs.Pump();
+            Dialogs.Click(Dialogs.Find(profile, "Edit"));
+            return window.panel1.Children.OfType<NewPatientUC>().Single();
         }
 
         private static string Phone() => "9" + (++seq).ToString().PadLeft(9, '0');
@@ -202,6 +213,97 @@ namespace CALRORIX.Tests
             Assert.Equal(new[] { "Do you confirm to delete ?" }, Dialogs.Texts);
             Assert.Equal(new[] { stored[1].PatientId }, Ids(group));
             Assert.Equal((false, true), (File.Exists(stored[0].PatientImage), File.Exists(stored[1].PatientImage)));
+        }
+
+        [AvaloniaFact]
+        public void EditOfAPatientWithoutADobKeepsItsDetails()
+        {
+            Dialogs.Start();
+            var stored = Store(Unique("G"), "");
+            var (window, list) = ShowList(stored.GroupName);
+            Assert.Equal("Chennai", EditInProfile(window, stored.Id).CityText.Text);
+
+            Dialogs.Click(Dialogs.Find(list, "Edit", stored.PatientId));
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+            form.WeightText.Text = "65";
+            Dialogs.Click(form.SaveButton);
+
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.Id == stored.Id);
+            Assert.Equal(("Chennai", 65f, stored.PatientImage), (p.City, p.Weight, p.PatientImage));
+        }
+
+        [AvaloniaFact]
+        public void LeavingAnEmptyLastNameShowsItsMessage()
+        {
+            Dialogs.Start();
+            var (window, list) = ShowList(Unique("G"));
+            Dialogs.Click(Dialogs.Find(list, "Add Patient"));
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+
+            form.LastnameText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            Dialogs.Pump();
+
+            Assert.Equal(new[] { "Please enter the Last Name" }, Dialogs.Texts);
+        }
+
+        [AvaloniaFact]
+        public void SaveAndImportFilesTheImportUnderTheNewPatient()
+        {
+            Dialogs.Start();
+            string group = Unique("G"), pid = Unique("S");
+            D_MasterWindow.driveLetterCopy = ImportTests.WriteCard(pid);
+            D_MasterWindow.areRequiredFilesPresent = true;
+            var form = OpenFilledForm(group, pid, Phone(), Phone(), "72");
+            form.GroupCombo.SelectedItem = group;
+
+            Dialogs.Click(Dialogs.Find(form, "Save & Import"));
+            ImportTests.WaitFor(() => Dialogs.Texts.Contains("Data Import has been completed successfully"));
+
+            using var c = new DataContext();
+            int id = c.Patients.Single(p => p.PatientId == pid).Id;
+            Assert.Single(c.ImportTable.Where(i => i.PatientId == id));
+        }
+
+        [AvaloniaFact]
+        public void ChangeGroupAndEditOfferTheGeneralGroupFirst()
+        {
+            Dialogs.Start();
+            var stored = Store(Unique("G"));
+            var (window, list) = ShowList(stored.GroupName);
+            list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Single(b => b.DataContext is Patient).IsChecked = true;
+
+            Dialogs.Click(list.MultigroupBtn);
+            var popup = Dialogs.Opened.OfType<MultigroupPopup>().Single();
+            popup.GroupComboBox.SelectedIndex = 0;
+            Dialogs.Click(Dialogs.Find(popup, "OK"));
+            var shown = window.panel1.Children.OfType<PatientUC>().Last();
+            shown.GroupViewCombo.SelectedIndex = 0;
+            Dialogs.Pump();
+
+            Assert.Contains(shown.DatabasePatients, p => p.Id == stored.Id);
+            Assert.Equal("General", EditInProfile(window, stored.Id).GroupCombo.SelectedItem);
+        }
+
+        [AvaloniaFact]
+        public void GroupViewChangeClearsTheTicks()
+        {
+            Dialogs.Start();
+            string group = Unique("G");
+            Store(group);
+            Store(group);
+            var (_, list) = ShowList(group);
+            foreach (var box in list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Where(b => b.DataContext is Patient))
+            {
+                box.IsChecked = true;
+                box.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            }
+            Assert.Equal((2, true), ((int)list.SelectedCountTxt.Content, list.chkSelectAll.IsChecked == true));
+
+            list.GroupViewCombo.SelectedIndex = 0;
+            Dialogs.Pump();
+
+            Assert.Equal((0, false), ((int)list.SelectedCountTxt.Content, list.chkSelectAll.IsChecked == true));
         }
     }
 }
