@@ -612,7 +612,7 @@ namespace CALRORIX
                 Control currentControl = (Control)sender;
                 var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 var splitpanel = window.FindControl<Panel>("panel1"); 
-                var PatientsUC = new NewPatientUC();
+                var PatientsUC = new D_NewPatientUC();
                 // patientData is null after a failed lookup, and this line then throws into the
                 // catch.
                 PatientsUC.PatientDetailsForEdit(patientData.PatientId);

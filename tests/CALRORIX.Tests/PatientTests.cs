@@ -76,14 +76,14 @@ namespace CALRORIX.Tests
         }
 
         // The profile a double tap opens (PatientProfileUC), and the form its Edit opens.
-        private static NewPatientUC EditInProfile(D_MasterWindow window, int id)
+        private static D_NewPatientUC EditInProfile(D_MasterWindow window, int id)
         {
             var profile = new PatientProfileUC();
             profile.ReadPatientDetails(id);
             window.panel1.Children.Add(profile);
             Dialogs.Pump();
             Dialogs.Click(Dialogs.Find(profile, "Edit"));
-            return window.panel1.Children.OfType<NewPatientUC>().Single();
+            return window.panel1.Children.OfType<D_NewPatientUC>().Single();
         }
 
         private static string Phone() => "9" + (++seq).ToString().PadLeft(9, '0');
@@ -224,7 +224,7 @@ namespace CALRORIX.Tests
             Assert.Equal("Chennai", EditInProfile(window, stored.Id).CityText.Text);
 
             Dialogs.Click(Dialogs.Find(list, "Edit", stored.PatientId));
-            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Last();
             form.WeightText.Text = "65";
             Dialogs.Click(form.SaveButton);
 
