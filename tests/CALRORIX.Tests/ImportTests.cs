@@ -61,6 +61,20 @@ namespace CALRORIX.Tests
             Dispatcher.UIThread.RunJobs();
         }
 
+        // The patient's D_ profile, with the card as D_MasterWindow left it; its Import Data, until a message shows.
+        private static void ImportInProfile(int pid, string card, bool present)
+        {
+            D_MasterWindow.driveLetterCopy = card;
+            D_MasterWindow.areRequiredFilesPresent = present;
+            var profile = new D_PatientProfileUC();
+            profile.ReadPatientDetails(pid);
+            new Window { Content = profile }.Show();
+            Dialogs.Texts.Clear();
+
+            profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            WaitFor(() => Dialogs.Texts.Count > 0);
+        }
+
         const string Valid = "#SRN CX123456,#PRN CALRORIX,#PCN PCB00042,#MDN MDL00001";
 
         [AvaloniaTheory]
@@ -165,15 +179,7 @@ namespace CALRORIX.Tests
                 File.WriteAllText(Path.Combine(folder, "STR.csv"), day + "_220000,10.2,25.0,12.0,2.5,1.0,1.5,0.8,0.2,0.1,0.3,1.2,96.0,3.0,62,480.0,470.0,480.0,14");
                 File.WriteAllText(Path.Combine(folder, day + "_220000_EVE.csv"), "1,0,2,0");
             }
-            D_MasterWindow.driveLetterCopy = card;
-            D_MasterWindow.areRequiredFilesPresent = true;
-            var profile = new D_PatientProfileUC();
-            profile.ReadPatientDetails(pid);
-            new Window { Content = profile }.Show();
-            Dialogs.Texts.Clear();
-
-            profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            WaitFor(() => Dialogs.Texts.Count > 0);
+            ImportInProfile(pid, card, true);
 
             // The day of the earlier import is skipped; each later day keeps its STR row, in date order.
             using var check = new DataContext();
@@ -188,15 +194,7 @@ namespace CALRORIX.Tests
         public void ImportStopsWithoutACheckedCard(bool inserted, bool present, string expected)
         {
             int pid = AddPatient("STOP-" + Guid.NewGuid().ToString("N"));
-            D_MasterWindow.driveLetterCopy = inserted ? WriteCard(Guid.NewGuid().ToString("N")) : null;
-            D_MasterWindow.areRequiredFilesPresent = present;
-            var profile = new D_PatientProfileUC();
-            profile.ReadPatientDetails(pid);
-            new Window { Content = profile }.Show();
-            Dialogs.Texts.Clear();
-
-            profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-            WaitFor(() => Dialogs.Texts.Count > 0);
+            ImportInProfile(pid, inserted ? WriteCard(Guid.NewGuid().ToString("N")) : null, present);
 
             Assert.Equal(new[] { expected }, Dialogs.Texts);
             using var db = new DataContext();
