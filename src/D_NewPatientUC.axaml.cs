@@ -1367,6 +1367,20 @@ string lastName = LastnameText.Text?.Trim();
             string.IsNullOrWhiteSpace(PatientidText.Text) || string.IsNullOrWhiteSpace(AgeText.Text) ||
             !(MaleRadio.IsChecked == true || FemaleRadio.IsChecked == true || OtherRadio.IsChecked == true)))
         {
+                    float weight = 0;
+                    if(!string.IsNullOrWhiteSpace(WeightText.Text))
+                    {
+                        float.TryParse(WeightText.Text.Replace("kg", "").Trim(), out weight);
+                    }
+                    // Unlike createPatient, this check also sees 0, so a blank or unparseable
+                    // weight blocks saving here.
+                    if(weight< 30)
+                    {var mainWindow = new Window();
+                    mainWindow.IsVisible=true;
+                       await ShowPopupMessage("Weight should be at least 30 kg", "Warning");
+                        return;
+
+                    }
             string sourcePath;
             if(selectedF==null)
             {
@@ -1466,20 +1480,6 @@ string lastName = LastnameText.Text?.Trim();
                     else
                     {
                         height=0;
-                    }
-                    float weight = 0;
-                    if(!string.IsNullOrWhiteSpace(WeightText.Text))
-                    {
-                        float.TryParse(WeightText.Text.Replace("kg", "").Trim(), out weight);
-                    }
-                    // Unlike createPatient, this check also sees 0, so a blank or unparseable
-                    // weight blocks saving here.
-                    if(weight< 30)
-                    {var mainWindow = new Window();
-                    mainWindow.IsVisible=true;
-                       await ShowPopupMessage("Weight should be at least 30 kg", "Warning");
-                        return;
-
                     }
                     float bmi = 0;
                     if(HeightText.Text!=null && WeightText.Text!=null)
@@ -1606,7 +1606,7 @@ public void newimport()
         
          NewImportcsvs GetNewData= new NewImportcsvs();
         // pId is the Id of the record newsave has just added (it calls SetPatientId after
-        // SaveChanges); it is still 0 when a check stopped the save.
+        // SaveChanges).
         GetNewData.GetFolderNames(pId);
 
     }
@@ -1617,12 +1617,13 @@ public void newimport()
 }
     /// <summary>
     /// newsave is not awaited. When every check passes, its lookups, file copy and SaveChanges all
-    /// run before its first await, so the record exists by the time newimport starts. When a check
-    /// shows a popup instead, newimport still runs right away.
+    /// run before its first await, so pId is set by the time it returns. When a check stops the
+    /// save, pId stays 0 and nothing is imported.
     /// </summary>
     private void SaveimportButton_Click(object sender, RoutedEventArgs e)
         {   
             newsave(); //This is to save the Patient Details
+            if (pId != 0)
             newimport();// This is to import the csvs to the immediately created patients
 
         }

@@ -248,15 +248,23 @@ namespace CALRORIX.Tests
         }
 
         [AvaloniaFact]
-        public void SaveAndImportFilesTheImportUnderTheNewPatient()
+        public void SaveAndImportImportsNothingWhenACheckStopsTheSaveThenFilesItUnderTheNewPatient()
         {
             Dialogs.Start();
             string group = Unique("G"), pid = Unique("S");
             D_MasterWindow.driveLetterCopy = ImportTests.WriteCard(pid);
             D_MasterWindow.areRequiredFilesPresent = true;
-            var form = OpenFilledForm(group, pid, Phone(), Phone(), "72");
+            var form = OpenFilledForm(group, pid, Phone(), Phone(), "20");
             form.GroupCombo.SelectedItem = group;
+            int imports = new DataContext().ImportTable.Count();
 
+            Dialogs.Click(Dialogs.Find(form, "Save & Import"));
+            ImportTests.WaitFor(() => Dialogs.Texts.Contains("Weight should be at least 30 kg"));
+            Dialogs.Pump();
+            Assert.Equal(imports, new DataContext().ImportTable.Count());
+
+            form.WeightText.Text = "65";
+            form.WeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
             Dialogs.Click(Dialogs.Find(form, "Save & Import"));
             ImportTests.WaitFor(() => Dialogs.Texts.Contains("Data Import has been completed successfully"));
 
