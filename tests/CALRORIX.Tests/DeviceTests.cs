@@ -14,7 +14,7 @@ namespace CALRORIX.Tests
     {
         /// <summary>
         /// A patient with the sample card's settings row `1,4.0,20.0,45,4.0,15,1,1,2,3,1,0,1,2`
-        /// stored as NewImportcsvs.importSettings stores it (none when not imported); the profile's Machine Config opens the screen.
+        /// stored as NewImportcsvs.importSettings stores it, under ImportId 0 so that no real import shares it (none when not imported); the profile's Machine Config opens the screen.
         /// </summary>
         private static (D_MasterWindow window, NewDeviceConfigUC device, ApapCpapModeUC child) OpenMachineConfig(bool imported = true)
         {
@@ -27,7 +27,7 @@ namespace CALRORIX.Tests
                 pid = patient.Id;
                 if (imported) db.SettingsTable.Add(new SettingsTable
                 {
-                    ImportId = 1, Mode = 1, MinPressure = 4.0f, MaxPressure = 20.0f, MaxRamp = 45, StartPressure = 4.0f,
+                    ImportId = 0, Mode = 1, MinPressure = 4.0f, MaxPressure = 20.0f, MaxRamp = 45, StartPressure = 4.0f,
                     RampTime = 15, SmartStart = 1, TubeDiameter = 1, EPR = 2, Humidity = 3, Preheat = 1, EZStart = 0,
                     SenseAwake = 1, MaskType = 2, WriteDate = "15-01-2024 10:00:00 PM", PatientId = pid, WriteType = "Import"
                 });
