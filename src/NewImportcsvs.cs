@@ -84,11 +84,10 @@ namespace CALRORIX
 
 
 
-                        // Day first, 12-hour clock with the current culture's AM/PM marker:
-                        // 14:07:09 is written as 02:07:09 with the PM marker. This exact text is
-                        // later matched to find the new row, and is stamped as WriteDate on
-                        // settings and identification rows.
-                        string formattedDate = dt.ToString("dd-MM-yyyy hh:mm:ss tt");
+                        // Day first, 12-hour clock with the invariant AM/PM marker: 14:07:09 is
+                        // written as 02:07:09 PM. This exact text is later matched to find the new
+                        // row, and is stamped as WriteDate on settings and identification rows.
+                        string formattedDate = dt.ToString("dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
 
 
                         CurrentDate = formattedDate;
@@ -261,6 +260,7 @@ namespace CALRORIX
                         var mainWindow = new Window();
                         mainWindow.IsVisible = true;
                         await MessageBox.Show(mainWindow, "Data Import has been completed successfully", "Data Import", MessageBox.MessageBoxButtons.Ok);
+                        mainWindow.Close();
                     }
                     else
                         await MessageBox.Show(null, " Data will not be imported.", "Error", MessageBox.MessageBoxButtons.Ok);
@@ -481,11 +481,10 @@ namespace CALRORIX
                         var time = collection[1];
                         var filenameString = collection[2];
 
-                        // dateprocess and timeprocess return "" on a bad part. DateTime.Parse("")
-                        // then throws, and the catch below skips only this file. The date part
-                        // goes yyyyMMdd to dd-MM-yyyy text and is parsed back under the current
-                        // culture.
-                        var datedateTime = DateTime.Parse(dateprocess(date));
+                        // dateprocess and timeprocess return "" on a bad part. Parsing "" then
+                        // throws, and the catch below skips only this file. The date part goes
+                        // yyyyMMdd to dd-MM-yyyy text and is parsed back in that exact form.
+                        var datedateTime = DateTime.ParseExact(dateprocess(date), "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture);
                         var timedateTime = DateTime.Parse(timeprocess(time));
 
 
@@ -503,10 +502,10 @@ namespace CALRORIX
 
                         strdate = newDateTime;
 
-                        // The "" test comes first so DateTime.Parse never sees an empty string on
-                        // a first import. Only files strictly newer than the last import go on; a
+                        // The "" test comes first so ParseExact never sees an empty string on a
+                        // first import. Only files strictly newer than the last import go on; a
                         // file stamped exactly at that time is skipped.
-                        if (lastSessionMarked == "" || DateTime.Parse(lastSessionMarked) < strdate)
+                        if (lastSessionMarked == "" || DateTime.ParseExact(lastSessionMarked, "dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture) < strdate)
                         {
                             filenameswitch(filenameString, newDateTime, passedpath, filename);
 
@@ -517,7 +516,7 @@ namespace CALRORIX
                     {
 
                         // Second format
-                        if (lastSessionMarked == "" || DateTime.Parse(lastSessionMarked) < strdate)
+                        if (lastSessionMarked == "" || DateTime.ParseExact(lastSessionMarked, "dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture) < strdate)
                         {
                             filenameswitch(filename, strdate, passedpath, "");
 
@@ -657,11 +656,13 @@ namespace CALRORIX
                 using (var context = new DataContext())
                 {
 
-                    // Orders by the stored ImportDate text, not by a parsed date. The catch
-                    // returns "", so a database error makes every file count as new.
+                    // Orders by the parsed ImportDate, as its day-first text does not sort by
+                    // date. The catch returns "", so a database error makes every file count as
+                    // new.
                     var temp = context.ImportTable
                                   .Where(r => r.PatientId == patientId)
-                                  .OrderByDescending(r => r.ImportDate)
+                                  .AsEnumerable()
+                                  .OrderByDescending(r => DateTime.ParseExact(r.ImportDate, "dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture))
                                   .FirstOrDefault();
 
                     if (temp != null)

@@ -69,8 +69,8 @@ namespace CALRORIX
                                 if (record != null)
                                 {
                                     // The format dd-MM-yyyy hh:mm:ss tt uses a 12-hour clock, so
-                                    // 14:05:09 is stored as 02:05:09 PM. No provider is passed, so
-                                    // the designator comes from the current culture.
+                                    // 14:05:09 is stored as 02:05:09 PM, with the invariant AM/PM
+                                    // designator whatever the current culture.
                                     using (var context = new DataContext())
                                     {
                                         bool setflag = true;
@@ -81,7 +81,7 @@ namespace CALRORIX
                                             FlowRate = record.FlowRate,
                                             HighResMaskp = record.HighResMaskp,
                                             RespEvent = record.RespEvent,
-                                            DateTimeMarked = strdate.ToString("dd-MM-yyyy hh:mm:ss tt"),
+                                            DateTimeMarked = strdate.ToString("dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture),
                                             ImportId = latestimportid,
                                         });
                                         // Save the changes
@@ -168,7 +168,7 @@ namespace CALRORIX
                                             Apnea = record.Apnea,
                                             OA = record.OA,
                                             CA = record.CA,
-                                            DateTimeMarked = strdate.ToString("dd-MM-yyyy hh:mm:ss tt"),
+                                            DateTimeMarked = strdate.ToString("dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture),
                                             ImportId = latestimportid,
                                         });
                                         // Save the changes
@@ -251,14 +251,14 @@ namespace CALRORIX
 
                                 // Overwrites the raw field so the copy below stores the
                                 // reformatted text.
-                                record.StartTime = starttime.ToString("dd-MM-yyyy hh:mm:ss tt");
+                                record.StartTime = starttime.ToString("dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
 
                                 // A field without an underscore becomes the current time rather
                                 // than an error.
                                 DateTime endtime = stringprocess(record.EndTime);
                                 Console.WriteLine(endtime.ToString());
 
-                                record.EndTime = endtime.ToString("dd-MM-yyyy hh:mm:ss tt");
+                                record.EndTime = endtime.ToString("dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
 
                                 Console.WriteLine(record);
 
@@ -287,7 +287,7 @@ namespace CALRORIX
                                             StartTime = record.StartTime,
                                             EndTime = record.EndTime,
                                             SleepDuration = record.SleepDuration,
-                                            DateTimeMarked = strdate.ToString("dd-MM-yyyy hh:mm:ss tt"),
+                                            DateTimeMarked = strdate.ToString("dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture),
                                             ImportId = latestimportid,
                                         });
                                         // Save the changes
@@ -371,7 +371,7 @@ namespace CALRORIX
                                 DateTime recordtime = stringprocess(record.DateTimeMarked);
                                 Console.WriteLine(recordtime.ToString());
 
-                                record.DateTimeMarked = recordtime.ToString("dd-MM-yyyy hh:mm:ss tt");
+                                record.DateTimeMarked = recordtime.ToString("dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
 
                                 Console.WriteLine(record);
 
@@ -451,9 +451,9 @@ namespace CALRORIX
 
                 // Merge the date part and the time part into DateTime format
                 NewImportcsvs dt = new();
-                // DateTime.Parse follows the current culture; text it cannot read throws to the
-                // caller, which ends that file's row loop.
-                DateTime dateques = DateTime.Parse(dt.dateprocess(firstPart));
+                // The date text is parsed in the dd-MM-yyyy form dateprocess writes; text it
+                // cannot read throws to the caller, which ends that file's row loop.
+                DateTime dateques = DateTime.ParseExact(dt.dateprocess(firstPart), "dd-MM-yyyy", CultureInfo.InvariantCulture);
                 DateTime timeques = DateTime.Parse(dt.timeprocess(secondPart));
 
                 // The date comes from the first part and the hour, minute and second from the

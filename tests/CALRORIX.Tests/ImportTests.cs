@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -62,7 +63,7 @@ namespace CALRORIX.Tests
         }
 
         // The patient's D_ profile, with the card as D_MasterWindow left it; its Import Data, until a message shows.
-        private static void ImportInProfile(int pid, string card, bool present)
+        private static D_PatientProfileUC ImportInProfile(int pid, string card, bool present)
         {
             D_MasterWindow.driveLetterCopy = card;
             D_MasterWindow.areRequiredFilesPresent = present;
@@ -73,6 +74,7 @@ namespace CALRORIX.Tests
 
             profile.ImportDataBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             WaitFor(() => Dialogs.Texts.Count > 0);
+            return profile;
         }
 
         const string Valid = "#SRN CX123456,#PRN CALRORIX,#PCN PCB00042,#MDN MDL00001";
@@ -186,6 +188,93 @@ namespace CALRORIX.Tests
             int importId = check.ImportTable.Where(i => i.PatientId == pid).Max(i => i.ImportId);
             Assert.Equal(new[] { "09-12-2026 10:00:00 PM", "10-12-2026 10:00:00 PM", "11-12-2026 10:00:00 PM" },
                 check.STRDaySumTable.Where(r => r.ImportId == importId).OrderBy(r => r.STRId).Select(r => r.DateTimeMarked));
+        }
+
+        /// <summary>A card whose DATALOG holds, for each yyyyMMdd_HHmmss stamp, an EVE file and a STR day row.</summary>
+        private static string CardWithStamps(params string[] stamps)
+        {
+            string card = WriteCard(Guid.NewGuid().ToString("N"));
+            Directory.Delete(Path.Combine(card, "DATALOG"), true);
+            foreach (string stamp in stamps)
+            {
+                string folder = Path.Combine(card, "DATALOG", stamp[..4], stamp[4..6], stamp[6..8]);
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, stamp + "_EVE.csv"), "1,0,2,0");
+                File.WriteAllText(Path.Combine(folder, "STR.csv"), stamp + ",10.2,25.0,12.0,2.5,1.0,1.5,0.8,0.2,0.1,0.3,1.2,96.0,3.0,62,480.0,470.0,480.0,14");
+            }
+            return card;
+        }
+
+        private static int PatientWithImports(string name, params string[] importDates)
+        {
+            int pid = AddPatient(name + "-" + Guid.NewGuid().ToString("N"));
+            using var db = new DataContext();
+            foreach (string date in importDates)
+            {
+                db.ImportTable.Add(new NewImportcsvs.ImportTab { PatientId = pid, ImportDate = date });
+            }
+            db.SaveChanges();
+            return pid;
+        }
+
+        [AvaloniaTheory]
+        [InlineData("20-11-2026 11:00:00 PM", "03-12-2026 09:00:00 AM", "20261125_220000", "20261209_220000", "09-12-2026 10:00:00 PM")]
+        [InlineData("05-12-2026 11:00:00 AM", "05-12-2026 01:00:00 PM", "20261205_120000", "20261206_150000", "06-12-2026 03:00:00 PM")]
+        public void ImportSkipsWhatTheLatestImportHolds(string older, string newer, string between, string after, string expected)
+        {
+            int pid = PatientWithImports("LAST", older, newer);
+            Dialogs.Opened.Clear();
+
+            ImportInProfile(pid, CardWithStamps(between, after), true);
+
+            using var db = new DataContext();
+            int importId = db.ImportTable.Where(i => i.PatientId == pid).Max(i => i.ImportId);
+            Assert.Equal(new[] { expected }, db.EVETable.Where(e => e.ImportId == importId).Select(e => e.DateTimeMarked));
+            // The blank window that owned the success box is closed with it.
+            var blank = Dialogs.Opened.Single(w => w.GetType() == typeof(Window) && w.Content == null);
+            WaitFor(() => !blank.IsVisible);
+            Assert.False(blank.IsVisible);
+        }
+
+        [AvaloniaTheory]
+        [InlineData("en-US")]
+        [InlineData("")]
+        public void ImportUnderAnotherCultureKeepsDayFirstDates(string name)
+        {
+            int pid = PatientWithImports("CUL", "20-11-2026 11:00:00 PM");
+            using (var before = new DataContext())
+            {
+                before.STRDaySumTable.Add(new SDCSVsRead.STR { DateTimeMarked = "20-11-2026 10:00:00 PM", ImportId = before.ImportTable.Single(i => i.PatientId == pid).ImportId });
+                before.SaveChanges();
+            }
+            string card = CardWithStamps("20261120_220000", "20261209_220000", "20261211_143000");
+            var culture = CultureInfo.CurrentCulture;
+            var other = (CultureInfo)(name == "" ? culture : new CultureInfo(name)).Clone();
+            if (name == "")
+            {
+                // The program's own culture without AM/PM designators, as some cultures have.
+                other.DateTimeFormat.AMDesignator = other.DateTimeFormat.PMDesignator = "";
+            }
+            CultureInfo.CurrentCulture = other;
+            D_PatientProfileUC profile;
+            try
+            {
+                profile = ImportInProfile(pid, card, true);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            using var db = new DataContext();
+            var import = db.ImportTable.Where(i => i.PatientId == pid).OrderByDescending(i => i.ImportId).First();
+            Assert.Matches(@"^\d\d-\d\d-\d{4} \d\d:\d\d:\d\d [AP]M$", import.ImportDate);
+            Assert.Equal(import.ImportDate, db.SettingsTable.Single(s => s.ImportId == import.ImportId).WriteDate);
+            string[] expected = { "09-12-2026 10:00:00 PM", "11-12-2026 02:30:00 PM" };
+            Assert.Equal(expected, db.EVETable.Where(e => e.ImportId == import.ImportId).OrderBy(e => e.EVEId).Select(e => e.DateTimeMarked));
+            Assert.Equal(expected, db.STRDaySumTable.Where(r => r.ImportId == import.ImportId).OrderBy(r => r.STRId).Select(r => r.DateTimeMarked));
+            // The profile's history, reloaded under that culture, lists both imports.
+            Assert.Equal(2, profile.MyHistoryDataGrid.ItemsSource.Cast<object>().Count());
         }
 
         [AvaloniaTheory]
