@@ -124,11 +124,12 @@ namespace CALRORIX
         }
 
         /// <summary>
-        /// Callers cannot await this method. Every exception is caught here and only printed, so
-        /// the success box appears only when nothing threw.
+        /// Callers cannot await this method. Every exception is caught here and only printed; a
+        /// day or month folder that failed turns the success box into an error box.
         /// </summary>
         public async void traversefolder(List<string> newymfolderlist, List<string> newfilelist)
         {
+            bool importFailed = false;
             try
             {
                 string filePath = Path.Combine(desktopPath, "SD Card", "SD Card", "Datalog");
@@ -151,124 +152,135 @@ namespace CALRORIX
                         // first, so the rows read from its files can carry that row's ImportId.
                         foreach (string newdayfolderName in newdayfolderlist)
                         {
-                            if (newdayfolderName != null)
+                            // A failure in one day folder skips only the rest of that folder: the
+                            // next day folder is still read, and the run does not report success.
+                            try
                             {
-                                DateTime dt = DateTime.Now;
-                                // Local time as text. Settings, Identification and Review rows
-                                // reuse this field after the loop, so they carry the stamp of the
-                                // last day folder handled.
-                                CurrentDate = dt.ToString();
-                                string Folderpath = newdayfolderName;
-
-                                using (var context = new DataContext())
+                                if (newdayfolderName != null)
                                 {
-                                    if (CurrentDate != null)
-                                    {
-                                        context.ImportDetails.Add(new ImportDetails { CurrentDate = CurrentDate, PatientId = patientId, Folderpath = Folderpath});
-                                        context.SaveChanges();
-                                    }
-                                }
+                                    DateTime dt = DateTime.Now;
+                                    // Local time as text. Settings, Identification and Review rows
+                                    // reuse this field after the loop, so they carry the stamp of the
+                                    // last day folder handled.
+                                    CurrentDate = dt.ToString();
+                                    string Folderpath = newdayfolderName;
 
-                                using(var context = new DataContext())
-                                {
-                                    List<ImportDetails> dbimport = context.ImportDetails.ToList();
-
-                                    if (dbimport != null)
+                                    using (var context = new DataContext())
                                     {
-                                        foreach (var imp in dbimport)
+                                        if (CurrentDate != null)
                                         {
-                                            if (imp.PatientId == patientId)
+                                            context.ImportDetails.Add(new ImportDetails { CurrentDate = CurrentDate, PatientId = patientId, Folderpath = Folderpath});
+                                            context.SaveChanges();
+                                        }
+                                    }
+
+                                    using(var context = new DataContext())
+                                    {
+                                        List<ImportDetails> dbimport = context.ImportDetails.ToList();
+
+                                        if (dbimport != null)
+                                        {
+                                            foreach (var imp in dbimport)
                                             {
-                                                // The highest ImportId for this patient is taken as
-                                                // the row added just above.
-                                                var impDetails = context.ImportDetails.Where(r => r.PatientId == patientId).OrderByDescending(r => r.ImportId).FirstOrDefault();
-                                                
-                                                if (impDetails != null)
+                                                if (imp.PatientId == patientId)
                                                 {
-                                                    latestImportId = impDetails.ImportId;
-                                                    Console.WriteLine(latestImportId);
-                                                }
+                                                    // The highest ImportId for this patient is taken as
+                                                    // the row added just above.
+                                                    var impDetails = context.ImportDetails.Where(r => r.PatientId == patientId).OrderByDescending(r => r.ImportId).FirstOrDefault();
+                                                
+                                                    if (impDetails != null)
+                                                    {
+                                                        latestImportId = impDetails.ImportId;
+                                                        Console.WriteLine(latestImportId);
+                                                    }
                                                     
+                                                }
                                             }
                                         }
                                     }
                                 }
+
+                                //DataFile
+                                foreach (string newfilename in newfilelist)
+                                {
+                                    // Names must match exactly, case included; any other file in the
+                                    // list is ignored.
+                                    if (newfilename == "COMP.csv")
+                                    {
+                                        string newfilePath = newdayfolderName + "/" + newfilename;
+                                        List<Compliance> mycomplianceDataList = mycsvsRead.ReadCompCsvFile(newfilePath);
+                                        Console.WriteLine(mycomplianceDataList.Count);
+                                        foreach (var compliance in mycomplianceDataList)
+                                        {
+                                            // A new context and SaveChanges for each row: every row
+                                            // commits on its own, so a failure part-way through leaves
+                                            // the earlier rows stored.
+                                            using (var context = new DataContext())
+                                            {
+                                                context.Compliance.Add(new Compliance { ImportId = latestImportId, SessionId = compliance.SessionId, StartTime = compliance.StartTime, EndTime = compliance.EndTime, ComplianceStatus = compliance.ComplianceStatus });
+                                                context.SaveChanges();
+                                            }
+                                        }
+                                    }
+                                    else if (newfilename == "LEAK.csv")
+                                    {
+                                        string newfilePath = newdayfolderName + "/" + newfilename;
+                                        List<Leak> myleakDataList = mycsvsRead.ReadLeakCsvFile(newfilePath);
+                                        Console.WriteLine(myleakDataList.Count);
+                                        foreach (var leak in myleakDataList)
+                                        {
+                                            using (var context = new DataContext())
+                                            {
+                                                context.Leak.Add(new Leak { ImportId = latestImportId, SessionId = leak.SessionId, StartTime = leak.StartTime, EndTime = leak.EndTime, LeakSize = leak.LeakSize, LeakDuration = leak.LeakDuration, MaskType = leak.MaskType, MaskFit = leak.MaskFit });
+                                                context.SaveChanges();
+                                            }
+                                        }
+                                    }
+                                    else if (newfilename == "PRES.csv")
+                                    {
+                                        string newfilePath = newdayfolderName + "/" + newfilename;
+                                        List<Pressure> mypressureDataList = mycsvsRead.ReadPresCsvFile(newfilePath);
+                                        Console.WriteLine(mypressureDataList.Count);
+                                        foreach (var pressure in mypressureDataList)
+                                        {
+                                            using (var context = new DataContext())
+                                            {
+                                                context.Pressure.Add(new Pressure { ImportId = latestImportId, SessionId = pressure.SessionId, StartTime = pressure.StartTime, EndTime = pressure.EndTime, MinPressure = pressure.MinPressure, MaxPressure = pressure.MaxPressure, AvgPressure = pressure.AvgPressure, PressureVariablity = pressure.PressureVariablity, WaveformData = pressure.WaveformData });
+                                                context.SaveChanges();
+                                            }
+                                        }
+
+                                    }
+                                    else if (newfilename == "USG.csv")
+                                    {
+                                        string newfilePath = newdayfolderName + "/" + newfilename;
+                                        List<Usage> myusageDataList = mycsvsRead.ReadUsgCsvFile(newfilePath);
+                                        Console.WriteLine(myusageDataList.Count);
+                                        foreach (var usage in myusageDataList)
+                                        {
+                                            using (var context = new DataContext())
+                                            {
+                                                context.Usage.Add(new Usage { ImportId = latestImportId, SessionId = usage.SessionId, StartTime = usage.StartTime, EndTime = usage.EndTime, SessionDuration = usage.SessionDuration, TotalTime = usage.TotalTime, MaskType = usage.MaskType, Humidification = usage.Humidification, MaskFit = usage.MaskFit, AvgMaskPressure = usage.AvgMaskPressure, TotalApneaEvents = usage.TotalApneaEvents, AHI = usage.AHI, ComplianceStatus = usage.ComplianceStatus, CurrentDate = usage.CurrentDate });
+                                                context.SaveChanges();
+                                            }
+                                        }
+                                    }
+
+                                }
                             }
-
-                            //DataFile
-                            foreach (string newfilename in newfilelist)
+                            catch (Exception ex)
                             {
-                                // Names must match exactly, case included; any other file in the
-                                // list is ignored.
-                                if (newfilename == "COMP.csv")
-                                {
-                                    string newfilePath = newdayfolderName + "/" + newfilename;
-                                    List<Compliance> mycomplianceDataList = mycsvsRead.ReadCompCsvFile(newfilePath);
-                                    Console.WriteLine(mycomplianceDataList.Count);
-                                    foreach (var compliance in mycomplianceDataList)
-                                    {
-                                        // A new context and SaveChanges for each row: every row
-                                        // commits on its own, so a failure part-way through leaves
-                                        // the earlier rows stored.
-                                        using (var context = new DataContext())
-                                        {
-                                            context.Compliance.Add(new Compliance { ImportId = latestImportId, SessionId = compliance.SessionId, StartTime = compliance.StartTime, EndTime = compliance.EndTime, ComplianceStatus = compliance.ComplianceStatus });
-                                            context.SaveChanges();
-                                        }
-                                    }
-                                }
-                                else if (newfilename == "LEAK.csv")
-                                {
-                                    string newfilePath = newdayfolderName + "/" + newfilename;
-                                    List<Leak> myleakDataList = mycsvsRead.ReadLeakCsvFile(newfilePath);
-                                    Console.WriteLine(myleakDataList.Count);
-                                    foreach (var leak in myleakDataList)
-                                    {
-                                        using (var context = new DataContext())
-                                        {
-                                            context.Leak.Add(new Leak { ImportId = latestImportId, SessionId = leak.SessionId, StartTime = leak.StartTime, EndTime = leak.EndTime, LeakSize = leak.LeakSize, LeakDuration = leak.LeakDuration, MaskType = leak.MaskType, MaskFit = leak.MaskFit });
-                                            context.SaveChanges();
-                                        }
-                                    }
-                                }
-                                else if (newfilename == "PRES.csv")
-                                {
-                                    string newfilePath = newdayfolderName + "/" + newfilename;
-                                    List<Pressure> mypressureDataList = mycsvsRead.ReadPresCsvFile(newfilePath);
-                                    Console.WriteLine(mypressureDataList.Count);
-                                    foreach (var pressure in mypressureDataList)
-                                    {
-                                        using (var context = new DataContext())
-                                        {
-                                            context.Pressure.Add(new Pressure { ImportId = latestImportId, SessionId = pressure.SessionId, StartTime = pressure.StartTime, EndTime = pressure.EndTime, MinPressure = pressure.MinPressure, MaxPressure = pressure.MaxPressure, AvgPressure = pressure.AvgPressure, PressureVariablity = pressure.PressureVariablity, WaveformData = pressure.WaveformData });
-                                            context.SaveChanges();
-                                        }
-                                    }
-
-                                }
-                                else if (newfilename == "USG.csv")
-                                {
-                                    string newfilePath = newdayfolderName + "/" + newfilename;
-                                    List<Usage> myusageDataList = mycsvsRead.ReadUsgCsvFile(newfilePath);
-                                    Console.WriteLine(myusageDataList.Count);
-                                    foreach (var usage in myusageDataList)
-                                    {
-                                        using (var context = new DataContext())
-                                        {
-                                            context.Usage.Add(new Usage { ImportId = latestImportId, SessionId = usage.SessionId, StartTime = usage.StartTime, EndTime = usage.EndTime, SessionDuration = usage.SessionDuration, TotalTime = usage.TotalTime, MaskType = usage.MaskType, Humidification = usage.Humidification, MaskFit = usage.MaskFit, AvgMaskPressure = usage.AvgMaskPressure, TotalApneaEvents = usage.TotalApneaEvents, AHI = usage.AHI, ComplianceStatus = usage.ComplianceStatus, CurrentDate = usage.CurrentDate });
-                                            context.SaveChanges();
-                                        }
-                                    }
-                                }
-
+                                Console.WriteLine(ex.Message);
+                                importFailed = true;
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        // A failure anywhere in a month folder skips that month's remaining day
-                        // folders; the loop goes on with the next month.
+                        // A month folder that cannot be listed is skipped; the loop goes on with
+                        // the next month, and the run does not report success.
                         Console.WriteLine(ex.Message);
+                        importFailed = true;
                     }
                 }
 
@@ -323,10 +335,12 @@ namespace CALRORIX
                     }
                 }
 
-                // The message box is given a new blank window as its owner, shown before the call.
+                // The message box is given a new blank window as its owner, shown before the call
+                // and closed after it.
                 Window mainWindow = new Window();
                 mainWindow.IsVisible = true;
-                await MessageBox.Show(mainWindow, "Data Imported Successfully", "Information", MessageBox.MessageBoxButtons.Ok);
+                await MessageBox.Show(mainWindow, importFailed ? "Some day folders could not be imported" : "Data Imported Successfully", importFailed ? "Error" : "Information", MessageBox.MessageBoxButtons.Ok);
+                mainWindow.Close();
             }
             catch (Exception ex)
             {
