@@ -110,13 +110,22 @@ namespace CALRORIX
                         if (!string.IsNullOrEmpty(patientData.PatientImage))
                         {
                             // Loads the image from a file path; a missing or unreadable file
-                            // throws, and the catch then skips the history and compliance loads
-                            // below.
-                            Bitmap patimageavail = new Bitmap(patientData.PatientImage);
-                            PImagefetch.Source = patimageavail;
+                            // throws, is only printed, and the history and compliance loads below
+                            // still run.
+                            try
+                            {
+                                Bitmap patimageavail = new Bitmap(patientData.PatientImage);
+                                PImagefetch.Source = patimageavail;
+                            }
+                            catch (Exception ex)
+                            {
+                                Console.WriteLine(ex.ToString());
+                            }
                         }
-                        // ReadPatientDetails runs newhistoryread afterwards, which replaces these
-                        // grid items whenever the patient has day summaries.
+                        // readmyhistory filters on the static userpid, so it is set to this
+                        // patient first. ReadPatientDetails runs newhistoryread afterwards, which
+                        // replaces these grid items whenever the patient has day summaries.
+                        userpid = patientData.PatientId;
                         readmyhistory(patientData.Id);
                         // Looks the patient up again by integer Id, sets pId and userpid, and
                         // fills the same labels.
@@ -169,10 +178,10 @@ namespace CALRORIX
                             .First(id => id.ImportId == group.Key).ImportDate;
 
                         // Imports whose ImportDate falls on tomorrow's date are left out of the
-                        // history list. DateTime.Parse reads settingtableDate with the current
-                        // culture and throws on text it cannot read, which ends the whole method
-                        // in the catch.
-                        if (DateTime.Parse(settingtableDate).Date != today.AddDays(1))
+                        // history list. ParseExact reads settingtableDate in the form the import
+                        // writes and throws on text it cannot read, which ends the whole method in
+                        // the catch.
+                        if (DateTime.ParseExact(settingtableDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date != today.AddDays(1))
                         {
                             int mode = dbcontext.SettingsTable
                                         .Where(setting => setting.ImportId == group.Key)
@@ -217,6 +226,9 @@ namespace CALRORIX
                     if (recentImportGroups.Count > 0)
                     {
                         MyHistoryDataGrid.ItemsSource = reslist;
+                        // The grid goes back to the first page, and so do the label and the
+                        // next/previous handlers.
+                        _currentPage = 0;
                         MyHistoryDataGrid.ItemsSource = GetPage(0);
 
                         // Rounds the page count up, e.g. 8 rows give 2 pages, 9 rows give 9 / 4 +
@@ -267,8 +279,10 @@ namespace CALRORIX
                     var SeqMachineSummary = settingInfo
                         .Join(dbcontext.Patients, setting => setting.PatientId, patient => patient.Id, (setting, patient) => new
                         { setting, patient })
-                        .Select(c => new { c.setting, c.patient, settingDate = DateTime.ParseExact(c
-                        .setting.WriteDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date })
+                        // A row without WriteDate, as Machine Config saves it, gets MinValue here
+                        // instead of throwing, and drops out at the ImportTable join below.
+                        .Select(c => new { c.setting, c.patient, settingDate = TryParseDateTime(c
+                        .setting.WriteDate).Date })
                         .GroupJoin(
                             dbcontext.IdentificationTable,
                             c => new { PatientId = c.setting.PatientId, ImportId = c.setting.ImportId, Date = c.settingDate },
@@ -290,13 +304,13 @@ namespace CALRORIX
                         {
                             c.setting.WriteDate,
                             c.patient.PatientId,
-                            FirstValue = c.setting.WriteType + " " + c.identification.PartName + (c.strDaySumGroup.Any() && c.minDateTimeMarked != c.maxDateTimeMarked ? $" ({c.minDateTimeMarked} - {c.maxDateTimeMarked})" : " " + c.minDateTimeMarked),
+                            FirstValue = c.setting.WriteType + " " + c.identification?.PartName + (c.strDaySumGroup.Any() && c.minDateTimeMarked != c.maxDateTimeMarked ? $" ({c.minDateTimeMarked} - {c.maxDateTimeMarked})" : " " + c.minDateTimeMarked),
                             c.modeConfig.ModeName
                         })
                         .ToList();
 
-                    // userpid is static and is set in ReadPatientDetails, so it holds whichever
-                    // patient was loaded last by any instance.
+                    // userpid is static and is set in UpdatePatientData and ReadPatientDetails,
+                    // so it holds whichever patient was loaded last by any instance.
                     var filteredAndSortedList = SeqMachineSummary
                         .Where(p => p.PatientId == userpid)
                         .OrderByDescending(item => TryParseDateTime(item.WriteDate))
@@ -475,9 +489,9 @@ namespace CALRORIX
 
         public DateTime TryParseDateTime(string dateString)
         {
-            // Month-first with 12-hour clock, month-first with slashes and 24-hour clock, or ISO
-            // with literal T and Z; any other shape returns DateTime.MinValue.
-            string[] formats = { "MM-dd-yyyy hh:mm:ss tt", "MM/dd/yyyy HH:mm", "yyyy-MM-ddTHH:mm:ssZ" };
+            // Day-first with 12-hour clock (the import's WriteDate), month-first with slashes and
+            // 24-hour clock, or ISO with literal T and Z; any other shape returns DateTime.MinValue.
+            string[] formats = { "dd-MM-yyyy hh:mm:ss tt", "MM/dd/yyyy HH:mm", "yyyy-MM-ddTHH:mm:ssZ" };
             if (DateTime.TryParseExact(dateString, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime result))
             {
                 // DateTime.MinValue sorts last in the descending orders that use this method.
@@ -528,17 +542,27 @@ namespace CALRORIX
                     Console.WriteLine(FullnameLBL.Content);
                     if (!string.IsNullOrEmpty(patientData.PatientImage))
                     {
-                        var patimageavail = new Bitmap(patientData.PatientImage);
-                        PImagefetch.Source = patimageavail;
+                        // A missing or unreadable file is only printed, so the machine, history
+                        // and compliance below still load.
+                        try
+                        {
+                            var patimageavail = new Bitmap(patientData.PatientImage);
+                            PImagefetch.Source = patimageavail;
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex.ToString());
+                        }
                     }
                     //Reading Identication Table to get machineData and assigning it to UI.
                     using (DataContext dbcontexttherapy = new DataContext())
                     {
-                        // Keeps the last identification row by WriteDate as ordered by the
-                        // database, and shows that machine and serial number.
+                        // Keeps the last identification row by parsed WriteDate, and shows that
+                        // machine and serial number.
                         machineData = dbcontexttherapy.IdentificationTable
                             .Where(p => p.PatientId == pId)
-                            .OrderBy(p => p.WriteDate)
+                            .AsEnumerable()
+                            .OrderBy(p => TryParseDateTime(p.WriteDate))
                             .LastOrDefault();
                         if (machineData != null)
                         {
@@ -705,9 +729,9 @@ namespace CALRORIX
 
                         stat1.setpatid(pId);
                         // Parse the extracted strings into DateTime objects
-                        DateTime startDate = DateTime.Parse(startDateStr);
+                        DateTime startDate = DateTime.ParseExact(startDateStr, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                         userControl.StartDatepicker.SelectedDate = startDate;
-                        DateTime endDate = DateTime.Parse(endDateStr);
+                        DateTime endDate = DateTime.ParseExact(endDateStr, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                         userControl.EndDatepicker.SelectedDate = endDate;
                     }
                     else

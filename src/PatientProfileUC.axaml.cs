@@ -55,9 +55,8 @@ namespace CALRORIX
         private List<HistoryData> reslist = new List<HistoryData>();
         public int pId;
         /// <summary>
-        /// Static, so every instance shares it. ReadPatientDetails sets it and readmyhistory
-        /// filters on it. UpdatePatientData calls readmyhistory before ReadPatientDetails, so that
-        /// first call filters on whatever value was set earlier, or null.
+        /// Static, so every instance shares it. UpdatePatientData and ReadPatientDetails set it and
+        /// readmyhistory filters on it; UpdatePatientData sets it before its readmyhistory call.
         /// </summary>
         public static string? userpid;
         public string? therapymode;
@@ -112,12 +111,17 @@ namespace CALRORIX
 
                         if (!string.IsNullOrEmpty(patientData.PatientImage))
                         {
-                            // Loads the image from a file path. An unreadable file throws, and the
-                            // catch then skips both history loads.
-                            Bitmap i= new Bitmap(patientData.PatientImage);
-                            PImagefetch.Source = i;
+                            // Loads the image from a file path. A missing or unreadable file throws
+                            // and is only printed, so both history loads still run.
+                            try
+                            {
+                                Bitmap i= new Bitmap(patientData.PatientImage);
+                                PImagefetch.Source = i;
+                            }
+                            catch (Exception ex){Console.WriteLine(ex.ToString());}
                         }
 
+                        userpid = patientData.PatientId;
                         readmyhistory(patientData.Id);
                         ReadPatientDetails(patientData.Id);
                     }
@@ -169,10 +173,10 @@ namespace CALRORIX
 
                         // Always found, since tempsum only holds ids taken from imports.
                         var importDate = imports.First(id => id.ImportId == group.Key).ImportDate;
-                        // DateTime.Parse uses the machine's current culture. An ImportDate it
-                        // cannot read throws, and the catch leaves reslist, the grid and the page
-                        // label as they were.
-                        DateTime parsedImportDate = DateTime.Parse(importDate);
+                        // Parsed in the form the import writes. An ImportDate it cannot read
+                        // throws, and the catch leaves reslist, the grid and the page label as
+                        // they were.
+                        DateTime parsedImportDate = DateTime.ParseExact(importDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
 
                         // Imports whose ImportDate falls on tomorrow's date are left out of the
                         // history. Any other date, past or future, is listed.
@@ -220,6 +224,8 @@ namespace CALRORIX
                     {
                         MyHistoryDataGrid.ItemsSource = reslist;
 
+                        // Back to the first page, for the label and the next/previous handlers too.
+                        _currentPage = 0;
                         MyHistoryDataGrid.ItemsSource = GetPage(0);
 
                         // Rounds up: 9 rows give 3 pages, 8 rows give 2.
@@ -261,11 +267,13 @@ namespace CALRORIX
 
                     // latestSettings is an in-memory list, so these joins run in memory and read
                     // the whole Patients, IdentificationTable, ModeConfig, ImportTable and
-                    // STRDaySumTable tables. ParseExact throws on any WriteDate not in "dd-MM-yyyy
-                    // hh:mm:ss tt" form, and the catch then leaves the grid unchanged.
+                    // STRDaySumTable tables. ParseExact throws on any identification WriteDate not
+                    // in "dd-MM-yyyy hh:mm:ss tt" form, and the catch then leaves the grid unchanged.
                     var res = from setting in latestSettings
                               join patient in de.Patients on setting.PatientId equals patient.Id
-                              let settingDate = DateTime.ParseExact(setting.WriteDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date
+                              // A row without WriteDate, as Machine Config saves it, gets MinValue
+                              // instead of throwing, and drops out at the import join below.
+                              let settingDate = TryParseDateTime(setting.WriteDate).Date
                               join identificationRow in de.IdentificationTable
                                   on new { setting.PatientId, setting.ImportId, Date = settingDate }
                                   equals new { identificationRow.PatientId, identificationRow.ImportId, Date = DateTime.ParseExact(identificationRow.WriteDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date } into identificationGroup
@@ -480,7 +488,7 @@ namespace CALRORIX
             // is matched as a plain character, and no UTC conversion is applied.
             string[] formats = new[]
             {
-                "MM-dd-yyyy hh:mm:ss tt",  // Format with dashes and 12-hour time
+                "dd-MM-yyyy hh:mm:ss tt",  // Day first with dashes and 12-hour time, as the import writes
                 "MM/dd/yyyy HH:mm",         // Format with slashes and 24-hour time
                 "yyyy-MM-ddTHH:mm:ssZ"      // ISO 8601 format with 'Z' to indicate UTC
             };
@@ -534,17 +542,22 @@ namespace CALRORIX
                     DobLBL.Content = string.IsNullOrEmpty(patientData.Dob) ? "--" : patientData.Dob; 
                     Console.WriteLine(FullnameLBL.Content);
 
-                    // Load the patient image from its file path
+                    // Load the patient image from its file path; a missing or unreadable file is
+                    // only printed, so the device, history and totals below still load.
                     if (!string.IsNullOrEmpty(patientData.PatientImage))
                     {
-                        Bitmap i = new Bitmap(patientData.PatientImage);
-                        PImagefetch.Source = i;
+                        try
+                        {
+                            Bitmap i = new Bitmap(patientData.PatientImage);
+                            PImagefetch.Source = i;
+                        }
+                        catch (Exception ex){Console.WriteLine(ex.ToString());}
                     }
 
                     using (var db = new DataContext())
                     {
-                        // WriteDate is text, so latest here means last in string order.
-                        machineData = db.IdentificationTable.Where(p => p.PatientId == pId).OrderBy(p => p.WriteDate).LastOrDefault();
+                        // Latest by the parsed WriteDate, as its day-first text does not sort by date.
+                        machineData = db.IdentificationTable.Where(p => p.PatientId == pId).AsEnumerable().OrderBy(p => TryParseDateTime(p.WriteDate)).LastOrDefault();
                         if (machineData != null)
                         {
                             TherapymachineLBL.Content = machineData.PartName;
@@ -702,16 +715,16 @@ namespace CALRORIX
                         var splitpanel = window.FindControl<Panel>("panel1");
                         userControl.tagHeader(pId);
                         splitpanel.Children.Add(userControl);
-                        // The tag dates below are parsed with the machine's current culture, so
-                        // day and month order follows that culture.
+                        // The tag dates below are parsed as dd-MM-yyyy, the form newhistoryread
+                        // writes, whatever the current culture.
                         stat1.setpatid(pId);
                         
                         // Parse the start date and assign it to the SelectedDate
-                        DateTime startDateTime = DateTime.Parse(startDate);
+                        DateTime startDateTime = DateTime.ParseExact(startDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                         userControl.StartDatepicker.SelectedDate = startDateTime;
 
                         // Parse the end date and assign it to the SelectedDate
-                        DateTime endDateTime = DateTime.Parse(endDate);
+                        DateTime endDateTime = DateTime.ParseExact(endDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                         userControl.EndDatepicker.SelectedDate = endDateTime;
                     }
                     else
