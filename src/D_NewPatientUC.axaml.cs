@@ -221,6 +221,7 @@ namespace CALRORIX
                             // If the control is not in a window, the cast yields null and
                             // ShowPopupMessages shows its fallback error box.
                             await ShowPopupMessages((Window)VisualRoot, "Please enter the First Name", true);
+                            mainWindow.Close();
                            
                            return;
                     }
@@ -231,6 +232,7 @@ namespace CALRORIX
                     { var mainWindow = new Window();
                             mainWindow.IsVisible=true;
                             await ShowPopupMessages((Window)VisualRoot, "Please enter the First Name", true);
+                            mainWindow.Close();
                            
                            return;
                     }
@@ -335,6 +337,7 @@ namespace CALRORIX
                                 var mainWindow = new Window();
                                 mainWindow.IsVisible=true;
                                  await ShowPopupMessage("This ID already exists", "Error");
+                                 mainWindow.Close();
                                 PatientidText.Text="";
                                 return;
 
@@ -456,6 +459,7 @@ namespace CALRORIX
                     var mainWindow = new Window();
                         mainWindow.IsVisible=true;
                         await ShowPopupMessage("Enter a valid Postcode", "Warning");
+                        mainWindow.Close();
                    return;
 
                 }}}
@@ -473,6 +477,7 @@ namespace CALRORIX
                     mainWindow.IsVisible=true;
 
                 await ShowPopupMessage("Please select Gender", "Warning");
+                mainWindow.Close();
             
         }
 
@@ -655,6 +660,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
             var mainWindow = new Window();
                     mainWindow.IsVisible=true;
             await ShowPopupMessage("Please select a Valid date", "Warning");
+            mainWindow.Close();
                 return;
           
         }
@@ -751,6 +757,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                 var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                 await MessageBox.Show(mainWindow, msg, "Validation Error", MessageBox.MessageBoxButtons.Ok);
+                mainWindow.Close();
 
                 return;
             }
@@ -904,6 +911,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                 // Phone numbers are the same, display the error message
                 await ShowPopupMessage("Phone 1 and Phone 2 \n cannot have the same number.", "Warning");
+                mainWindow.Close();
                 return;
             }
         }
@@ -914,6 +922,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
            
             await ShowPopupMessage("Invalid email address format.", "Warning");
+            mainWindow.Close();
             return;
         }
 
@@ -930,6 +939,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                   
                     await ShowPopupMessage("Email address is already in use.", "Warning");
+                    mainWindow.Close();
                     return;
                 }
             }
@@ -948,6 +958,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                        
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -963,6 +974,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     {var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -982,6 +994,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                       
                         await ShowPopupMessage("Weight should be at least 30 kg.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
             }
@@ -1001,6 +1014,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
            
             await ShowPopupMessage("Invalid phone number", "Warning");
+            mainWindow.Close();
             return;
         }
 
@@ -1009,6 +1023,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
             
             await ShowPopupMessage("Invalid Postcode", "Warning");
+            mainWindow.Close();
             return;
         }
 
@@ -1154,6 +1169,7 @@ string lastName = LastnameText.Text?.Trim();
                 {   var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the First name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(lastname) )
@@ -1161,6 +1177,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the Last name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(patientid) )
@@ -1168,6 +1185,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the patient id", "Warning");
+                   mainWindow.Close();
                     return;
                 }
 
@@ -1212,6 +1230,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("New record added", "Confirmation");
+                       mainWindow.Close();
                        Refresh();
                        gotoPatientUc();
                     }
@@ -1225,6 +1244,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("Enter all required fields", "Warning");
+                       mainWindow.Close();
             return;
         
        }
@@ -1299,6 +1319,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
                 // Phone numbers are the same, display the error message
                 await ShowPopupMessage("Phone 1 and Phone 2 \n cannot have the same number.", "Warning");
+                mainWindow.Close();
                 return;
             }
         }
@@ -1309,6 +1330,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
            
             await ShowPopupMessage("Invalid email address format.", "Error");
+            mainWindow.Close();
             return;
         }
 
@@ -1323,6 +1345,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
                   
                     await ShowPopupMessage("Email address is already in use.", "Warning");
+                    mainWindow.Close();
                     return;
                 }
             }
@@ -1338,6 +1361,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
                        
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -1353,6 +1377,7 @@ string lastName = LastnameText.Text?.Trim();
                     {var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -1378,6 +1403,7 @@ string lastName = LastnameText.Text?.Trim();
                     {var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("Weight should be at least 30 kg", "Warning");
+                       mainWindow.Close();
                         return;
 
                     }
@@ -1510,6 +1536,7 @@ string lastName = LastnameText.Text?.Trim();
                 {   var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the First name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(lastname) )
@@ -1517,6 +1544,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the Last name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(patientid) )
@@ -1524,6 +1552,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the patient id", "Warning");
+                   mainWindow.Close();
                     return;
                 }
 
@@ -1574,6 +1603,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("New record added", "Confirmation");
+                       mainWindow.Close();
                        Refresh();
                        gotoPatientUc();
                     }
@@ -1587,6 +1617,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("Enter all required fields", "Warning");
+                       mainWindow.Close();
                         return;
         
        }
@@ -1840,6 +1871,7 @@ public void newimport()
                     mainWindows.IsVisible=true;
            
             await ShowPopupMessage("Invalid email address format.", "Error");
+            mainWindows.Close();
             return;
         }
 
@@ -1856,6 +1888,7 @@ public void newimport()
                     var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                     await ShowPopupMessage("Email address is already in use.", "Warning");
+                    mainWindows.Close();
                     return;
                 }
             }
@@ -1870,6 +1903,7 @@ public void newimport()
                         var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindows.Close();
                         return;
                     }
                 }
@@ -1884,6 +1918,7 @@ public void newimport()
                 var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                 await ShowPopupMessage("First name and last name are required.", "Warning");
+                mainWindows.Close();
                 return;
             }
 
@@ -1895,6 +1930,7 @@ public void newimport()
                var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                 await ShowPopupMessage("Phone 1 is invalid.", "Warning");
+                mainWindows.Close();
                 return;
             }
         }
@@ -1906,6 +1942,7 @@ public void newimport()
                var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                 await ShowPopupMessage("Phone 2 is invalid.", "Warning");
+                mainWindows.Close();
                 return;
             }
         }
@@ -1915,6 +1952,7 @@ public void newimport()
             var mainwindow = new Window();
                     mainwindow.IsVisible=true;
                 await ShowPopupMessage("Postcode Invalid", "Warning");
+                mainwindow.Close();
                 return;
         }
      
@@ -1932,6 +1970,7 @@ public void newimport()
             var mainWindows = new Window();
             mainWindows.IsVisible = true;
             await ShowPopupMessage("Weight should be at least 30 kg.", "Warning");
+            mainWindows.Close();
             return;
         }
     }
@@ -1941,6 +1980,7 @@ public void newimport()
         var mainWindow = new Window();
                     mainWindow.IsVisible=true;
      var result1 = await MessageBox.Show(mainWindow, "Do You want to update?", "Confirmation", MessageBox.MessageBoxButtons.YesNo);
+     mainWindow.Close();
                
      if (result1 == MessageBox.MessageBoxResult.Yes)
 {

@@ -88,6 +88,10 @@ namespace CALRORIX.Tests
 
         private static string Phone() => "9" + (++seq).ToString().PadLeft(9, '0');
 
+        // A message box's throwaway owner window is closed once the box is answered.
+        private static void NoBlankWindowLeft() =>
+            Assert.DoesNotContain(Dialogs.Opened, w => w.GetType() == typeof(Window) && w.IsVisible);
+
         [AvaloniaFact]
         public void ListShowsEightPerPageWithPagingAndEmptyText()
         {
@@ -131,6 +135,7 @@ namespace CALRORIX.Tests
             Assert.True(File.Exists("Photos/" + pid + ".jpg"));
             var shown = ((Panel)form.Parent).Children.OfType<PatientUC>().Last();
             Assert.Contains(shown.DatabasePatients, p => p.PatientId == pid);
+            NoBlankWindowLeft();
         }
 
         [AvaloniaTheory]
@@ -154,6 +159,7 @@ namespace CALRORIX.Tests
             Assert.Equal(new[] { message }, Dialogs.Texts);
             Assert.Empty(Ids(group));
             Assert.False(File.Exists("Photos/" + form.PatientidText.Text + ".jpg"));
+            NoBlankWindowLeft();
         }
 
         [AvaloniaTheory]
@@ -173,6 +179,7 @@ namespace CALRORIX.Tests
             Dialogs.Click(form.SaveButton);
 
             Assert.Equal(new[] { "Do You want to update?" }, Dialogs.Texts);
+            NoBlankWindowLeft();
             using var c = new DataContext();
             var p = c.Patients.Single(x => x.Id == stored.Id);
             Assert.Equal((city, "Ann", "01-01-1990", stored.PatientImage), (p.City, p.FirstName, p.Dob, p.PatientImage));
