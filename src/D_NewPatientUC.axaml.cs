@@ -1027,14 +1027,14 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
             return;
         }
 
-        // Required: first name, last name, patient ID, age text and one gender radio. The trimmed
-        // names only feed the check below; the untrimmed text is what gets stored.
+        // Required: first name, last name, patient ID, a whole-number age and one gender radio.
+        // The trimmed names only feed the check below; the untrimmed text is what gets stored.
         string firstName = FirstnameText.Text?.Trim();
 string lastName = LastnameText.Text?.Trim();
 
         // Check for mandatory fields
             if (!(string.IsNullOrWhiteSpace(firstName) || string.IsNullOrWhiteSpace(lastName) ||
-            string.IsNullOrWhiteSpace(PatientidText.Text) || string.IsNullOrWhiteSpace(AgeText.Text) ||
+            string.IsNullOrWhiteSpace(PatientidText.Text) || !int.TryParse(AgeText.Text, out _) ||
             !(MaleRadio.IsChecked == true || FemaleRadio.IsChecked == true || OtherRadio.IsChecked == true)))
         {
             string sourcePath;
@@ -1142,7 +1142,7 @@ string lastName = LastnameText.Text?.Trim();
                         age=0;
                     }
                     float bmi = 0;
-                    if(HeightText.Text!=null && WeightText.Text!=null)
+                    if(!string.IsNullOrEmpty(BmiText.Text))
                     {
                          bmi = float.Parse(BmiText.Text);
                     }
@@ -1156,9 +1156,9 @@ string lastName = LastnameText.Text?.Trim();
                     var city= CityText.Text;
                     var state=StateText.Text;
                     var country=CountryText.Text;
-                    var postcode=Convert.ToInt32(PostcodeText.Text);
-                    var phone1=Convert.ToInt64(Phone1Text.Text);
-                    var phone2=Convert.ToInt64(Phone2Text.Text);
+                    var postcode=string.IsNullOrEmpty(PostcodeText.Text)?0:Convert.ToInt32(PostcodeText.Text);
+                    var phone1=string.IsNullOrEmpty(Phone1Text.Text)?0:Convert.ToInt64(Phone1Text.Text);
+                    var phone2=string.IsNullOrEmpty(Phone2Text.Text)?0:Convert.ToInt64(Phone2Text.Text);
                     var email=EmailText.Text;
                     var companyname=insCompanyText.Text;
                     var insuranceno=insNumberText.Text;
@@ -1389,7 +1389,7 @@ string lastName = LastnameText.Text?.Trim();
 
         // Check for mandatory fields
         if (!(string.IsNullOrWhiteSpace(firstName) || string.IsNullOrWhiteSpace(lastName) ||
-            string.IsNullOrWhiteSpace(PatientidText.Text) || string.IsNullOrWhiteSpace(AgeText.Text) ||
+            string.IsNullOrWhiteSpace(PatientidText.Text) || !int.TryParse(AgeText.Text, out _) ||
             !(MaleRadio.IsChecked == true || FemaleRadio.IsChecked == true || OtherRadio.IsChecked == true)))
         {
                     float weight = 0;
@@ -1499,7 +1499,7 @@ string lastName = LastnameText.Text?.Trim();
 
                     
                     float height=0;
-                    if(HeightText.Text!=null)
+                    if(!string.IsNullOrEmpty(HeightText.Text))
                     {
                         height = float.Parse(HeightText.Text.Replace("cm", "").Trim());
                     }
@@ -1508,7 +1508,7 @@ string lastName = LastnameText.Text?.Trim();
                         height=0;
                     }
                     float bmi = 0;
-                    if(HeightText.Text!=null && WeightText.Text!=null)
+                    if(!string.IsNullOrEmpty(BmiText.Text))
                     {
                          bmi = float.Parse(BmiText.Text);
                     }
@@ -1521,9 +1521,9 @@ string lastName = LastnameText.Text?.Trim();
                     var city= CityText.Text;
                     var state=StateText.Text;
                     var country=CountryText.Text;
-                    var postcode=Convert.ToInt32(PostcodeText.Text);
-                    var phone1=Convert.ToInt64(Phone1Text.Text);
-                    var phone2=Convert.ToInt64(Phone2Text.Text);
+                    var postcode=string.IsNullOrEmpty(PostcodeText.Text)?0:Convert.ToInt32(PostcodeText.Text);
+                    var phone1=string.IsNullOrEmpty(Phone1Text.Text)?0:Convert.ToInt64(Phone1Text.Text);
+                    var phone2=string.IsNullOrEmpty(Phone2Text.Text)?0:Convert.ToInt64(Phone2Text.Text);
                     var email=EmailText.Text;
                     var companyname=insCompanyText.Text;
                     var insuranceno=insNumberText.Text;

@@ -320,5 +320,31 @@ namespace CALRORIX.Tests
 
             Assert.Equal((0, false), ((int)list.SelectedCountTxt.Content, list.chkSelectAll.IsChecked == true));
         }
+    
+        [AvaloniaTheory]
+        [InlineData("Save")]
+        [InlineData("Save & Import")]
+        public void AddRefusesAnAgeInWordsWithoutAPhotoThenSavesWithBlankOptionalFields(string button)
+        {
+            Dialogs.Start();
+            D_MasterWindow.driveLetterCopy = null;
+            string group = Unique("G"), pid = Unique("B");
+            var form = OpenFilledForm(group, pid, Phone(), "", "72");
+            form.GroupCombo.SelectedItem = group;
+            (form.AgeText.Text, form.PostcodeText.Text, form.HeightText.Text) = ("forty", "", "");
+            form.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+
+            Dialogs.Click(Dialogs.Find(form, button));
+            Assert.Equal(new[] { "Enter all required fields" }, Dialogs.Texts);
+            Assert.False(File.Exists("Photos/" + pid + ".jpg"));
+
+            form.AgeText.Text = "40";
+            Dialogs.Click(Dialogs.Find(form, button));
+            Assert.Contains("New record added", Dialogs.Texts);
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.PatientId == pid);
+            Assert.Equal((40, 0, 0L, 0f, 0f, 72f), (p.Age, p.Postcode, p.Phone2, p.Height, p.BMI, p.Weight));
+            NoBlankWindowLeft();
+        }
     }
 }
