@@ -536,9 +536,9 @@ namespace CALRORIX
             string newText = textBox.Text;
             if(newText!=null)
             {
-            // Keeps digits only, so a decimal point is lost: "72.5" becomes "725 kg". Input with
-            // no digit leaves the box empty.
-            newText = Regex.Replace(newText, "[^0-9]", "");
+            // Keeps digits and the decimal point: "72.5kg" becomes "72.5 kg". Input with no digit
+            // or point leaves the box empty.
+            newText = Regex.Replace(newText, "[^0-9.]", "");
             if (!string.IsNullOrWhiteSpace(newText))
             {
                 textBox.Text = newText + " " + unit;
@@ -647,10 +647,9 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
 
             TimeSpan diff = secondDate.Subtract(firstDate);
             TimeSpan diff1 = secondDate - firstDate;
-            // Age is whole days divided by 365 with integer division, leap days ignored. 7,300
-            // days gives 20, and 14,605 days, about five days short of 40 calendar years, already
-            // gives 40.
-            int age = Convert.ToInt32(diff1.Days / 365);
+            // Age is whole calendar years, one less while this year's birthday is still ahead.
+            int age = secondDate.Year - firstDate.Year;
+            if (firstDate.AddYears(age) > secondDate) age--;
 
             AgeText.Text = age.ToString();
             Console.WriteLine(diff.ToString() + " " + diff1.ToString());

@@ -346,5 +346,29 @@ namespace CALRORIX.Tests
             Assert.Equal((40, 0, 0L, 0f, 0f, 72f), (p.Age, p.Postcode, p.Phone2, p.Height, p.BMI, p.Weight));
             NoBlankWindowLeft();
         }
+
+        [AvaloniaFact]
+        public void BothFormsKeepADecimalWeightAndCountAgeInCalendarYears()
+        {
+            Dialogs.Start();
+            var (window, list) = ShowList(Unique("G"));
+            Dialogs.Click(Dialogs.Find(list, "Add Patient"));
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+            var old = new NewPatientUC();
+            window.panel1.Children.Add(old);
+            Dialogs.Pump();
+            var born = new DateTimeOffset(DateTime.Today.AddYears(-40).AddDays(3));
+
+            (form.HeightText.Text, form.WeightText.Text, form.DobText.SelectedDate) = ("175", "72.5", born);
+            form.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            form.WeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            (old.HeightText.Text, old.WeightText.Text, old.DobText.SelectedDate) = ("175", "72.5", born);
+            old.Height_enter(null, null);
+            old.Weight_enter(null, null);
+            old.Datepicker_selected(old.DobText, null);
+
+            Assert.Equal(("39", "72.5 kg", "23.67"), (form.AgeText.Text, form.WeightText.Text, form.BmiText.Text));
+            Assert.Equal(("39", "72.5 kg", "23.67"), (old.AgeText.Text, old.WeightText.Text, old.BmiText.Text));
+        }
     }
 }
