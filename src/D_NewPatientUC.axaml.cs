@@ -1797,7 +1797,7 @@ public void newimport()
             {string serverDateStr =patientData.Dob+",0,0,0," ;
         string littleEndianPatternStr = "dd-MM-yyyy,H,m,s,";
 
-        DateTimeOffset date1 = DateTimeOffset.ParseExact(serverDateStr, littleEndianPatternStr, null);
+        DateTimeOffset date1 = DateTimeOffset.ParseExact(serverDateStr, littleEndianPatternStr, System.Globalization.CultureInfo.InvariantCulture);
             DobText.SelectedDate=date1;
             }
             else
