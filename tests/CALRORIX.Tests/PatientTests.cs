@@ -92,6 +92,9 @@ namespace CALRORIX.Tests
         private static void NoBlankWindowLeft() =>
             Assert.DoesNotContain(Dialogs.Opened, w => w.GetType() == typeof(Window) && w.IsVisible);
 
+        private static void Call(object form, string handler, object sender = null) =>
+            form.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new[] { sender, null });
+
         [AvaloniaFact]
         public void ListShowsEightPerPageWithPagingAndEmptyText()
         {
@@ -369,6 +372,43 @@ namespace CALRORIX.Tests
 
             Assert.Equal(("39", "72.5 kg", "23.67"), (form.AgeText.Text, form.WeightText.Text, form.BmiText.Text));
             Assert.Equal(("39", "72.5 kg", "23.67"), (old.AgeText.Text, old.WeightText.Text, old.BmiText.Text));
+        }
+
+        // NewPatientUC, the older form: its boxes keep a whole postcode and phone, an age in words or
+        // a low weight on Save & Import leaves no photo and imports nothing, and a save without a
+        // BMI goes through.
+        [AvaloniaFact]
+        public void OlderFormKeepsWholeNumbersAndSavesWithoutABmi()
+        {
+            Dialogs.Start();
+            D_MasterWindow.driveLetterCopy = null;
+            string pid = Unique("U");
+            var (window, _) = ShowList(Unique("G"));
+            var form = new NewPatientUC();
+            form.PatientDetailsForEdit(null);
+            window.panel1.Children.Add(form);
+            Dialogs.Pump();
+            (form.FirstnameText.Text, form.LastnameText.Text, form.PatientidText.Text, form.AgeText.Text) = ("John", "Smith", pid, "forty");
+            form.MaleRadio.IsChecked = true;
+            (form.PostcodeText.Text, form.Phone1Text.Text, form.HeightText.Text, form.WeightText.Text, form.BmiText.Text) = ("600001", Phone(), "", "72 kg", "");
+            Call(form, "PostcodeTextBox_TextChanged", form.PostcodeText);
+            Call(form, "Phone1TextBox_TextChanged", form.Phone1Text);
+            Assert.Equal(("600001", 10), (form.PostcodeText.Text, form.Phone1Text.Text.Length));
+
+            Dialogs.Click(form.SaveButton);
+            (form.AgeText.Text, form.WeightText.Text) = ("40", "20 kg");
+            Call(form, "SaveimportButton_Click");
+            Dialogs.Pump();
+            Assert.Equal(new[] { "Enter all required fields", "Weight should be at least 30 kg" }, Dialogs.Texts);
+            Assert.False(File.Exists("Photos/" + pid + ".jpg"));
+
+            form.WeightText.Text = "72 kg";
+            Dialogs.Click(form.SaveButton);
+            Assert.Equal("New record added", Dialogs.Texts.Last());
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.PatientId == pid);
+            Assert.Equal((600001, 0f, 72f), (p.Postcode, p.BMI, p.Weight));
+            NoBlankWindowLeft();
         }
     }
 }
