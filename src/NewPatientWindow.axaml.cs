@@ -16,7 +16,7 @@ public partial class NewPatientWindow : Window
     public List<Patient> DatabasePatients { get; set; }
     /// <summary>
     /// Path of the photo picked in the file dialog. It stays empty until a photo is chosen, and
-    /// createPatient copies from it on save.
+    /// createPatient copies from it on save, or from the bundled picture while it is empty.
     /// </summary>
     private string selectedF ="";
         private string destinationPath;
@@ -48,10 +48,10 @@ public partial class NewPatientWindow : Window
         float weight =0;
         BmiText.IsEnabled = true;
         
-        // float.Parse throws on text that isn't a number in the current culture.
+        // Text that isn't a number in the current culture leaves the value 0, so no BMI is shown.
         if(WeightText.Text!=null && HeightText.Text!=null){
-             weight = float.Parse(WeightText.Text);
-             height = float.Parse(HeightText.Text);
+             float.TryParse(WeightText.Text, out weight);
+             float.TryParse(HeightText.Text, out height);
         }
         if(height!=0 && weight!=0){
             height = height /100;
@@ -82,8 +82,8 @@ public partial class NewPatientWindow : Window
         BmiText.IsEnabled = true;
 
         if(HeightText.Text!=null && WeightText.Text!=null){
-            height = float.Parse(HeightText.Text);
-            weight = float.Parse(WeightText.Text);
+            float.TryParse(HeightText.Text, out height);
+            float.TryParse(WeightText.Text, out weight);
         }
         if(height!=0 && weight!=0){
             height = height /100;
@@ -111,19 +111,20 @@ public partial class NewPatientWindow : Window
         var date2 = Convert.ToDateTime(curr);
         TimeSpan result =  (date2.Subtract(date1));
         TimeSpan d3 = date2 - date1;
-        // Whole days divided by 365 with integer division, so 10,000 days gives age 27.
-        int age = Convert.ToInt32(d3.Days/365);
+        // Whole calendar years, one less while this year's birthday is still ahead.
+        int age = date2.Year - date1.Year;
+        if (date1.AddYears(age) > date2) age--;
         AgeText.Text = age.ToString();
         System.Console.WriteLine(result.ToString() + " "+ d3.ToString());
     }
-    private void UploadButton_Click(object sender, RoutedEventArgs e)
+    private async void UploadButton_Click(object sender, RoutedEventArgs e)
     {
         var dialog = new OpenFileDialog();
         dialog.Filters.Add(new FileDialogFilter() { Name = "Images", Extensions = { "jpg", "png", "gif" } });
         dialog.AllowMultiple = false;
         // A cancelled dialog gives null or an empty array, which leaves the preview and the stored
         // path unchanged.
-        var result = dialog.ShowAsync(this).Result;
+        var result = await dialog.ShowAsync(this);
         if (result != null && result.Length > 0)
         {
             var sourcePath = result[0];
@@ -161,14 +162,14 @@ public partial class NewPatientWindow : Window
 
     /// <summary>
     /// The photo always gets the name Photos/&lt;patient id&gt;.jpg, whatever the source extension.
-    /// File.Copy does not overwrite, so it throws if that file already exists.
+    /// File.Copy does not overwrite, so it throws if that file already exists. It runs after every
+    /// value is read, so a value that does not convert leaves no photo behind.
     /// </summary>
     public void createPatient()
     {
-        string sourcePath = selectedF;
+        string sourcePath = selectedF == "" ? "./BELBENEX/uppicture.jpg" : selectedF;
         destinationPath = "Photos/" + PatientidText.Text + ".jpg";
         System.Console.WriteLine(destinationPath);
-        File.Copy(sourcePath,destinationPath);
         using (var ctx= new DataContext())
         {
             // "NIL" is stored when no title was chosen.
@@ -199,7 +200,7 @@ public partial class NewPatientWindow : Window
             var arrDate = date.Split(del);
             var dob = arrDate[0];
             // These conversions throw on empty or non-numeric text, which stops the save before
-            // anything is added to the context.
+            // the photo is copied and anything is added to the context.
             var age = Convert.ToInt32(AgeText.Text);
             var height = float.Parse(HeightText.Text);
             var weight = float.Parse(WeightText.Text);
@@ -222,6 +223,7 @@ public partial class NewPatientWindow : Window
             var email= EmailText.Text;
             var iCompany = insCompanyText.Text;
             var iCompany1 = insNumberText.Text;
+            File.Copy(sourcePath,destinationPath);
             // Every value has already been read into a local, so clearing the boxes here does not
             // change what is saved.
             clearboxes();
@@ -287,8 +289,15 @@ public partial class NewPatientWindow : Window
             NameValidationMessage.Text = "";
 
             // Perform save logic here
-            createPatient();
-            Close();
+            try
+            {
+                createPatient();
+                Close();
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine(ex.ToString());
+            }
         }
     }
 

@@ -410,5 +410,35 @@ namespace CALRORIX.Tests
             Assert.Equal((600001, 0f, 72f), (p.Postcode, p.BMI, p.Weight));
             NoBlankWindowLeft();
         }
+
+        // NewPatientWindow, the oldest form: age in calendar years, BMI waits for an empty partner
+        // box, a value that does not convert leaves no photo behind, and a patient without a chosen
+        // photo is saved.
+        [AvaloniaFact]
+        public void OldestFormSavesWithoutAPhotoAfterAFailedValue()
+        {
+            Dialogs.Start();
+            string pid = Unique("W");
+            var window = new NewPatientWindow();
+            window.Show();
+            (window.FirstnameText.Text, window.LastnameText.Text, window.PatientidText.Text) = ("John", "Smith", pid);
+            window.DobText.SelectedDate = new DateTimeOffset(DateTime.Today.AddYears(-40).AddDays(3));
+            Assert.Equal("39", window.AgeText.Text);
+            (window.HeightText.Text, window.WeightText.Text) = ("175", "");
+            window.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            window.WeightText.Text = "72";
+            window.WeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            (window.PostcodeText.Text, window.Phone1Text.Text, window.Phone2Text.Text) = ("", Phone(), Phone());
+
+            Dialogs.Click(Dialogs.Find(window, "Save"));
+            Assert.False(File.Exists("Photos/" + pid + ".jpg"));
+
+            window.PostcodeText.Text = "600001";
+            Dialogs.Click(Dialogs.Find(window, "Save"));
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.PatientId == pid);
+            Assert.Equal(("Photos/" + pid + ".jpg", 72f), (p.PatientImage, p.Weight));
+            Assert.True(File.Exists("Photos/" + pid + ".jpg"));
+        }
     }
 }
