@@ -221,6 +221,7 @@ namespace CALRORIX
                             // If the control is not in a window, the cast yields null and
                             // ShowPopupMessages shows its fallback error box.
                             await ShowPopupMessages((Window)VisualRoot, "Please enter the First Name", true);
+                            mainWindow.Close();
                            
                            return;
                     }
@@ -231,6 +232,7 @@ namespace CALRORIX
                     { var mainWindow = new Window();
                             mainWindow.IsVisible=true;
                             await ShowPopupMessages((Window)VisualRoot, "Please enter the First Name", true);
+                            mainWindow.Close();
                            
                            return;
                     }
@@ -335,6 +337,7 @@ namespace CALRORIX
                                 var mainWindow = new Window();
                                 mainWindow.IsVisible=true;
                                  await ShowPopupMessage("This ID already exists", "Error");
+                                 mainWindow.Close();
                                 PatientidText.Text="";
                                 return;
 
@@ -456,6 +459,7 @@ namespace CALRORIX
                     var mainWindow = new Window();
                         mainWindow.IsVisible=true;
                         await ShowPopupMessage("Enter a valid Postcode", "Warning");
+                        mainWindow.Close();
                    return;
 
                 }}}
@@ -473,6 +477,7 @@ namespace CALRORIX
                     mainWindow.IsVisible=true;
 
                 await ShowPopupMessage("Please select Gender", "Warning");
+                mainWindow.Close();
             
         }
 
@@ -531,9 +536,9 @@ namespace CALRORIX
             string newText = textBox.Text;
             if(newText!=null)
             {
-            // Keeps digits only, so a decimal point is lost: "72.5" becomes "725 kg". Input with
-            // no digit leaves the box empty.
-            newText = Regex.Replace(newText, "[^0-9]", "");
+            // Keeps digits and the decimal point: "72.5kg" becomes "72.5 kg". Input with no digit
+            // or point leaves the box empty.
+            newText = Regex.Replace(newText, "[^0-9.]", "");
             if (!string.IsNullOrWhiteSpace(newText))
             {
                 textBox.Text = newText + " " + unit;
@@ -642,10 +647,9 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
 
             TimeSpan diff = secondDate.Subtract(firstDate);
             TimeSpan diff1 = secondDate - firstDate;
-            // Age is whole days divided by 365 with integer division, leap days ignored. 7,300
-            // days gives 20, and 14,605 days, about five days short of 40 calendar years, already
-            // gives 40.
-            int age = Convert.ToInt32(diff1.Days / 365);
+            // Age is whole calendar years, one less while this year's birthday is still ahead.
+            int age = secondDate.Year - firstDate.Year;
+            if (firstDate.AddYears(age) > secondDate) age--;
 
             AgeText.Text = age.ToString();
             Console.WriteLine(diff.ToString() + " " + diff1.ToString());
@@ -655,6 +659,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
             var mainWindow = new Window();
                     mainWindow.IsVisible=true;
             await ShowPopupMessage("Please select a Valid date", "Warning");
+            mainWindow.Close();
                 return;
           
         }
@@ -751,6 +756,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                 var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                 await MessageBox.Show(mainWindow, msg, "Validation Error", MessageBox.MessageBoxButtons.Ok);
+                mainWindow.Close();
 
                 return;
             }
@@ -904,6 +910,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                 // Phone numbers are the same, display the error message
                 await ShowPopupMessage("Phone 1 and Phone 2 \n cannot have the same number.", "Warning");
+                mainWindow.Close();
                 return;
             }
         }
@@ -914,6 +921,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
            
             await ShowPopupMessage("Invalid email address format.", "Warning");
+            mainWindow.Close();
             return;
         }
 
@@ -930,6 +938,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                   
                     await ShowPopupMessage("Email address is already in use.", "Warning");
+                    mainWindow.Close();
                     return;
                 }
             }
@@ -948,6 +957,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                        
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -963,6 +973,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     {var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -982,6 +993,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
                       
                         await ShowPopupMessage("Weight should be at least 30 kg.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
             }
@@ -1001,6 +1013,7 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
            
             await ShowPopupMessage("Invalid phone number", "Warning");
+            mainWindow.Close();
             return;
         }
 
@@ -1009,17 +1022,18 @@ public async void Datepicker_selected(object sender, DatePickerSelectedValueChan
                     mainWindow.IsVisible=true;
             
             await ShowPopupMessage("Invalid Postcode", "Warning");
+            mainWindow.Close();
             return;
         }
 
-        // Required: first name, last name, patient ID, age text and one gender radio. The trimmed
-        // names only feed the check below; the untrimmed text is what gets stored.
+        // Required: first name, last name, patient ID, a whole-number age and one gender radio.
+        // The trimmed names only feed the check below; the untrimmed text is what gets stored.
         string firstName = FirstnameText.Text?.Trim();
 string lastName = LastnameText.Text?.Trim();
 
         // Check for mandatory fields
             if (!(string.IsNullOrWhiteSpace(firstName) || string.IsNullOrWhiteSpace(lastName) ||
-            string.IsNullOrWhiteSpace(PatientidText.Text) || string.IsNullOrWhiteSpace(AgeText.Text) ||
+            string.IsNullOrWhiteSpace(PatientidText.Text) || !int.TryParse(AgeText.Text, out _) ||
             !(MaleRadio.IsChecked == true || FemaleRadio.IsChecked == true || OtherRadio.IsChecked == true)))
         {
             string sourcePath;
@@ -1127,7 +1141,7 @@ string lastName = LastnameText.Text?.Trim();
                         age=0;
                     }
                     float bmi = 0;
-                    if(HeightText.Text!=null && WeightText.Text!=null)
+                    if(!string.IsNullOrEmpty(BmiText.Text))
                     {
                          bmi = float.Parse(BmiText.Text);
                     }
@@ -1141,9 +1155,9 @@ string lastName = LastnameText.Text?.Trim();
                     var city= CityText.Text;
                     var state=StateText.Text;
                     var country=CountryText.Text;
-                    var postcode=Convert.ToInt32(PostcodeText.Text);
-                    var phone1=Convert.ToInt64(Phone1Text.Text);
-                    var phone2=Convert.ToInt64(Phone2Text.Text);
+                    var postcode=string.IsNullOrEmpty(PostcodeText.Text)?0:Convert.ToInt32(PostcodeText.Text);
+                    var phone1=string.IsNullOrEmpty(Phone1Text.Text)?0:Convert.ToInt64(Phone1Text.Text);
+                    var phone2=string.IsNullOrEmpty(Phone2Text.Text)?0:Convert.ToInt64(Phone2Text.Text);
                     var email=EmailText.Text;
                     var companyname=insCompanyText.Text;
                     var insuranceno=insNumberText.Text;
@@ -1154,6 +1168,7 @@ string lastName = LastnameText.Text?.Trim();
                 {   var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the First name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(lastname) )
@@ -1161,6 +1176,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the Last name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(patientid) )
@@ -1168,6 +1184,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the patient id", "Warning");
+                   mainWindow.Close();
                     return;
                 }
 
@@ -1212,6 +1229,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("New record added", "Confirmation");
+                       mainWindow.Close();
                        Refresh();
                        gotoPatientUc();
                     }
@@ -1225,6 +1243,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("Enter all required fields", "Warning");
+                       mainWindow.Close();
             return;
         
        }
@@ -1299,6 +1318,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
                 // Phone numbers are the same, display the error message
                 await ShowPopupMessage("Phone 1 and Phone 2 \n cannot have the same number.", "Warning");
+                mainWindow.Close();
                 return;
             }
         }
@@ -1309,6 +1329,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
            
             await ShowPopupMessage("Invalid email address format.", "Error");
+            mainWindow.Close();
             return;
         }
 
@@ -1323,6 +1344,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
                   
                     await ShowPopupMessage("Email address is already in use.", "Warning");
+                    mainWindow.Close();
                     return;
                 }
             }
@@ -1338,6 +1360,7 @@ string lastName = LastnameText.Text?.Trim();
                     mainWindow.IsVisible=true;
                        
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -1353,6 +1376,7 @@ string lastName = LastnameText.Text?.Trim();
                     {var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindow.Close();
                         return;
                     }
                 }
@@ -1364,7 +1388,7 @@ string lastName = LastnameText.Text?.Trim();
 
         // Check for mandatory fields
         if (!(string.IsNullOrWhiteSpace(firstName) || string.IsNullOrWhiteSpace(lastName) ||
-            string.IsNullOrWhiteSpace(PatientidText.Text) || string.IsNullOrWhiteSpace(AgeText.Text) ||
+            string.IsNullOrWhiteSpace(PatientidText.Text) || !int.TryParse(AgeText.Text, out _) ||
             !(MaleRadio.IsChecked == true || FemaleRadio.IsChecked == true || OtherRadio.IsChecked == true)))
         {
                     float weight = 0;
@@ -1378,6 +1402,7 @@ string lastName = LastnameText.Text?.Trim();
                     {var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("Weight should be at least 30 kg", "Warning");
+                       mainWindow.Close();
                         return;
 
                     }
@@ -1473,7 +1498,7 @@ string lastName = LastnameText.Text?.Trim();
 
                     
                     float height=0;
-                    if(HeightText.Text!=null)
+                    if(!string.IsNullOrEmpty(HeightText.Text))
                     {
                         height = float.Parse(HeightText.Text.Replace("cm", "").Trim());
                     }
@@ -1482,7 +1507,7 @@ string lastName = LastnameText.Text?.Trim();
                         height=0;
                     }
                     float bmi = 0;
-                    if(HeightText.Text!=null && WeightText.Text!=null)
+                    if(!string.IsNullOrEmpty(BmiText.Text))
                     {
                          bmi = float.Parse(BmiText.Text);
                     }
@@ -1495,9 +1520,9 @@ string lastName = LastnameText.Text?.Trim();
                     var city= CityText.Text;
                     var state=StateText.Text;
                     var country=CountryText.Text;
-                    var postcode=Convert.ToInt32(PostcodeText.Text);
-                    var phone1=Convert.ToInt64(Phone1Text.Text);
-                    var phone2=Convert.ToInt64(Phone2Text.Text);
+                    var postcode=string.IsNullOrEmpty(PostcodeText.Text)?0:Convert.ToInt32(PostcodeText.Text);
+                    var phone1=string.IsNullOrEmpty(Phone1Text.Text)?0:Convert.ToInt64(Phone1Text.Text);
+                    var phone2=string.IsNullOrEmpty(Phone2Text.Text)?0:Convert.ToInt64(Phone2Text.Text);
                     var email=EmailText.Text;
                     var companyname=insCompanyText.Text;
                     var insuranceno=insNumberText.Text;
@@ -1510,6 +1535,7 @@ string lastName = LastnameText.Text?.Trim();
                 {   var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the First name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(lastname) )
@@ -1517,6 +1543,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the Last name", "Warning");
+                   mainWindow.Close();
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(patientid) )
@@ -1524,6 +1551,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                    await ShowPopupMessage("Please enter the patient id", "Warning");
+                   mainWindow.Close();
                     return;
                 }
 
@@ -1574,6 +1602,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("New record added", "Confirmation");
+                       mainWindow.Close();
                        Refresh();
                        gotoPatientUc();
                     }
@@ -1587,6 +1616,7 @@ string lastName = LastnameText.Text?.Trim();
                     var mainWindow = new Window();
                     mainWindow.IsVisible=true;
                        await ShowPopupMessage("Enter all required fields", "Warning");
+                       mainWindow.Close();
                         return;
         
        }
@@ -1767,7 +1797,7 @@ public void newimport()
             {string serverDateStr =patientData.Dob+",0,0,0," ;
         string littleEndianPatternStr = "dd-MM-yyyy,H,m,s,";
 
-        DateTimeOffset date1 = DateTimeOffset.ParseExact(serverDateStr, littleEndianPatternStr, null);
+        DateTimeOffset date1 = DateTimeOffset.ParseExact(serverDateStr, littleEndianPatternStr, System.Globalization.CultureInfo.InvariantCulture);
             DobText.SelectedDate=date1;
             }
             else
@@ -1840,6 +1870,7 @@ public void newimport()
                     mainWindows.IsVisible=true;
            
             await ShowPopupMessage("Invalid email address format.", "Error");
+            mainWindows.Close();
             return;
         }
 
@@ -1856,6 +1887,7 @@ public void newimport()
                     var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                     await ShowPopupMessage("Email address is already in use.", "Warning");
+                    mainWindows.Close();
                     return;
                 }
             }
@@ -1870,6 +1902,7 @@ public void newimport()
                         var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                         await ShowPopupMessage("Phone number is already in use.", "Warning");
+                        mainWindows.Close();
                         return;
                     }
                 }
@@ -1884,6 +1917,7 @@ public void newimport()
                 var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                 await ShowPopupMessage("First name and last name are required.", "Warning");
+                mainWindows.Close();
                 return;
             }
 
@@ -1895,6 +1929,7 @@ public void newimport()
                var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                 await ShowPopupMessage("Phone 1 is invalid.", "Warning");
+                mainWindows.Close();
                 return;
             }
         }
@@ -1906,6 +1941,7 @@ public void newimport()
                var mainWindows = new Window();
                     mainWindows.IsVisible=true;
                 await ShowPopupMessage("Phone 2 is invalid.", "Warning");
+                mainWindows.Close();
                 return;
             }
         }
@@ -1915,6 +1951,7 @@ public void newimport()
             var mainwindow = new Window();
                     mainwindow.IsVisible=true;
                 await ShowPopupMessage("Postcode Invalid", "Warning");
+                mainwindow.Close();
                 return;
         }
      
@@ -1932,6 +1969,7 @@ public void newimport()
             var mainWindows = new Window();
             mainWindows.IsVisible = true;
             await ShowPopupMessage("Weight should be at least 30 kg.", "Warning");
+            mainWindows.Close();
             return;
         }
     }
@@ -1941,6 +1979,7 @@ public void newimport()
         var mainWindow = new Window();
                     mainWindow.IsVisible=true;
      var result1 = await MessageBox.Show(mainWindow, "Do You want to update?", "Confirmation", MessageBox.MessageBoxButtons.YesNo);
+     mainWindow.Close();
                
      if (result1 == MessageBox.MessageBoxResult.Yes)
 {

@@ -88,6 +88,13 @@ namespace CALRORIX.Tests
 
         private static string Phone() => "9" + (++seq).ToString().PadLeft(9, '0');
 
+        // A message box's throwaway owner window is closed once the box is answered.
+        private static void NoBlankWindowLeft() =>
+            Assert.DoesNotContain(Dialogs.Opened, w => w.GetType() == typeof(Window) && w.IsVisible);
+
+        private static void Call(object form, string handler, object sender = null) =>
+            form.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new[] { sender, null });
+
         [AvaloniaFact]
         public void ListShowsEightPerPageWithPagingAndEmptyText()
         {
@@ -131,6 +138,7 @@ namespace CALRORIX.Tests
             Assert.True(File.Exists("Photos/" + pid + ".jpg"));
             var shown = ((Panel)form.Parent).Children.OfType<PatientUC>().Last();
             Assert.Contains(shown.DatabasePatients, p => p.PatientId == pid);
+            NoBlankWindowLeft();
         }
 
         [AvaloniaTheory]
@@ -154,6 +162,7 @@ namespace CALRORIX.Tests
             Assert.Equal(new[] { message }, Dialogs.Texts);
             Assert.Empty(Ids(group));
             Assert.False(File.Exists("Photos/" + form.PatientidText.Text + ".jpg"));
+            NoBlankWindowLeft();
         }
 
         [AvaloniaTheory]
@@ -173,6 +182,7 @@ namespace CALRORIX.Tests
             Dialogs.Click(form.SaveButton);
 
             Assert.Equal(new[] { "Do You want to update?" }, Dialogs.Texts);
+            NoBlankWindowLeft();
             using var c = new DataContext();
             var p = c.Patients.Single(x => x.Id == stored.Id);
             Assert.Equal((city, "Ann", "01-01-1990", stored.PatientImage), (p.City, p.FirstName, p.Dob, p.PatientImage));
@@ -312,6 +322,123 @@ namespace CALRORIX.Tests
             Dialogs.Pump();
 
             Assert.Equal((0, false), ((int)list.SelectedCountTxt.Content, list.chkSelectAll.IsChecked == true));
+        }
+    
+        [AvaloniaTheory]
+        [InlineData("Save")]
+        [InlineData("Save & Import")]
+        public void AddRefusesAnAgeInWordsWithoutAPhotoThenSavesWithBlankOptionalFields(string button)
+        {
+            Dialogs.Start();
+            D_MasterWindow.driveLetterCopy = null;
+            string group = Unique("G"), pid = Unique("B");
+            var form = OpenFilledForm(group, pid, Phone(), "", "72");
+            form.GroupCombo.SelectedItem = group;
+            (form.AgeText.Text, form.PostcodeText.Text, form.HeightText.Text) = ("forty", "", "");
+            form.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+
+            Dialogs.Click(Dialogs.Find(form, button));
+            Assert.Equal(new[] { "Enter all required fields" }, Dialogs.Texts);
+            Assert.False(File.Exists("Photos/" + pid + ".jpg"));
+
+            form.AgeText.Text = "40";
+            Dialogs.Click(Dialogs.Find(form, button));
+            Assert.Contains("New record added", Dialogs.Texts);
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.PatientId == pid);
+            Assert.Equal((40, 0, 0L, 0f, 0f, 72f), (p.Age, p.Postcode, p.Phone2, p.Height, p.BMI, p.Weight));
+            NoBlankWindowLeft();
+        }
+
+        [AvaloniaFact]
+        public void BothFormsKeepADecimalWeightAndCountAgeInCalendarYears()
+        {
+            Dialogs.Start();
+            var (window, list) = ShowList(Unique("G"));
+            Dialogs.Click(Dialogs.Find(list, "Add Patient"));
+            var form = window.panel1.Children.OfType<D_NewPatientUC>().Single();
+            var old = new NewPatientUC();
+            window.panel1.Children.Add(old);
+            Dialogs.Pump();
+            var born = new DateTimeOffset(DateTime.Today.AddYears(-40).AddDays(3));
+
+            (form.HeightText.Text, form.WeightText.Text, form.DobText.SelectedDate) = ("175", "72.5", born);
+            form.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            form.WeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            (old.HeightText.Text, old.WeightText.Text, old.DobText.SelectedDate) = ("175", "72.5", born);
+            old.Height_enter(null, null);
+            old.Weight_enter(null, null);
+            old.Datepicker_selected(old.DobText, null);
+
+            Assert.Equal(("39", "72.5 kg", "23.67"), (form.AgeText.Text, form.WeightText.Text, form.BmiText.Text));
+            Assert.Equal(("39", "72.5 kg", "23.67"), (old.AgeText.Text, old.WeightText.Text, old.BmiText.Text));
+        }
+
+        // NewPatientUC, the older form: its boxes keep a whole postcode and phone, an age in words or
+        // a low weight on Save & Import leaves no photo and imports nothing, and a save without a
+        // BMI goes through.
+        [AvaloniaFact]
+        public void OlderFormKeepsWholeNumbersAndSavesWithoutABmi()
+        {
+            Dialogs.Start();
+            D_MasterWindow.driveLetterCopy = null;
+            string pid = Unique("U");
+            var (window, _) = ShowList(Unique("G"));
+            var form = new NewPatientUC();
+            form.PatientDetailsForEdit(null);
+            window.panel1.Children.Add(form);
+            Dialogs.Pump();
+            (form.FirstnameText.Text, form.LastnameText.Text, form.PatientidText.Text, form.AgeText.Text) = ("John", "Smith", pid, "forty");
+            form.MaleRadio.IsChecked = true;
+            (form.PostcodeText.Text, form.Phone1Text.Text, form.HeightText.Text, form.WeightText.Text, form.BmiText.Text) = ("600001", Phone(), "", "72 kg", "");
+            Call(form, "PostcodeTextBox_TextChanged", form.PostcodeText);
+            Call(form, "Phone1TextBox_TextChanged", form.Phone1Text);
+            Assert.Equal(("600001", 10), (form.PostcodeText.Text, form.Phone1Text.Text.Length));
+
+            Dialogs.Click(form.SaveButton);
+            (form.AgeText.Text, form.WeightText.Text) = ("40", "20 kg");
+            Call(form, "SaveimportButton_Click");
+            Dialogs.Pump();
+            Assert.Equal(new[] { "Enter all required fields", "Weight should be at least 30 kg" }, Dialogs.Texts);
+            Assert.False(File.Exists("Photos/" + pid + ".jpg"));
+
+            form.WeightText.Text = "72 kg";
+            Dialogs.Click(form.SaveButton);
+            Assert.Equal("New record added", Dialogs.Texts.Last());
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.PatientId == pid);
+            Assert.Equal((600001, 0f, 72f), (p.Postcode, p.BMI, p.Weight));
+            NoBlankWindowLeft();
+        }
+
+        // NewPatientWindow, the oldest form: age in calendar years, BMI waits for an empty partner
+        // box, a value that does not convert leaves no photo behind, and a patient without a chosen
+        // photo is saved.
+        [AvaloniaFact]
+        public void OldestFormSavesWithoutAPhotoAfterAFailedValue()
+        {
+            Dialogs.Start();
+            string pid = Unique("W");
+            var window = new NewPatientWindow();
+            window.Show();
+            (window.FirstnameText.Text, window.LastnameText.Text, window.PatientidText.Text) = ("John", "Smith", pid);
+            window.DobText.SelectedDate = new DateTimeOffset(DateTime.Today.AddYears(-40).AddDays(3));
+            Assert.Equal("39", window.AgeText.Text);
+            (window.HeightText.Text, window.WeightText.Text) = ("175", "");
+            window.HeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            window.WeightText.Text = "72";
+            window.WeightText.RaiseEvent(new RoutedEventArgs(InputElement.LostFocusEvent));
+            (window.PostcodeText.Text, window.Phone1Text.Text, window.Phone2Text.Text) = ("", Phone(), Phone());
+
+            Dialogs.Click(Dialogs.Find(window, "Save"));
+            Assert.False(File.Exists("Photos/" + pid + ".jpg"));
+
+            window.PostcodeText.Text = "600001";
+            Dialogs.Click(Dialogs.Find(window, "Save"));
+            using var c = new DataContext();
+            var p = c.Patients.Single(x => x.PatientId == pid);
+            Assert.Equal(("Photos/" + pid + ".jpg", 72f), (p.PatientImage, p.Weight));
+            Assert.True(File.Exists("Photos/" + pid + ".jpg"));
         }
     }
 }
