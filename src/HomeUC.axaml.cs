@@ -46,16 +46,19 @@ namespace CALRORIX
         {
             using (var context = new DataContext())
             {
-                DatabasePhysicians = context.Physicians.ToList();
+                DatabasePhysicians = context.Physicians.OrderBy(p => p.Id).ToList();
                 Console.WriteLine(DatabasePhysicians);
-                // Uses the fourth row in query order, so the table must hold at least four
-                // physicians or this line throws.
-                DoctorNameLabel.Content = $"Dr. {DatabasePhysicians[3].FirstName} {DatabasePhysicians[3].LastName}";
-                string Image = DatabasePhysicians[3].PhysicianImage;
-                // PhysicianImage is loaded as a file path relative to the working directory; the
-                // result replaces the XAML placeholder photo.
-                Bitmap bitmapImage = new Bitmap(Image);
-                DoctorImage.Source = bitmapImage;
+                // Uses the fourth row in Id order; with fewer than four physicians the name stays
+                // empty and the XAML placeholder photo stays.
+                if (DatabasePhysicians.Count > 3)
+                {
+                    DoctorNameLabel.Content = $"Dr. {DatabasePhysicians[3].FirstName} {DatabasePhysicians[3].LastName}";
+                    string Image = DatabasePhysicians[3].PhysicianImage;
+                    // PhysicianImage is loaded as a file path relative to the working directory; the
+                    // result replaces the XAML placeholder photo.
+                    Bitmap bitmapImage = new Bitmap(Image);
+                    DoctorImage.Source = bitmapImage;
+                }
 
             }
         }

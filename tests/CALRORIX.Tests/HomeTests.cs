@@ -113,5 +113,18 @@ namespace CALRORIX.Tests
                 window.Close();
             }
         }
+
+        [AvaloniaFact]
+        public void HomePageWithFewerThanFourPhysiciansOpensWithoutAName()
+        {
+            using (var db = new DataContext())
+            {
+                db.Physicians.RemoveRange(db.Physicians);
+                db.Physicians.Add(new Physician { FirstName = "Asha", LastName = "Rao" });
+                db.SaveChanges();
+            }
+
+            Assert.Null(new HomeUC().DoctorNameLabel.Content);
+        }
     }
 }
