@@ -1,7 +1,10 @@
+using System;
 using System.Linq;
+using System.Threading;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
+using Avalonia.Threading;
 using Xunit;
 
 namespace CALRORIX.Tests
@@ -36,6 +39,20 @@ namespace CALRORIX.Tests
             Click(window.HomeButton);
             Assert.IsType<D_HomeUC>(window.panel1.Children.Single());
             window.Close();
+        }
+
+        [AvaloniaFact]
+        public void SplashOpensTheMainWindowAfterFourSeconds()
+        {
+            Dialogs.Start();
+            var splash = new MainWindow();
+            splash.Show();
+
+            Dispatcher.UIThread.MainLoop(new CancellationTokenSource(TimeSpan.FromSeconds(5)).Token);
+
+            Assert.False(splash.IsVisible);
+            Dialogs.Opened.OfType<D_MasterWindow>().Single().Close();
+            splash.Close();
         }
     }
 }
