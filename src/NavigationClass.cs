@@ -12,8 +12,8 @@ namespace CALRORIX
         {
             if(val==1)
             {
-                // Each call builds a new D_MasterWindow and a new HomeUC inside panel1.
-                D_MasterWindow masterWindow = new D_MasterWindow();
+                // Each call puts a new HomeUC inside panel1 of the running D_MasterWindow.
+                D_MasterWindow masterWindow = (D_MasterWindow)MainWindow.Instance;
                 masterWindow.panel1.IsVisible = true;
               HomeUC  homeUC= new HomeUC();
                 masterWindow.panel1.Children.Add(homeUC);
