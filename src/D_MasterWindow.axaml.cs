@@ -340,8 +340,8 @@ namespace CALRORIX
                 // Runs even when IDENTIFICATION.csv is missing. In that case it shows its own
                 // "missing" popup, and the file also appears in the missing-items list shown
                 // below.
-                bool isValid = ValidateIdentificationCsv(identificationCsvPath);
-                if (isValid)
+                isIdentificationCsvValid = ValidateIdentificationCsv(identificationCsvPath);
+                if (isIdentificationCsvValid)
                 {
                     // Not awaited. The popup is queued on the UI thread while this handler keeps
                     // running.
@@ -359,7 +359,7 @@ namespace CALRORIX
                 ValidateIdentificationCsv(identificationCsvPath);
                 ListExistingFilesOnSdCard(driveName);
                 sdCardInsertedHandled = false;
-                areRequiredFilesPresent = true; // Assuming files are present when SD card is inserted
+                areRequiredFilesPresent = string.IsNullOrEmpty(missingItems); // True only when no required item was reported missing
             }
             catch (Exception ex)
             {

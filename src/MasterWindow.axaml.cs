@@ -307,7 +307,7 @@ namespace CALRORIX
 
                 // This runs even when the file is missing, and then shows its own
                 // "identification.csv is missing." popup in addition to the missing-items list.
-                bool isIdentificationCsvValid = ValidateIdentificationCsv(identificationCsvPath);
+                isIdentificationCsvValid = ValidateIdentificationCsv(identificationCsvPath);
                 // ShowPopupMessage is not awaited here, so the handler carries on while the
                 // dialogs are still queued on the UI thread.
                 if (isIdentificationCsvValid)
@@ -339,7 +339,7 @@ namespace CALRORIX
                 ListExistingFilesOnSdCard(driveLetter);
 
                 sdCardInsertedHandled = false;
-                areRequiredFilesPresent = true;
+                areRequiredFilesPresent = string.IsNullOrEmpty(missingItems);
             }
             catch (Exception ex)
             {

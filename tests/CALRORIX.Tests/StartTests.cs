@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Avalonia.Controls;
@@ -53,6 +54,36 @@ namespace CALRORIX.Tests
             Assert.False(splash.IsVisible);
             Dialogs.Opened.OfType<D_MasterWindow>().Single().Close();
             splash.Close();
+        }
+
+        // Both main windows watch the folder; each card that arrives is checked afresh.
+        [AvaloniaFact]
+        public void ACardWithoutSettingsIsNotTakenAsComplete()
+        {
+            string name = Guid.NewGuid().ToString("N");
+            string watched = Path.Combine(Path.GetTempPath(), "calrorix-watch-" + name);
+            Directory.CreateDirectory(watched);
+            Environment.SetEnvironmentVariable("VOLUME_WATCH_DIR", watched);
+            var windows = new Window[] { new D_MasterWindow(), new MasterWindow() };
+            Environment.SetEnvironmentVariable("VOLUME_WATCH_DIR", null);
+            foreach (var w in windows) w.Show();
+            D_MasterWindow.areRequiredFilesPresent = MasterWindow.areRequiredFilesPresent = true;
+            D_MasterWindow.isIdentificationCsvValid = MasterWindow.isIdentificationCsvValid = false;
+            (bool, bool, bool, bool) Flags() => (D_MasterWindow.areRequiredFilesPresent, MasterWindow.areRequiredFilesPresent,
+                D_MasterWindow.isIdentificationCsvValid, MasterWindow.isIdentificationCsvValid);
+            Dialogs.Start();
+
+            string card = ImportTests.WriteCard(name);
+            Directory.Delete(Path.Combine(card, "SETTINGS"), true);
+            Directory.Move(card, Path.Combine(watched, "SDCARD"));
+            ImportTests.WaitFor(() => Flags() == (false, false, true, true));
+            Assert.Equal((false, false, true, true), Flags());
+
+            Directory.Move(ImportTests.WriteCard(name + "b"), Path.Combine(watched, "SDCARD2"));
+            ImportTests.WaitFor(() => Flags() == (true, true, true, true));
+            Assert.Equal((true, true, true, true), Flags());
+            Assert.Equal(4, Dialogs.Texts.Count(t => t == "SD card is inserted"));
+            foreach (var w in windows) w.Close();
         }
     }
 }
