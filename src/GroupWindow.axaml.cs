@@ -73,7 +73,7 @@ namespace CALRORIX
             // unaffected.
             clearboxes();
             // Text may be null, and a row is only added when both values are non-null. Empty
-            // strings are still saved. The message box below is shown either way.
+            // strings are still saved. The message box below is shown only when the row is added.
             if (groupname != null && description != null )
             {
                 
@@ -91,15 +91,16 @@ namespace CALRORIX
                 context.Groups.Add(grp);
 
                 context.SaveChanges();
+
+                // This visible throwaway window serves as the owner of the message box.
+                var mainWindow = new Window
+                {
+                    IsVisible = true
+                };
+
+                var result1 = await MessageBox.Show(mainWindow, "New group Created", "Warning", MessageBox.MessageBoxButtons.Ok);
+                mainWindow.Close();
             }
-
-            // This visible throwaway window serves as the owner of the message box.
-            var mainWindow = new Window
-            {
-                IsVisible = true
-            };
-
-            var result1 = await MessageBox.Show(mainWindow, "New group Created", "Warning", MessageBox.MessageBoxButtons.Ok);
             Read();
 
         }
@@ -216,6 +217,7 @@ namespace CALRORIX
 
 
             var result1 = await MessageBox.Show(mainWindow, "Record Updated", "Warning", MessageBox.MessageBoxButtons.Ok);
+            mainWindow.Close();
 
             if (result1 == MessageBox.MessageBoxResult.Ok)
 
@@ -289,6 +291,7 @@ namespace CALRORIX
 
 
             var result1 = await MessageBox.Show(mainWindow, "Do you confirm to Delete ?", "Warning", MessageBox.MessageBoxButtons.YesNo);
+            mainWindow.Close();
 
             // Only Yes deletes. Closing the box any other way changes nothing.
             if (result1 == MessageBox.MessageBoxResult.Yes)

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using Xunit;
 
@@ -34,6 +36,14 @@ namespace CALRORIX.Tests
             return c.Groups.Count(g => g.GroupName == name);
         }
 
+        /// <summary>The plain windows opened since Dialogs.Start to own or stand beside message boxes are all closed again.</summary>
+        internal static void BlankWindowsClosed()
+        {
+            var blank = Dialogs.Opened.Where(w => w.GetType() == typeof(Window)).ToList();
+            Assert.NotEmpty(blank);
+            Assert.DoesNotContain(blank, w => w.IsVisible);
+        }
+
         [AvaloniaFact]
         public void CreateListsTheNewGroupFiveToAPage()
         {
@@ -48,6 +58,36 @@ namespace CALRORIX.Tests
             var page = ((IEnumerable<Group>)window.MyDataGrid.ItemsSource).ToList();
             Assert.Equal((1, 5, 1, name, ""), (Count(name), page.Count, page[0].SerialNo, page[0].GroupName, window.GroupnameText.Text));
             Assert.Equal("Page 1/" + ((window.DatabaseGroups.Count + 4) / 5), window.pageNumberLBL.Content);
+        }
+
+        // The older group window: Add with no description typed saves nothing and says nothing.
+        [AvaloniaFact]
+        public void GroupWindowReportsOnlyWhatItSaved()
+        {
+            var window = new GroupWindow();
+            window.Show();
+            Dialogs.Start();
+            string name = PatientTests.Unique("Ward ");
+            window.GroupnameText.Text = name;
+            Dialogs.Click(window.AddButton);
+            Assert.Equal((0, 0), (Dialogs.Texts.Count, Count(name)));
+
+            window.GroupnameText.Text = name;
+            window.DescriptionText.Text = "Day clinic";
+            Dialogs.Click(window.AddButton);
+            window.MyGroupDataGrid.SelectedItem = window.DatabaseGroups.Single(g => g.GroupName == name);
+            window.MyGroupDataGrid.RaiseEvent(new RoutedEventArgs(InputElement.DoubleTappedEvent));
+            ((Group)window.MyGroupDataGrid.SelectedItem).Description = "Late clinic";
+            Dialogs.Click(window.RenameButton);
+            using (var c = new DataContext()) Assert.Equal("Late clinic", c.Groups.Single(g => g.GroupName == name).Description);
+            window.MyGroupDataGrid.SelectedItem = window.DatabaseGroups.Single(g => g.GroupName == name);
+            window.MyGroupDataGrid.RaiseEvent(new RoutedEventArgs(InputElement.DoubleTappedEvent));
+            Dialogs.Click(window.DeleteButton);
+
+            Assert.Equal(new[] { "New group Created", "Record Updated", "Do you confirm to Delete ?" }, Dialogs.Texts);
+            Assert.Equal(0, Count(name));
+            BlankWindowsClosed();
+            window.Close();
         }
 
         [AvaloniaFact]
