@@ -76,6 +76,7 @@ public partial class NewGroupWindow : Window
                 // Group name already exists, display error message
                 Window mainWindow = new Window { IsVisible = true };
                 await MessageBox.Show(mainWindow, "Group name already exists", "Information", MessageBox.MessageBoxButtons.Ok);
+                mainWindow.Close();
             }
             else
             {
@@ -96,6 +97,7 @@ public partial class NewGroupWindow : Window
 
                     Window mainWindow = new Window { IsVisible = true };
                     await MessageBox.Show(mainWindow, "Group updated successfully", "Information", MessageBox.MessageBoxButtons.Ok);
+                    mainWindow.Close();
                 }
             }
         }
@@ -149,6 +151,9 @@ public partial class NewGroupWindow : Window
                 }
                 if (DatabaseGroups.Count > 0)
                 {
+                    // The grid goes back to the first page, so the page number and the next arrow do too.
+                    _currentPage = 0;
+                    nxtpage.IsEnabled = true;
                     MyDataGrid.ItemsSource = GetPage(0);
                     // Page count is the ceiling of Count / 5: 12 groups give 12 / 5 = 2 with a
                     // remainder, so 3 pages; 10 groups give exactly 2.
@@ -289,6 +294,7 @@ public partial class NewGroupWindow : Window
                 // Group name already exists, display error message
                 Window mainWindow1 = new Window { IsVisible = true };
                 await MessageBox.Show(mainWindow1, "Group name already exists", "Information", MessageBox.MessageBoxButtons.Ok);
+                mainWindow1.Close();
             }
             else
             {
@@ -310,6 +316,7 @@ public partial class NewGroupWindow : Window
 
                 Window mainWindow = new Window { IsVisible = true };
                 await MessageBox.Show(mainWindow, "New group created", "Information", MessageBox.MessageBoxButtons.Ok);
+                mainWindow.Close();
             }
         }
     }
@@ -351,6 +358,7 @@ public partial class NewGroupWindow : Window
         {
             Window mainWindow1 = new Window { IsVisible = true };
             await MessageBox.Show(mainWindow1, "Unable to update the group.", "Information", MessageBox.MessageBoxButtons.Ok);
+            mainWindow1.Close();
         }
     }
 
@@ -388,6 +396,7 @@ public partial class NewGroupWindow : Window
             {
                 Window mainWindow3 = new Window { IsVisible = true };
                 await MessageBox.Show(mainWindow3, "Enter the group name", "Validation Error", MessageBox.MessageBoxButtons.Ok);
+                mainWindow3.Close();
                 return;
             }
         }
@@ -426,6 +435,7 @@ public partial class NewGroupWindow : Window
             {
                 Window mainWindow3 = new Window { IsVisible = true };
                 await MessageBox.Show(mainWindow3, "Enter the description", "Validation Error", MessageBox.MessageBoxButtons.Ok);
+                mainWindow3.Close();
                 return;
             }
         }
@@ -470,6 +480,7 @@ public partial class NewGroupWindow : Window
         {
             var confirmationWindow = new Window { IsVisible = true };
             var result = await MessageBox.Show(confirmationWindow, "Do you confirm to Delete ?", "Delete", MessageBox.MessageBoxButtons.YesNo);
+            confirmationWindow.Close();
 
             if (result == MessageBox.MessageBoxResult.Yes)
             {
@@ -487,6 +498,7 @@ public partial class NewGroupWindow : Window
         {
             Window mainWindow1 = new Window { IsVisible = true };
             await MessageBox.Show(mainWindow1, "Unable to delete the group.", "Information", MessageBox.MessageBoxButtons.Ok);
+            mainWindow1.Close();
         }
     }
 

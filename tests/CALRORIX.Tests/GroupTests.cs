@@ -60,6 +60,26 @@ namespace CALRORIX.Tests
             Assert.Equal("Page 1/" + ((window.DatabaseGroups.Count + 4) / 5), window.pageNumberLBL.Content);
         }
 
+        [AvaloniaFact]
+        public void SavingFromTheLastPageShowsTheFirstPageAndPagesOnFromIt()
+        {
+            Dialogs.Start();
+            var window = Show();
+            for (int i = 0; i < 6; i++) Save(window, PatientTests.Unique("Ward "), "Night clinic");
+            while (window.nxtpage.IsEnabled) window.NextPage(null, null);
+            int pages = (window.DatabaseGroups.Count + 4) / 5;
+            Assert.Equal($"Page {pages}/{pages}", window.pageNumberLBL.Content);
+
+            Save(window, PatientTests.Unique("Ward "), "Night clinic");
+            string total = "/" + ((window.DatabaseGroups.Count + 4) / 5);
+            Assert.Equal(("Page 1" + total, true), (window.pageNumberLBL.Content, window.nxtpage.IsEnabled));
+            window.NextPage(null, null);
+
+            Assert.Equal("Page 2" + total, window.pageNumberLBL.Content);
+            Assert.Equal(window.DatabaseGroups.Skip(5).Take(5), (IEnumerable<Group>)window.MyDataGrid.ItemsSource);
+            BlankWindowsClosed();
+        }
+
         // The older group window: Add with no description typed saves nothing and says nothing.
         [AvaloniaFact]
         public void GroupWindowReportsOnlyWhatItSaved()
@@ -108,6 +128,7 @@ namespace CALRORIX.Tests
 
             Assert.Equal(new[] { "New group created", "Enter the group name", "Enter the description", "Group name already exists", "Enter the group name" }, Dialogs.Texts);
             using (var c = new DataContext()) Assert.Equal(before, c.Groups.Count());
+            BlankWindowsClosed();
         }
 
         [AvaloniaFact]
@@ -126,6 +147,7 @@ namespace CALRORIX.Tests
 
             Assert.Equal(new[] { "New group created", "New group created", "Group name already exists", "Group updated successfully" }, Dialogs.Texts);
             Assert.Equal((0, 1, 1), (Count(name), Count(name + "b"), Count(other)));
+            BlankWindowsClosed();
         }
 
         [AvaloniaTheory]
@@ -142,6 +164,7 @@ namespace CALRORIX.Tests
 
             Assert.Equal(new[] { "New group created", "Do you confirm to Delete ?" }, Dialogs.Texts);
             Assert.Equal((left, left), (Count(name), window.DatabaseGroups.Count(g => g.GroupName == name)));
+            BlankWindowsClosed();
         }
 
         [AvaloniaFact]
