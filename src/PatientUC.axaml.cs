@@ -110,6 +110,7 @@ namespace CALRORIX
             // Nothing is deleted unless the answer is Yes. Cancel, returned when there is no
             // parent window, deletes nothing.
             var result = await ShowPopupMessage("Do you confirm to delete ?", showPatientPopup: true);
+            mainWindow.Close();
             if (result == MessageBox.MessageBoxResult.Yes)
             {
                 mainWindow.IsEnabled = true;
@@ -221,6 +222,7 @@ namespace CALRORIX
             var mainWindow = new Window();
             mainWindow.IsVisible = true;
             var result = await MessageBox.Show(mainWindow, "Do you confirm to update ?", "Warning", MessageBox.MessageBoxButtons.YesNo);
+            mainWindow.Close();
             if (result == MessageBox.MessageBoxResult.Yes)
             {
                 List<Patient> dbpat = DatabasePatients;
@@ -572,6 +574,7 @@ namespace CALRORIX
             var mainWindow = new Window();
             mainWindow.IsVisible = true;
             var result = await ShowPopupMessage("Are you sure you want to delete?", showPatientPopup: true);
+            mainWindow.Close();
             if (result == MessageBox.MessageBoxResult.Yes)
             {
                 var button = (Button)sender;
@@ -707,14 +710,19 @@ namespace CALRORIX
         public List<Patient> SearchResult { get; private set; }
 
         /// <summary>
-        /// Adds a fresh, reloaded PatientUC to panel1 and resets the tick count. senderold must sit
-        /// inside D_MasterWindow.
+        /// Puts a fresh, reloaded PatientUC in panel1 in place of the list there and resets the
+        /// tick count. senderold must sit inside D_MasterWindow.
         /// </summary>
         public void gotorefresh(object senderold)
         {
             var control = (Control)senderold;
             var mainWindow = control.GetVisualRoot() as D_MasterWindow;
             var panel1 = mainWindow.FindControl<Panel>("panel1");
+            var existingPatientUC = panel1.Children.OfType<PatientUC>().FirstOrDefault();
+            if (existingPatientUC != null)
+            {
+                panel1.Children.Remove(existingPatientUC);
+            }
             PatientUC ucNewPatient = new PatientUC();
             ucNewPatient.Read();
             panel1.Children.Add(ucNewPatient);

@@ -186,9 +186,11 @@ namespace CALRORIX.Tests
             Assert.Contains("Do you confirm to update ?", Dialogs.Texts);
             Assert.Equal(new[] { ids[0], ids[2] }, PatientTests.Ids(to));
             Assert.Equal(new[] { ids[1] }, PatientTests.Ids(from));
-            var shown = window.panel1.Children.OfType<PatientUC>().Last();
+            // The refreshed list takes the old one's place.
+            var shown = window.panel1.Children.OfType<PatientUC>().Single();
             Assert.NotSame(list, shown);
             Assert.Equal(to, shown.DatabasePatients.Single(p => p.PatientId == ids[0]).GroupName);
+            BlankWindowsClosed();
         }
     }
 }

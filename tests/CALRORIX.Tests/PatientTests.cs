@@ -313,5 +313,26 @@ namespace CALRORIX.Tests
 
             Assert.Equal((0, false), ((int)list.SelectedCountTxt.Content, list.chkSelectAll.IsChecked == true));
         }
+
+        // Deletes on the list close the plain windows they open; a multi-delete leaves one list in the main window.
+        [AvaloniaFact]
+        public void DeletesLeaveOneListAndNoBlankWindow()
+        {
+            string group = Unique("G");
+            Patient row = Store(group), ticked = Store(group);
+            var (window, list) = ShowList(group);
+            Dialogs.Start();
+
+            Dialogs.Click(Dialogs.Find(list, "Delete", row.PatientId));
+            var box = list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Single(b => b.DataContext is Patient p && p.Id == ticked.Id);
+            box.IsChecked = true;
+            box.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Dialogs.Click(Dialogs.Find(list, "Delete Selected"));
+
+            Assert.Equal(new[] { "Are you sure you want to delete?", "Do you confirm to delete ?" }, Dialogs.Texts);
+            Assert.Empty(Ids(group));
+            Assert.NotSame(list, window.panel1.Children.OfType<PatientUC>().Single());
+            GroupTests.BlankWindowsClosed();
+        }
     }
 }
