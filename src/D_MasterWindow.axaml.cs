@@ -235,6 +235,7 @@ namespace CALRORIX
             Window mainWindow = new Window();
             mainWindow.IsVisible = true;
             MessageBoxResult result = await ShowPopupMessages("Are you sure to exit?", true);
+            mainWindow.Close();
             // Yes shuts down only under the classic desktop lifetime. No returns at once. Cancel
             // falls through and re-highlights the clicked button.
             if (result == MessageBoxResult.Yes)

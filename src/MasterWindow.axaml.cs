@@ -195,6 +195,7 @@ namespace CALRORIX
             mainWindow.IsVisible = true;
 
             var result = await ShowPopupMessages("Are you sure to exit?", showPatientPopup: true);
+            mainWindow.Close();
             // Cancel is neither Yes nor No, so it falls through to the highlight below. Yes does
             // the same when the lifetime is not a classic desktop one.
             if(result == MessageBox.MessageBoxResult.Yes) {

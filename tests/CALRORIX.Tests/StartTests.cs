@@ -6,6 +6,7 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Xunit;
 
 namespace CALRORIX.Tests
@@ -54,6 +55,21 @@ namespace CALRORIX.Tests
             Assert.False(splash.IsVisible);
             Dialogs.Opened.OfType<D_MasterWindow>().Single().Close();
             splash.Close();
+        }
+
+        [AvaloniaFact]
+        public void ExitAnsweredNoClosesItsBlankWindow()
+        {
+            foreach (Window window in new Window[] { new D_MasterWindow(), new MasterWindow() })
+            {
+                window.Show();
+                Dialogs.Start("No");
+                Dialogs.Click(window.GetVisualDescendants().OfType<Button>().Last(b => b.Content is "Exit" || b.Content is Label { Content: "Exit" }));
+
+                Assert.Equal(new[] { "Are you sure to exit?" }, Dialogs.Texts);
+                GroupTests.BlankWindowsClosed();
+                window.Close();
+            }
         }
 
         // Both main windows watch the folder; each card that arrives is checked afresh.
