@@ -49,8 +49,8 @@ namespace CALRORIX
 
 
         /// <summary>
-        /// This is async void, so AddButton_Click does not wait for it. The grid reloads only after
-        /// the user closes the message box.
+        /// This is async void, so AddButton_Click does not wait for it. When a group is added, the
+        /// grid reloads only after the user closes the message box.
         /// </summary>
         public async void createGroup()
         {
