@@ -195,6 +195,7 @@ namespace CALRORIX
             mainWindow.IsVisible = true;
 
             var result = await ShowPopupMessages("Are you sure to exit?", showPatientPopup: true);
+            mainWindow.Close();
             // Cancel is neither Yes nor No, so it falls through to the highlight below. Yes does
             // the same when the lifetime is not a classic desktop one.
             if(result == MessageBox.MessageBoxResult.Yes) {
@@ -307,7 +308,7 @@ namespace CALRORIX
 
                 // This runs even when the file is missing, and then shows its own
                 // "identification.csv is missing." popup in addition to the missing-items list.
-                bool isIdentificationCsvValid = ValidateIdentificationCsv(identificationCsvPath);
+                isIdentificationCsvValid = ValidateIdentificationCsv(identificationCsvPath);
                 // ShowPopupMessage is not awaited here, so the handler carries on while the
                 // dialogs are still queued on the UI thread.
                 if (isIdentificationCsvValid)
@@ -339,7 +340,7 @@ namespace CALRORIX
                 ListExistingFilesOnSdCard(driveLetter);
 
                 sdCardInsertedHandled = false;
-                areRequiredFilesPresent = true;
+                areRequiredFilesPresent = string.IsNullOrEmpty(missingItems);
             }
             catch (Exception ex)
             {

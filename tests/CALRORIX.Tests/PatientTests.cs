@@ -89,9 +89,6 @@ namespace CALRORIX.Tests
         private static string Phone() => "9" + (++seq).ToString().PadLeft(9, '0');
 
         // A message box's throwaway owner window is closed once the box is answered.
-        private static void NoBlankWindowLeft() =>
-            Assert.DoesNotContain(Dialogs.Opened, w => w.GetType() == typeof(Window) && w.IsVisible);
-
         private static void Call(object form, string handler, object sender = null) =>
             form.GetType().GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new[] { sender, null });
 
@@ -138,7 +135,7 @@ namespace CALRORIX.Tests
             Assert.True(File.Exists("Photos/" + pid + ".jpg"));
             var shown = ((Panel)form.Parent).Children.OfType<PatientUC>().Last();
             Assert.Contains(shown.DatabasePatients, p => p.PatientId == pid);
-            NoBlankWindowLeft();
+            GroupTests.BlankWindowsClosed();
         }
 
         [AvaloniaTheory]
@@ -162,7 +159,7 @@ namespace CALRORIX.Tests
             Assert.Equal(new[] { message }, Dialogs.Texts);
             Assert.Empty(Ids(group));
             Assert.False(File.Exists("Photos/" + form.PatientidText.Text + ".jpg"));
-            NoBlankWindowLeft();
+            GroupTests.BlankWindowsClosed();
         }
 
         [AvaloniaTheory]
@@ -182,7 +179,7 @@ namespace CALRORIX.Tests
             Dialogs.Click(form.SaveButton);
 
             Assert.Equal(new[] { "Do You want to update?" }, Dialogs.Texts);
-            NoBlankWindowLeft();
+            GroupTests.BlankWindowsClosed();
             using var c = new DataContext();
             var p = c.Patients.Single(x => x.Id == stored.Id);
             Assert.Equal((city, "Ann", "01-01-1990", stored.PatientImage), (p.City, p.FirstName, p.Dob, p.PatientImage));
@@ -347,7 +344,7 @@ namespace CALRORIX.Tests
             using var c = new DataContext();
             var p = c.Patients.Single(x => x.PatientId == pid);
             Assert.Equal((40, 0, 0L, 0f, 0f, 72f), (p.Age, p.Postcode, p.Phone2, p.Height, p.BMI, p.Weight));
-            NoBlankWindowLeft();
+            GroupTests.BlankWindowsClosed();
         }
 
         [AvaloniaFact]
@@ -408,7 +405,7 @@ namespace CALRORIX.Tests
             using var c = new DataContext();
             var p = c.Patients.Single(x => x.PatientId == pid);
             Assert.Equal((600001, 0f, 72f), (p.Postcode, p.BMI, p.Weight));
-            NoBlankWindowLeft();
+            GroupTests.BlankWindowsClosed();
         }
 
         // NewPatientWindow, the oldest form: age in calendar years, BMI waits for an empty partner
@@ -439,6 +436,27 @@ namespace CALRORIX.Tests
             var p = c.Patients.Single(x => x.PatientId == pid);
             Assert.Equal(("Photos/" + pid + ".jpg", 72f), (p.PatientImage, p.Weight));
             Assert.True(File.Exists("Photos/" + pid + ".jpg"));
+        }
+
+        // Deletes on the list close the plain windows they open; a multi-delete leaves one list in the main window.
+        [AvaloniaFact]
+        public void DeletesLeaveOneListAndNoBlankWindow()
+        {
+            string group = Unique("G");
+            Patient row = Store(group), ticked = Store(group);
+            var (window, list) = ShowList(group);
+            Dialogs.Start();
+
+            Dialogs.Click(Dialogs.Find(list, "Delete", row.PatientId));
+            var box = list.MyDataGrid.GetVisualDescendants().OfType<CheckBox>().Single(b => b.DataContext is Patient p && p.Id == ticked.Id);
+            box.IsChecked = true;
+            box.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Dialogs.Click(Dialogs.Find(list, "Delete Selected"));
+
+            Assert.Equal(new[] { "Are you sure you want to delete?", "Do you confirm to delete ?" }, Dialogs.Texts);
+            Assert.Empty(Ids(group));
+            Assert.NotSame(list, window.panel1.Children.OfType<PatientUC>().Single());
+            GroupTests.BlankWindowsClosed();
         }
     }
 }
