@@ -179,15 +179,9 @@ namespace CALRORIX
                             }else if(GlobalUnit.GetLunit() == 1){   // convert l/min to l/sec
                                 LeakMaxTxt.Text = (maxleak / lsc).ToString();                            
                             }
-                            // This loop keeps the smallest pressure, seeded from the last element,
-                            // and the result is written to PressMedianTxt. The index xpress - 1 is
-                            // valid because totalCount > 0 here.
-                            float presstotal = Mpress[xpress - 1];
-                            for(int ix2 = 0; ix2 < xpress; ix2++){
-                                if(Mpress[ix2] < presstotal){
-                                    presstotal = Mpress[ix2];
-                                }
-                            }
+                            // The median pressure is written to PressMedianTxt; totalCount > 0
+                            // here, so the array is not empty.
+                            float presstotal = MedianCalc(Mpress);
                             if(GlobalUnit.GetPunit() == 0){
                                 PressureLBL.Content = "Pressure (cmH2O) :";
                                 PressMedianTxt.Text = presstotal.ToString();
@@ -197,14 +191,8 @@ namespace CALRORIX
                             }
 
 
-                            // This is the smallest leak value, shown in LeakMedianTxt. It is
-                            // seeded the same way as the pressure minimum.
-                            float leaktotal = Lpress[xleak-1];
-                            for(int ix3 = 0; ix3 < xleak; ix3++){
-                                if(Lpress[ix3] < leaktotal){
-                                    leaktotal = Lpress[ix3];
-                                }
-                            }
+                            // This is the median leak value, shown in LeakMedianTxt.
+                            float leaktotal = MedianCalc(Lpress);
                             if(GlobalUnit.GetLunit() == 0){
                                 LeakLBL.Content = "Leak (L/min) :";
                                 LeakMedianTxt.Text = leaktotal.ToString();
@@ -314,6 +302,7 @@ namespace CALRORIX
                             IsVisible = true
                         };
                         var result1 = await MessageBox.Show(msgbox1, "Dates entered are incorrect", "Validation Error", MessageBox.MessageBoxButtons.Ok);
+                        msgbox1.Close();
                         msgbox1 = null;
                     }
 

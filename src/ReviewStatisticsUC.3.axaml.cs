@@ -148,12 +148,8 @@ public partial class ReviewStatisticsUC : UserControl
 
 
 
-                            // The search is seeded with the last element, which exists because
-                            // pressindex equals dayCount and dayCount is above zero.
-                            var minPressure = Pressurearray[pressindex - 1];
-                            for (var p = 0; p < pressindex; p++)
-                                if (Pressurearray[p] < minPressure)
-                                    minPressure = Pressurearray[p];
+                            // The median is taken over every kept day; dayCount is above zero.
+                            var minPressure = MedianCalc(Pressurearray);
                             // The labels are set only on this path, so the headings follow the
                             // chosen unit. A unit code other than 0 or 1 leaves both the label and
                             // the value unchanged.
@@ -167,10 +163,7 @@ public partial class ReviewStatisticsUC : UserControl
                                 PressureLBL.Content = "Pressure (hPa) :";
                                 PressMedianTxt.Text = (minPressure * hpa).ToString();
                             }
-                            var minleak = Leakarray[leakindex - 1];
-                            for (var p = 0; p < leakindex; p++)
-                                if (Leakarray[p] < minleak)
-                                    minleak = Leakarray[p];
+                            var minleak = MedianCalc(Leakarray);
                             if (GlobalUnit.GetLunit() == 0)
                             {
                                 LeakLBL.Content = "Leak (L/min) :";
@@ -266,6 +259,7 @@ public partial class ReviewStatisticsUC : UserControl
                     var window = new Window();
                     window.IsVisible = true;
                     await MessageBox.Show(window, "Dates entered are incorrect", "Validation Error", MessageBox.MessageBoxButtons.Ok);
+                    window.Close();
                 }
             }
         }

@@ -127,15 +127,14 @@ namespace CALRORIX
                     // Check if we have any imports
                     if (latestImports != null)
                     {
-                        
+                        latestImportIds.Clear();
                         // Loop through each import record
                         foreach (var importData in latestImports)
                         {
                             
 
                             
-                            // Ids are added to the field list, which is not cleared here, so
-                            // repeated calls keep the ids from earlier calls.
+                            // The field list is cleared first, so it holds only this patient's ids.
                             latestImportIds.Add(importData.ImportId);
                             
                         }Console.WriteLine(latestImportIds);
@@ -290,16 +289,9 @@ namespace CALRORIX
                             // L/sec, matching the label. For example, 30 L/min becomes 0.5.
                             LeakMaxTxt.Text = (lmaxvalue / lsc).ToString();
                         }
-                        // The minimum is seeded with the last element so it can start above 0.
-                        // This needs at least one record, which the cnt > 0 check guarantees.
-                        float minvalue = framps[cnt1 - 1];
-                        for (int i = 0; i < cnt1; i++)
-                        {
-                            if (framps[i] < minvalue)
-                            {
-                                minvalue = framps[i];
-                            }
-                        }
+                        // The median needs at least one record, which the cnt > 0 check
+                        // guarantees.
+                        float minvalue = MedianCalc(framps);
                         if (GlobalUnit.GetPunit() == 0)
                         {
                             PressureLBL.Content = "Pressure (cmH2O) :";
@@ -310,14 +302,7 @@ namespace CALRORIX
                             PressureLBL.Content = "Pressure (hPa) :";
                             PressMedianTxt.Text = (minvalue * hpa).ToString();
                         }
-                        float lminvalue = flr[cnt2 - 1];
-                        for (int i = 0; i < cnt2; i++)
-                        {
-                            if (flr[i] < lminvalue)
-                            {
-                                lminvalue = flr[i];
-                            }
-                        }
+                        float lminvalue = MedianCalc(flr);
                         if (GlobalUnit.GetLunit() == 0)
                         {
                             LeakLBL.Content = "Leak (L/min) :";
@@ -673,14 +658,7 @@ namespace CALRORIX
                                 {
                                     PulseMaxTxt.Text = "--";
                                 }
-                                float minvalue = framps1[cnt1 - 1];
-                                for (int i = 0; i < cnt1; i++)
-                                {
-                                    if (framps1[i] < minvalue)
-                                    {
-                                        minvalue = framps1[i];
-                                    }
-                                }
+                                float minvalue = MedianCalc(framps1);
                                 if (GlobalUnit.GetPunit() == 0)
                                 {
                                     PressureLBL.Content = "Pressure (cmH2O) :";
@@ -691,14 +669,7 @@ namespace CALRORIX
                                     PressureLBL.Content = "Pressure (hPa) :";
                                     PressMedianTxt.Text = (minvalue * hpa).ToString();
                                 }
-                                float lminvalue = flr1[cnt2 - 1];
-                                for (int i = 0; i < cnt2; i++)
-                                {
-                                    if (flr1[i] < lminvalue)
-                                    {
-                                        lminvalue = flr1[i];
-                                    }
-                                }
+                                float lminvalue = MedianCalc(flr1);
                                 if (GlobalUnit.GetLunit() == 0)
                                 {
                                     LeakLBL.Content = "Leak (L/min) :";

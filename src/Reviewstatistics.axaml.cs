@@ -74,6 +74,17 @@ namespace CALRORIX
             return number;
         }
 
+        /// <summary>
+        /// The middle value of the sorted readings, or the mean of the two middle ones when the
+        /// count is even. Example: {8, 12, 9} returns 9, {8, 9, 10, 12} returns 9.5.
+        /// </summary>
+        public float MedianCalc(float[] myarray)
+        {
+            float[] sorted = myarray.OrderBy(v => v).ToArray();
+            int mid = sorted.Length / 2;
+            return sorted.Length % 2 == 1 ? sorted[mid] : (sorted[mid - 1] + sorted[mid]) / 2;
+        }
+
         public void InitializeComponent(bool loadXaml = true)
         {
             if (loadXaml)
