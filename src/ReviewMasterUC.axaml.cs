@@ -26,10 +26,11 @@ public partial class ReviewMasterUC : UserControl
     ReviewTrendCharts trend = new ReviewTrendCharts();
 
     /// <summary>
-    /// Each button handler sets exactly one flag to true. The date pickers use the flags, not the
-    /// panel contents, to choose which page to refresh.
+    /// Each button handler sets exactly one flag to true; statistics starts true because the
+    /// constructor shows that page. The date pickers use the flags, not the panel contents, to
+    /// choose which page to refresh.
     /// </summary>
-    public bool isStatisticsActive = false;
+    public bool isStatisticsActive = true;
     private bool isSummaryActive = false;
     private bool isTrendChartActive = false;
 
@@ -131,9 +132,9 @@ public partial class ReviewMasterUC : UserControl
         panelreview.IsVisible = true;
         panelreview.Children.Add(summary);
         panelreview.BringIntoView();
-        // With no start date picked, all six charts get the full range from DateTime.MinValue to
-        // DateTime.MaxValue.
-        if (selectedStartDate != DateTime.MinValue && selectedEndDate != DateTime.MaxValue)
+        // Unless both dates are picked, all six charts get the full range from DateTime.MinValue
+        // to DateTime.MaxValue.
+        if (selectedStartDate != DateTime.MinValue && selectedEndDate != DateTime.MinValue)
         {
             summary.CreateBarChart1(patientId, selectedStartDate, selectedEndDate);
             summary.CreateBarChart2(patientId, selectedStartDate, selectedEndDate);
@@ -418,8 +419,11 @@ public partial class ReviewMasterUC : UserControl
 
         try
         {
-            // Choosing a date puts the period combo back on its first entry.
+            // Choosing a date puts the period combo back on its first entry, without running the
+            // combo's handler, which would clear the pickers and refresh another page.
+            PeriodCombo.SelectionChanged -= PeriodCombo_Selected;
             PeriodCombo.SelectedIndex = 0;
+            PeriodCombo.SelectionChanged += PeriodCombo_Selected;
             string? st = StartDatepicker.Text;
             string? en = EndDatepicker.Text;
             Console.WriteLine(st + " " + en);
@@ -427,8 +431,6 @@ public partial class ReviewMasterUC : UserControl
             if (StartDatepicker.SelectedDate.HasValue)
             {
                 selectedStartDate = StartDatepicker.SelectedDate.Value;
-                // While all three flags are false, as they are after construction, picking a date
-                // refreshes nothing.
                 if (isStatisticsActive)
                 {
                     UpdateStatisticsPage();
@@ -453,7 +455,9 @@ public partial class ReviewMasterUC : UserControl
     {
         try
         {
+            PeriodCombo.SelectionChanged -= PeriodCombo_Selected;
             PeriodCombo.SelectedIndex = 0;
+            PeriodCombo.SelectionChanged += PeriodCombo_Selected;
             string? st = StartDatepicker.Text;
             string? en = EndDatepicker.Text;
             Console.WriteLine(st + " " + en);
