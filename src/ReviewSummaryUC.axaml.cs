@@ -6,6 +6,7 @@ using ScottPlot;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
@@ -92,7 +93,7 @@ namespace CALRORIX
                         endDate = endDate;
                     }
                     // AsEnumerable loads the whole STRDaySumTable into memory, because
-                    // DateTime.Parse on the stored text cannot be turned into SQL. The join and
+                    // DateTime.ParseExact on the stored text cannot be turned into SQL. The join and
                     // filter then run in memory. The result is the ImportId of the most recent
                     // import having at least one day in [startDate, endDate). When none matches,
                     // FirstOrDefault on int returns 0.
@@ -104,8 +105,8 @@ namespace CALRORIX
                               (str, imp) => new { str, imp })
                         .Where(x => latestImportIds.Contains(x.str.ImportId) &&
                                     x.imp.PatientId == patientId &&
-                                    DateTime.Parse(x.str.DateTimeMarked) >= startDate &&
-                                    DateTime.Parse(x.str.DateTimeMarked) < endDate)
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .OrderByDescending(x => x.imp.ImportDate)
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
@@ -135,10 +136,10 @@ namespace CALRORIX
                         var selectedSTRs = matchingStrs
                             .Where(entry =>
                             {
-                                // DateTime.Parse uses the current culture, so stored
-                                // DateTimeMarked text must parse under it. A FormatException ends
-                                // the method in the catch below.
-                                DateTime entryDateTimeMarked = DateTime.Parse(entry.DateTimeMarked); // Parse the DateTimeMarked property
+                                // The stored day-first text is read whatever the current
+                                // culture. A FormatException on text in another form ends the
+                                // method in the catch below.
+                                DateTime entryDateTimeMarked = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture); // Parse the DateTimeMarked property
                                 return entryDateTimeMarked >= startDate && entryDateTimeMarked < endDate;
                             })
                             .ToList();
@@ -148,7 +149,7 @@ namespace CALRORIX
                         // Labels drop the year, so days with the same month and day in different
                         // years share one label. Distinct keeps first-seen order, which is the
                         // order rows came from the database, not a date sort.
-                        var dayList = selectedSTRs.Select(entry => DateTime.Parse(entry.DateTimeMarked).ToString("MM/dd"))
+                        var dayList = selectedSTRs.Select(entry => DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd"))
                                                .Distinct()
                                                .ToList();
                         var plt = this.Find<AvaPlot>("AvaPlot1");
@@ -158,7 +159,7 @@ namespace CALRORIX
                         // produced, so bar i lines up with label i. AHI takes the first row of
                         // each day rather than a sum, unlike the other five charts.
                         var barValues = selectedSTRs
-                            .GroupBy(entry => DateTime.Parse(entry.DateTimeMarked).ToString("MM/dd"))
+                            .GroupBy(entry => DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd"))
                             .Select(group => group.First().AHI) // AHI of the first entry of each day
                             .ToArray();
                         var barValuesAsDoubles = Array.ConvertAll(barValues, x => (double)x);
@@ -234,8 +235,8 @@ namespace CALRORIX
                               (str, imp) => new { str, imp })
                         .Where(x => importIds.Contains(x.str.ImportId) &&
                                     x.imp.PatientId == patientId &&
-                                    DateTime.Parse(x.str.DateTimeMarked) >= startDate &&
-                                    DateTime.Parse(x.str.DateTimeMarked) < endDate)
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .OrderByDescending(x => x.imp.ImportDate)
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
@@ -261,10 +262,10 @@ namespace CALRORIX
                     var dayList = matchingStrs
                     .Where(entry =>
                     {
-                        DateTime entryDateTimeMarked = DateTime.Parse(entry.DateTimeMarked);
+                        DateTime entryDateTimeMarked = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
                         return entryDateTimeMarked >= startDate && entryDateTimeMarked < endDate;
                     })
-                    .Select(entry => DateTime.Parse(entry.DateTimeMarked).ToString("MM/dd"))
+                    .Select(entry => DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd"))
                     .Distinct()
                     .ToList();
 
@@ -281,10 +282,10 @@ namespace CALRORIX
 
 
 
-                    // Rows sharing a day label are added together. For example, two rows on 03/10
-                    // with 8 and 9 give a bar of 17.
+                    // In-range rows sharing a day label are added together. For example, two rows
+                    // on 03/10 with 8 and 9 give a bar of 17.
                     var sumValues = dayList.Select(date => matchingStrs
-                        .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date)
+                        .Where(s => DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd") == date && DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate && DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .Sum(s => s.Pressure))
                         .ToArray();
 
@@ -345,8 +346,8 @@ namespace CALRORIX
                               (str, imp) => new { str, imp })
                         .Where(x => latestImportIds.Contains(x.str.ImportId) &&
                                     x.imp.PatientId == patientId &&
-                                    DateTime.Parse(x.str.DateTimeMarked) >= startDate &&
-                                    DateTime.Parse(x.str.DateTimeMarked) < endDate)
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .OrderByDescending(x => x.imp.ImportDate)
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
@@ -370,10 +371,10 @@ namespace CALRORIX
                     var dayList = matchingStrs
                     .Where(entry =>
                     {
-                        DateTime entryDateTimeMarked = DateTime.Parse(entry.DateTimeMarked);
+                        DateTime entryDateTimeMarked = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
                         return entryDateTimeMarked >= startDate && entryDateTimeMarked < endDate;
                     })
-                    .Select(entry => DateTime.Parse(entry.DateTimeMarked).ToString("MM/dd"))
+                    .Select(entry => DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd"))
                     .Distinct()
                     .ToList();
 
@@ -390,9 +391,9 @@ namespace CALRORIX
 
 
 
-                    // Total durations of rows on the same day label are added into one bar.
+                    // Total durations of in-range rows on the same day label are added into one bar.
                     var sumValues = dayList.Select(date => matchingStrs
-                        .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date)
+                        .Where(s => DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd") == date && DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate && DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .Sum(s => s.TotalDuration))
                         .ToArray();
 
@@ -445,8 +446,8 @@ namespace CALRORIX
                               (str, imp) => new { str, imp })
                         .Where(x => importIds.Contains(x.str.ImportId) &&
                                     x.imp.PatientId == patientId &&
-                                    DateTime.Parse(x.str.DateTimeMarked) >= startDate &&
-                                    DateTime.Parse(x.str.DateTimeMarked) < endDate)
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .OrderByDescending(x => x.imp.ImportDate)
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
@@ -470,10 +471,10 @@ namespace CALRORIX
                     var dayList = matchingStrs
                     .Where(entry =>
                     {
-                        DateTime entryDateTimeMarked = DateTime.Parse(entry.DateTimeMarked);
+                        DateTime entryDateTimeMarked = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
                         return entryDateTimeMarked >= startDate && entryDateTimeMarked < endDate;
                     })
-                    .Select(entry => DateTime.Parse(entry.DateTimeMarked).ToString("MM/dd"))
+                    .Select(entry => DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd"))
                     .Distinct()
                     .ToList();
 
@@ -490,10 +491,10 @@ namespace CALRORIX
 
 
 
-                    // Leak rates of rows on the same day label are added before any unit
+                    // Leak rates of in-range rows on the same day label are added before any unit
                     // conversion.
                     var sumValues = dayList.Select(date => matchingStrs
-                        .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date)
+                        .Where(s => DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd") == date && DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate && DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .Sum(s => s.LeakRate))
                         .ToArray();
 
@@ -553,8 +554,8 @@ namespace CALRORIX
                               (str, imp) => new { str, imp })
                         .Where(x => latestImportIds.Contains(x.str.ImportId) &&
                                     x.imp.PatientId == patientId &&
-                                    DateTime.Parse(x.str.DateTimeMarked) >= startDate &&
-                                    DateTime.Parse(x.str.DateTimeMarked) < endDate)
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .OrderByDescending(x => x.imp.ImportDate)
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
@@ -579,12 +580,12 @@ namespace CALRORIX
                     matchingStrs = matchingStrs
                         .Where(entry =>
                         {
-                            DateTime entryDateTimeMarked = DateTime.Parse(entry.DateTimeMarked);
+                            DateTime entryDateTimeMarked = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
                             return entryDateTimeMarked >= startDate && entryDateTimeMarked < endDate;
                         })
                         .ToList();
 
-                    var dayList = matchingStrs.Select(entry => DateTime.Parse(entry.DateTimeMarked).ToString("MM/dd"))
+                    var dayList = matchingStrs.Select(entry => DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd"))
                            .Distinct()
                            .ToList();
 
@@ -604,7 +605,7 @@ namespace CALRORIX
                     // Sleep durations of all in-range rows sharing a day label are added into one
                     // bar.
                     var sumValues = dayList.Select(date => matchingStrs
-                        .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date)
+                        .Where(s => DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd") == date)
                         .Sum(s => s.SleepDuration))
                         .ToArray();
 
@@ -648,8 +649,8 @@ namespace CALRORIX
                               (str, imp) => new { str, imp })
                         .Where(x => latestImportIds.Contains(x.str.ImportId) &&
                                     x.imp.PatientId == patientId &&
-                                    DateTime.Parse(x.str.DateTimeMarked) >= startDate &&
-                                    DateTime.Parse(x.str.DateTimeMarked) < endDate)
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
+                                    DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
                         .OrderByDescending(x => x.imp.ImportDate)
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
@@ -672,12 +673,12 @@ namespace CALRORIX
                     matchingStrs = matchingStrs
                         .Where(entry =>
                         {
-                            DateTime entryDateTimeMarked = DateTime.Parse(entry.DateTimeMarked);
+                            DateTime entryDateTimeMarked = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
                             return entryDateTimeMarked >= startDate && entryDateTimeMarked < endDate;
                         })
                         .ToList();
 
-                    var dayList = matchingStrs.Select(entry => DateTime.Parse(entry.DateTimeMarked).ToString("MM/dd"))
+                    var dayList = matchingStrs.Select(entry => DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd"))
                            .Distinct()
                            .ToList();
 
@@ -697,7 +698,7 @@ namespace CALRORIX
                     // Pulse rates of rows on the same day are summed, not averaged. For example,
                     // two rows of 60 and 70 give a bar of 130.
                     var sumValues = dayList.Select(date => matchingStrs
-                        .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date)
+                        .Where(s => DateTime.ParseExact(s.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("MM/dd") == date)
                         .Sum(s => s.PulseRate))
                         .ToArray();
 

@@ -9,6 +9,7 @@ using Avalonia.Markup.Xaml;
 using SkiaSharp;
 using ScottPlot;
 using System.Diagnostics;
+using System.Globalization;
 using ScottPlot.Avalonia;
 using static CALRORIX.SDCSVsRead;
 using ScottPlot.Plottable;
@@ -156,9 +157,9 @@ namespace CALRORIX
 
                     // Parse DateTimeMarked and assign the same date to all marker points from HighResMaskp
                     DateTime markedDate;
-                    // Unlike the filter above, this reads the full text with DateTime.TryParse
-                    // under the current culture. Labels are added only when it succeeds.
-                    if (DateTime.TryParse(LI.DateTimeMarked, out markedDate))
+                    // Like the filter above, this reads the stored day-first text whatever the
+                    // current culture. Labels are added only when it succeeds.
+                    if (DateTime.TryParseExact(LI.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out markedDate))
                     {
                         // Add the same date to match the number of values in HighResMaskp
                         for (int i = 0; i < pressureValues.Length; i++)
@@ -313,7 +314,7 @@ namespace CALRORIX
 
                     // Parse DateTimeMarked and assign the same date to all marker points from FlowRate
                     DateTime markedDate;
-                    if (DateTime.TryParse(LI.DateTimeMarked, out markedDate))
+                    if (DateTime.TryParseExact(LI.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out markedDate))
                     {
                         // Add the same date to match the number of values in FlowRate
                         for (int i = 0; i < FlowRate.Length; i++)
@@ -325,13 +326,9 @@ namespace CALRORIX
                     // Convert the flow values to double and add them to the Y-axis (markerOrders)
                     foreach (var pressureStr in FlowRate)
                     {
+                        // Flow has no pressure unit, so the hPa setting leaves it as read.
                         if (double.TryParse(pressureStr, out double pressureValue))
                         {
-                            if (GlobalUnit.GetPunit() == 1)
-                            {
-                                presstext.Text = "(hpa)";
-                                pressureValue *= 0.98;
-                            }
                             markerOrders.Add(pressureValue);
                         }
                         else
@@ -400,9 +397,9 @@ namespace CALRORIX
             {
                 // AsEnumerable before Join loads all of STRDaySumTable and ImportTable into
                 // memory, so the join and filter run client-side. When a date is picked,
-                // DateTime.Parse reads each row under the current culture and throws
-                // FormatException on text it cannot read. When no row passes, FirstOrDefault on
-                // int gives 0.
+                // each row's stored dd-MM-yyyy text is read whatever the current culture, and
+                // ParseExact throws FormatException on text in another form. When no row passes,
+                // FirstOrDefault on int gives 0.
                 var lastMatchingImportId = _context.STRDaySumTable
          .AsEnumerable() // Transition to in-memory processing at this point
             .Join(
@@ -425,7 +422,7 @@ namespace CALRORIX
                 // Add date check
                 bool isDateMatching = (selectedDate == default) ? true :
                     // Parse the DateTimeMarked in-memory
-                    DateTime.Parse(c.str.DateTimeMarked).Date == selectedDate.Date;
+                    DateTime.ParseExact(c.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date == selectedDate.Date;
 
                 // Return true if all conditions are met
                 return isLatestImportId && isMatchingPatientId && isDateMatching;
@@ -438,7 +435,7 @@ namespace CALRORIX
                 // Query the second table to check if data exists for the same ImportId
                 var strDetailData = _context.STRDaySumTable
                    .Where(str => str.ImportId == lastMatchingImportId)
-                   .ToList().Where(str => selectedDate == default || DateTime.Parse(str.DateTimeMarked).Date == selectedDate.Date).ToList();
+                   .ToList().Where(str => selectedDate == default || DateTime.ParseExact(str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date == selectedDate.Date).ToList();
 
                 // With no rows for the chosen import, the chart is reset the way DisplayEmptyChart
                 // does it, without the console message.
@@ -465,14 +462,14 @@ namespace CALRORIX
 
                 // Sort by date descending and select the latest one
                 var latestDateEntry = groupedData
-                   .OrderByDescending(kvp => kvp.Key) // Sort by date descending
+                   .OrderByDescending(kvp => DateTime.ParseExact(kvp.Key, "dd-MM-yyyy", CultureInfo.InvariantCulture)) // Sort by date descending
                    .FirstOrDefault();               // Get the latest date entry
 
                 // Access the "DateTimeMarked" time part of the latest date entry
                 if (latestDateEntry.Value != null && latestDateEntry.Value.Any())
                 {
-                    // Group keys were compared as text, so the chosen group is the latest date
-                    // only when the stored date text sorts in date order.
+                    // Group keys are compared as dates, since dd-MM-yyyy text does not sort in
+                    // date order.
                     var latestEntries = latestDateEntry.Value; // Entries for the latest date
 
                     List<STR> str = latestEntries;
@@ -483,11 +480,11 @@ namespace CALRORIX
                     foreach (var entry in str)
                     {
 
-                        DateTime date = DateTime.Parse(entry.DateTimeMarked).Date;
+                        DateTime date = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date;
                         // Entries are deduplicated by minute label: the first entry at a given
                         // HH:mm, in list order, supplies the leak value. Rows at 22:15:10 and
                         // 22:15:40 give one point.
-                        string time = DateTime.Parse(entry.DateTimeMarked).ToString("HH:mm ");
+                        string time = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("HH:mm ");
 
                         // Only add unique times
                         if (!dates.Contains(time))
@@ -573,7 +570,7 @@ namespace CALRORIX
                 // Add date check
                 bool isDateMatching = (selectedDate == default) ? true :
                     // Parse the DateTimeMarked in-memory
-                    DateTime.Parse(c.str.DateTimeMarked).Date == selectedDate.Date;
+                    DateTime.ParseExact(c.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date == selectedDate.Date;
 
                 // Return true if all conditions are met
                 return isLatestImportId && isMatchingPatientId && isDateMatching;
@@ -586,7 +583,7 @@ namespace CALRORIX
                 // Query the second table to check if data exists for the same ImportId
                 var strDetailData = _context.STRDaySumTable
                    .Where(str => str.ImportId == lastMatchingImportId)
-                   .ToList().Where(str => selectedDate == default || DateTime.Parse(str.DateTimeMarked).Date == selectedDate.Date).ToList();
+                   .ToList().Where(str => selectedDate == default || DateTime.ParseExact(str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date == selectedDate.Date).ToList();
 
                 if (!strDetailData.Any())
                 {
@@ -612,7 +609,7 @@ namespace CALRORIX
 
                 // Sort by date descending and select the latest one
                 var latestDateEntry = groupedData
-                   .OrderByDescending(kvp => kvp.Key) // Sort by date descending
+                   .OrderByDescending(kvp => DateTime.ParseExact(kvp.Key, "dd-MM-yyyy", CultureInfo.InvariantCulture)) // Sort by date descending
                    .FirstOrDefault();               // Get the latest date entry
 
                 // Access the "DateTimeMarked" time part of the latest date entry
@@ -629,7 +626,7 @@ namespace CALRORIX
                         // of it otherwise, which leaves hours empty.
                         strMax = strMax
     .Where(entry =>
-        DateTime.Parse(entry.DateTimeMarked).Date >= selectedDate.Date)
+        DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date >= selectedDate.Date)
     .ToList();
                        
                     }
@@ -637,7 +634,7 @@ namespace CALRORIX
                     // Distinct keeps first-seen order, so labels follow the order the rows were
                     // read, not clock order. 13:05 formats as "01:05 PM".
                     var hours = strMax
-                    .Select(dt => DateTime.Parse(dt.DateTimeMarked))  // Convert to DateTime
+                    .Select(dt => DateTime.ParseExact(dt.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))  // Convert to DateTime
                     .Select(dateTime => dateTime.ToString("hh:mm tt")) // Format as hour:minute AM/PM
                     .Distinct()                              // Ensure uniqueness
                     .ToList();
@@ -653,12 +650,12 @@ namespace CALRORIX
                         var firstEntryForHour = latestEntries
                             .FirstOrDefault(entry =>
                             {
-                                if (selectedDate != default && DateTime.Parse(entry.DateTimeMarked).Date != selectedDate.Date)
+                                if (selectedDate != default && DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date != selectedDate.Date)
                                 {
                                     return false;
                                 }
 
-                                return DateTime.Parse(entry.DateTimeMarked).ToString("hh:mm tt") == time;
+                                return DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("hh:mm tt") == time;
                             });
 
                         if (firstEntryForHour != null)
@@ -754,7 +751,7 @@ namespace CALRORIX
                 // Add date check
                 bool isDateMatching = (selectedDate == default) ? true :
                     // Parse the DateTimeMarked in-memory
-                    DateTime.Parse(c.str.DateTimeMarked).Date >= selectedDate.Date;
+                    DateTime.ParseExact(c.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date >= selectedDate.Date;
 
                 // Return true if all conditions are met
                 return isLatestImportId && isMatchingPatientId && isDateMatching;
@@ -767,7 +764,7 @@ namespace CALRORIX
                 // Query the second table to check if data exists for the same ImportId
                 var strDetailData = _context.STRDaySumTable
                     .Where(str => str.ImportId == lastMatchingImportId)
-                    .ToList().Where(str => selectedDate == default || DateTime.Parse(str.DateTimeMarked).Date == selectedDate.Date).ToList();
+                    .ToList().Where(str => selectedDate == default || DateTime.ParseExact(str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date == selectedDate.Date).ToList();
 
                 if (!strDetailData.Any())
                 {
@@ -793,7 +790,7 @@ namespace CALRORIX
 
                 // Sort by date descending and select the latest one
                 var latestDateEntry = groupedData
-                    .OrderByDescending(kvp => kvp.Key) // Sort by date descending
+                    .OrderByDescending(kvp => DateTime.ParseExact(kvp.Key, "dd-MM-yyyy", CultureInfo.InvariantCulture)) // Sort by date descending
                     .FirstOrDefault();               // Get the latest date entry
 
                 // Access the "DateTimeMarked" time part of the latest date entry
@@ -807,14 +804,14 @@ namespace CALRORIX
                     {
                         strMax = strMax
     .Where(entry =>
-        DateTime.Parse(entry.DateTimeMarked).Date >= selectedDate.Date)
+        DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date >= selectedDate.Date)
     .ToList();
                     }
 
 
 
                     var hours = strMax
-                    .Select(dt => DateTime.Parse(dt.DateTimeMarked))  // Convert to DateTime
+                    .Select(dt => DateTime.ParseExact(dt.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))  // Convert to DateTime
                     .Select(dateTime => dateTime.ToString("hh:mm tt")) // Format as hour:minute AM/PM
                     .Distinct()                              // Ensure uniqueness
                     .ToList();
@@ -827,12 +824,12 @@ namespace CALRORIX
                         var firstEntryForHour = latestEntries
                             .FirstOrDefault(entry =>
                             {
-                                if (selectedDate != default && DateTime.Parse(entry.DateTimeMarked).Date != selectedDate.Date)
+                                if (selectedDate != default && DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date != selectedDate.Date)
                                 {
                                     return false;
                                 }
 
-                                return DateTime.Parse(entry.DateTimeMarked).ToString("hh:mm tt") == time;
+                                return DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).ToString("hh:mm tt") == time;
 
                             });
 
