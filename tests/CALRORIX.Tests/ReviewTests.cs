@@ -14,12 +14,12 @@ namespace CALRORIX.Tests
 {
     public class ReviewTests
     {
-        /// <summary>A patient with the sample card's two days, stored as the import stores them (the first one daysAgo if given).</summary>
-        private static int SampleCard(string name, int daysAgo = -1)
+        /// <summary>A patient with the sample card's two days, stored as the import stores them (the first one daysAgo or at first if given).</summary>
+        private static int SampleCard(string name, int daysAgo = -1, DateTime? first = null)
         {
             GlobalUnit.SetPunit(0);
             GlobalUnit.SetLunit(0);
-            DateTime d1 = daysAgo < 0 ? new DateTime(2024, 1, 15, 22, 0, 0) : DateTime.Today.AddDays(-daysAgo).AddHours(22);
+            DateTime d1 = first ?? (daysAgo < 0 ? new DateTime(2024, 1, 15, 22, 0, 0) : DateTime.Today.AddDays(-daysAgo).AddHours(22));
             DateTime d2 = new DateTime(2024, 1, 16, 21, 30, 0);
             using var db = new DataContext();
             var patient = new Patient { FirstName = name, LastName = "Review", PatientId = name, PatientImage = "BELBENEX/uppicture.jpg" };
@@ -89,7 +89,8 @@ namespace CALRORIX.Tests
             Pick(review.StartDatepicker, new DateTime(2024, 1, 15));
             Pick(review.EndDatepicker, new DateTime(2024, 1, 16));
             Assert.Same(page, Shown<ReviewStatisticsUC>(review));
-            Assert.Equal(new[] { "2", "8.0  Hrs", "2", "8.0  Hrs", "4.3", "2.7", "1.6", "10.6", "10.2", "10.2", "12", "10", "12", "60", "61", "62", "14", "14", "15" },
+            // The median fields show the middle of the two days: (10.2 + 10.6) / 2 and (12 + 10) / 2.
+            Assert.Equal(new[] { "2", "8.0  Hrs", "2", "8.0  Hrs", "4.3", "2.7", "1.6", "10.6", ((10.2f + 10.6f) / 2).ToString(), "10.2", "12", "11", "12", "60", "61", "62", "14", "14", "15" },
                 new[] { "DaysSelectedTxt", "AvgDailyTxt", "DayCountGTfourTxt", "ShortusedPerdayTxt", "AHITxtbox", "HITxtbox", "AITxtBox", "PressureMaxTxt", "PressMedianTxt", "ComfortPressTxt",
                         "LeakMaxTxt", "LeakMedianTxt", "ComfortLeakTxt", "PulseMinimumTxt", "AvgPulseTxt", "PulseMaxTxt", "RespMinimumTxt", "AvgRespTxt", "RespMaxTxt" }.Select(n => Box(page, n)));
 
@@ -106,6 +107,57 @@ namespace CALRORIX.Tests
                 new[] { "DaysSelectedTxt", "AHITxtbox", "PressureMaxTxt", "LeakMaxTxt", "PulseMaxTxt", "RespMaxTxt" }.Select(n => Box(page, n)));
             Assert.Equal("Pressure (hPa) :", page.FindControl<Label>("PressureLBL").Content);
             Assert.Equal("Leak (L/sec) :", page.FindControl<Label>("LeakLBL").Content);
+        }
+
+        [AvaloniaFact]
+        public void StatisticsOfEachPatientInTurn()
+        {
+            // The later patient has one day; the page then fetches the earlier patient's two days.
+            int earlier = SampleCard("FetchB"), later = SampleCard("FetchA");
+            using (var db = new DataContext())
+            {
+                int id = db.ImportTable.Single(i => i.PatientId == later).ImportId;
+                db.STRDaySumTable.Remove(db.STRDaySumTable.First(s => s.ImportId == id));
+                db.SaveChanges();
+            }
+            var page = new ReviewStatisticsUC();
+            page.defaultfetch(later);
+            Assert.Equal("1", Box(page, "DaysSelectedTxt"));
+            page.defaultfetch(earlier);
+            Assert.Equal("2", Box(page, "DaysSelectedTxt"));
+        }
+
+        [AvaloniaFact]
+        public void DatesPickedRefreshThePageShown()
+        {
+            // A date picked while the period is on "7 day" puts it back on Custom and keeps the trend page and the date.
+            var review = OpenReview(SampleCard("PickA"));
+            review.PeriodCombo.SelectedItem = "7 day";
+            review.TrendChartBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Pick(review.StartDatepicker, new DateTime(2024, 1, 15));
+            Assert.Equal(new[] { 62.0 }, Drawn(Shown<ReviewTrendCharts>(review).AvaPlot5).Values.Single());
+            Assert.Equal("Custom", review.PeriodCombo.SelectedItem);
+            Assert.Equal(new DateTime(2024, 1, 15), review.StartDatepicker.SelectedDate);
+
+            // The summary with a start date and no end date draws every day.
+            review = OpenReview(SampleCard("PickB"));
+            review.SummaryBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Pick(review.StartDatepicker, new DateTime(2024, 1, 15));
+            Assert.Equal(new[] { 62.0, 60 }, Drawn(Shown<ReviewSummaryUC>(review).AvaPlot6).Values.Single());
+
+            // The other profile's Review of a history row shows that row's days on the statistics page.
+            var window = new D_MasterWindow();
+            window.Show();
+            var profile = new PatientProfileUC { pId = SampleCard("PickC") };
+            var row = new Button { Tag = "16-01-2024 - 16-01-2024" };
+            window.panel1.Children.Add(profile);
+            window.panel1.Children.Add(row);
+            window.UpdateLayout();
+            row.Click += profile.ReviewPicBtn_Click;
+            row.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Dispatcher.UIThread.RunJobs();
+            var page = Shown<ReviewStatisticsUC>(profile.userControl);
+            Assert.Equal(new[] { "1", "1.8" }, new[] { Box(page, "DaysSelectedTxt"), Box(page, "AHITxtbox") });
         }
 
         [AvaloniaFact]
@@ -127,6 +179,26 @@ namespace CALRORIX.Tests
         }
 
         [AvaloniaFact]
+        public void SummaryAddsOnlyTheChosenDays()
+        {
+            // The import also holds 15-01-2023, which shares its day label with 15-01-2024.
+            int pid = SampleCard("SumB");
+            using (var db = new DataContext())
+            {
+                int id = db.ImportTable.Single(i => i.PatientId == pid).ImportId;
+                db.STRDaySumTable.Add(new SDCSVsRead.STR { DateTimeMarked = "15-01-2023 10:00:00 PM", Pressure = 5, LeakRate = 7, TotalDuration = 100, ImportId = id });
+                db.SaveChanges();
+            }
+            var review = OpenReview(pid);
+            review.SummaryBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Pick(review.StartDatepicker, new DateTime(2024, 1, 15));
+            Pick(review.EndDatepicker, new DateTime(2024, 1, 16));
+            var summary = Shown<ReviewSummaryUC>(review);
+            Assert.Equal(new[] { new[] { 10.2, 10.6 }, new[] { 480.0, 480 }, new[] { 12.0, 10 } },
+                new[] { summary.AvaPlot2, summary.AvaPlot3, summary.AvaPlot4 }.Select(p => Drawn(p).Values.Single().Select(v => Math.Round(v, 3)).ToArray()));
+        }
+
+        [AvaloniaFact]
         public void TrendDrawsTheChosenDay()
         {
             var review = OpenReview(SampleCard("TrendA"));
@@ -142,6 +214,49 @@ namespace CALRORIX.Tests
             Assert.Equal(new[] { 2.5 }, charts[3].Values.Single().Select(v => Math.Round(v, 3)));
             Assert.Equal(new[] { "10:00 PM" }, charts[3].Labels);
             Assert.Equal(new[] { 62.0 }, charts[4].Values.Single());
+
+            // In hPa the pressure is converted and the flow stays as read.
+            GlobalUnit.SetPunit(1);
+            Pick(review.StartDatepicker, new DateTime(2024, 1, 16));
+            GlobalUnit.SetPunit(0);
+            Assert.Equal(new[] { 10.0, 10.2, 10.1, 10.1, 10.3, 10.2 }.Select(v => v * 0.98), Drawn(trend.AvaPlot1).Values.Single());
+            Assert.Equal(new[] { 20.1, 22.4, 18.9, 19.8, 21.7, 17.5 }, Drawn(trend.AvaPlot2).Values.Single());
+        }
+
+        [AvaloniaFact]
+        public void TrendShowsTheLatestDayAcrossAYearChange()
+        {
+            // No date picked: leak, AHI and pulse show the import's latest day, 16-01-2024, not 31-12-2023.
+            var review = OpenReview(SampleCard("TrendB", first: new DateTime(2023, 12, 31, 22, 0, 0)));
+            review.TrendChartBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            var trend = Shown<ReviewTrendCharts>(review);
+            Assert.Equal(new[] { 10.0, 1.8, 60 }, new[] { trend.AvaPlot3, trend.AvaPlot4, trend.AvaPlot5 }.Select(p => Math.Round(Drawn(p).Values.Single().Single(), 3)));
+        }
+
+        [AvaloniaFact]
+        public void ChartsReadTheStoredDatesUnderAMonthFirstCulture()
+        {
+            var review = OpenReview(SampleCard("CultA"));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                review.TrendChartBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Pick(review.StartDatepicker, new DateTime(2024, 1, 15));
+                var trend = Shown<ReviewTrendCharts>(review);
+                var charts = new[] { trend.AvaPlot1, trend.AvaPlot2, trend.AvaPlot3, trend.AvaPlot4, trend.AvaPlot5 }.Select(Drawn).ToList();
+                Assert.Equal(Enumerable.Repeat("22:00 ", 6), charts[0].Labels);
+                Assert.Equal(Enumerable.Repeat("22:00 ", 6), charts[1].Labels);
+                Assert.Equal(new[] { 12.0, 2.5, 62 }, charts.Skip(2).Select(c => Math.Round(c.Values.Single().Single(), 3)));
+
+                review.SummaryBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                var summary = Shown<ReviewSummaryUC>(review);
+                Assert.Equal(new[] { 62.0, 60 }, Drawn(summary.AvaPlot6).Values.Single());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [AvaloniaFact]
@@ -150,11 +265,16 @@ namespace CALRORIX.Tests
             var opened = new List<string>();
             EventHandler<RoutedEventArgs> onOpen = (s, e) => { if (s is MessageBox m) opened.Add(m.FindControl<TextBlock>("Text").Text); };
             using var watch = Window.WindowOpenedEvent.AddClassHandler(typeof(Window), onOpen);
+            Dialogs.Start();
             var review = OpenReview(SampleCard("DateA"));
             var page = Shown<ReviewStatisticsUC>(review);
             Pick(review.StartDatepicker, new DateTime(2024, 1, 16));
             Pick(review.EndDatepicker, DateTime.Today.AddDays(3));
+            Dialogs.Pump();
             Assert.Contains("Dates entered are incorrect", opened);
+            // The blank windows that own the message boxes are closed with them.
+            Assert.Equal(2, Dialogs.Opened.Count(w => w.GetType() == typeof(Window)));
+            Assert.DoesNotContain(Dialogs.Opened, w => w.GetType() == typeof(Window) && w.IsVisible);
             Assert.Equal("2", Box(page, "DaysSelectedTxt"));
             // A start after the end changes nothing.
             Pick(review.EndDatepicker, new DateTime(2024, 1, 15));
