@@ -107,7 +107,7 @@ namespace CALRORIX
                                     x.imp.PatientId == patientId &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
-                        .OrderByDescending(x => x.imp.ImportDate)
+                        .OrderByDescending(x => DateTime.ParseExact(x.imp.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
 
@@ -237,7 +237,7 @@ namespace CALRORIX
                                     x.imp.PatientId == patientId &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
-                        .OrderByDescending(x => x.imp.ImportDate)
+                        .OrderByDescending(x => DateTime.ParseExact(x.imp.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
 
@@ -348,7 +348,7 @@ namespace CALRORIX
                                     x.imp.PatientId == patientId &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
-                        .OrderByDescending(x => x.imp.ImportDate)
+                        .OrderByDescending(x => DateTime.ParseExact(x.imp.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
 
@@ -448,7 +448,7 @@ namespace CALRORIX
                                     x.imp.PatientId == patientId &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
-                        .OrderByDescending(x => x.imp.ImportDate)
+                        .OrderByDescending(x => DateTime.ParseExact(x.imp.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
 
@@ -556,7 +556,7 @@ namespace CALRORIX
                                     x.imp.PatientId == patientId &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
-                        .OrderByDescending(x => x.imp.ImportDate)
+                        .OrderByDescending(x => DateTime.ParseExact(x.imp.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
 
@@ -651,7 +651,7 @@ namespace CALRORIX
                                     x.imp.PatientId == patientId &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) >= startDate &&
                                     DateTime.ParseExact(x.str.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) < endDate)
-                        .OrderByDescending(x => x.imp.ImportDate)
+                        .OrderByDescending(x => DateTime.ParseExact(x.imp.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))
                         .Select(x => x.str.ImportId)
                         .FirstOrDefault();
 

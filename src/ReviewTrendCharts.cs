@@ -69,9 +69,11 @@ namespace CALRORIX
         {
             using (var _context = new DataContext())
             {
+                // The latest ImportDate is taken by date, as its dd-MM-yyyy text does not sort in
+                // date order.
                 var lastImportDate = _context.ImportTable
-            .Where(import => import.PatientId == patientId)
-            .Max(import => import.ImportDate);
+            .Where(import => import.PatientId == patientId).AsEnumerable()
+            .MaxBy(import => DateTime.ParseExact(import.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))?.ImportDate;
 
                 // Several imports can share the latest ImportDate; all of them are kept, not just
                 // one.
@@ -246,8 +248,8 @@ namespace CALRORIX
             using (var _context = new DataContext())
             {
                 var lastImportDate = _context.ImportTable
-            .Where(import => import.PatientId == patientId)
-            .Max(import => import.ImportDate);
+            .Where(import => import.PatientId == patientId).AsEnumerable()
+            .MaxBy(import => DateTime.ParseExact(import.ImportDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture))?.ImportDate;
 
                 List<int> importIds = _context.ImportTable
              .Where(import => import.PatientId == patientId && import.ImportDate == lastImportDate)
