@@ -234,6 +234,29 @@ namespace CALRORIX.Tests
         }
 
         [AvaloniaFact]
+        public void ChartsTakeTheLatestImportByItsDate()
+        {
+            // The sample import dated 31-12-2025, and a later one dated 02-01-2026 that holds 17-01-2024.
+            int pid = SampleCard("LateA");
+            using (var db = new DataContext())
+            {
+                db.ImportTable.Single(i => i.PatientId == pid).ImportDate = "31-12-2025 10:00:00 AM";
+                var later = new NewImportcsvs.ImportTab { ImportDate = "02-01-2026 10:00:00 AM", PatientId = pid };
+                db.ImportTable.Add(later);
+                db.SaveChanges();
+                db.STRDaySumTable.Add(new SDCSVsRead.STR { DateTimeMarked = "17-01-2024 10:00:00 PM", AHI = 3.5f, ImportId = later.ImportId });
+                db.BRPTable.Add(new SDCSVsRead.BRP { FlowRate = "30.0", HighResMaskp = "11.0", DateTimeMarked = "17-01-2024 10:00:00 PM", ImportId = later.ImportId });
+                db.SaveChanges();
+            }
+            var review = OpenReview(pid);
+            review.SummaryBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            Assert.Equal(new[] { 3.5 }, Drawn(Shown<ReviewSummaryUC>(review).AvaPlot1).Values.Single());
+            review.TrendChartBtn.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            var trend = Shown<ReviewTrendCharts>(review);
+            Assert.Equal(new[] { 11.0, 30.0 }, new[] { trend.AvaPlot1, trend.AvaPlot2 }.Select(p => Drawn(p).Values.Single().Single()));
+        }
+
+        [AvaloniaFact]
         public void ChartsReadTheStoredDatesUnderAMonthFirstCulture()
         {
             var review = OpenReview(SampleCard("CultA"));
