@@ -193,17 +193,32 @@ namespace CALRORIX
                 // Add settings to DBcontext for set the patient's settings
                 using (var context = new DataContext())
                 {
+                    // Export to CSV. A failed write throws to the catch below, so no row is saved
+                    // and no success is shown.
+                    csvSettingsWrite(acvalues, mode, minpress, maxpress, mxrmp);
+
+                    // The row holds what the file holds, in the columns the import fills.
                     var newPatient = new SettingsTable
                     {
                         PatientId = patientid,
+                        Mode = mode,
+                        MinPressure = minpress,
+                        MaxPressure = maxpress,
+                        MaxRamp = mxrmp,
+                        StartPressure = float.Parse(acvalues[0]),
+                        RampTime = int.Parse(acvalues[1]),
+                        SmartStart = int.Parse(acvalues[2]),
+                        TubeDiameter = int.Parse(acvalues[3]),
+                        EPR = int.Parse(acvalues[4]),
+                        Humidity = int.Parse(acvalues[5]),
+                        Preheat = int.Parse(acvalues[6]),
+                        EZStart = int.Parse(acvalues[7]),
+                        SenseAwake = int.Parse(acvalues[8]),
+                        MaskType = int.Parse(acvalues[9]),
+                        WriteDate = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture),
                     };
-                    // The row is saved before the file is written, so it exists even when the
-                    // write fails.
                     context.SettingsTable.Add(newPatient);
                     context.SaveChanges();
-
-                    // Export to CSV
-                    csvSettingsWrite(acvalues, mode, minpress, maxpress, mxrmp);
 
                     // Not awaited, so the handler returns while the message is still open.
                     _ = ShowPopupMessage("\n Device configuration has been successfully \n               exported to the SD card", "Export Configuration", false);
@@ -516,7 +531,7 @@ namespace CALRORIX
 
         /// <summary>
         /// Writes one line: mode index, min, max, ramp, then the ten child values. Numbers take the
-        /// current culture's format.
+        /// current culture's format. A failed write is logged and thrown to the caller.
         /// </summary>
         public void csvSettingsWrite(List<string>csvWritevalues,int mode, float minpress, float maxpress, int mxrmp)
         {
@@ -551,6 +566,7 @@ namespace CALRORIX
             catch(Exception e)
             {
                 Console.WriteLine(e.ToString());
+                throw;
             }
         }
         private void WriteToCsv(string[] rows, string filePath)
@@ -570,6 +586,7 @@ namespace CALRORIX
             catch (Exception exg)
             {
                 Console.WriteLine(exg.ToString());
+                throw;
             }
         }
 

@@ -170,5 +170,16 @@ namespace CALRORIX.Tests
                     row.TubeDiameter, row.EPR, row.Humidity, row.Preheat, row.EZStart, row.SenseAwake, row.MaskType });
             window.Close();
         }
+
+        /// <summary>Before any card has arrived the card path is unset: the write fails to its caller, which then shows the error.</summary>
+        [AvaloniaFact]
+        public void ExportWriteWithNoCardPathFailsToItsCaller()
+        {
+            var (window, device, child) = OpenMachineConfig();
+            D_MasterWindow.driveLetterCopy = null;
+
+            Assert.ThrowsAny<Exception>(() => device.csvSettingsWrite(child.getApapCpapvalues(), device.ModeCombo.SelectedIndex, 4.0f, 20.0f, 45));
+            window.Close();
+        }
     }
 }
