@@ -110,7 +110,8 @@ namespace CALRORIX
             {
                 patientData = dbContext.Patients.Where(p => p.Id == Pdi).FirstOrDefault();
 
-                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == Pdi).FirstOrDefault();
+                // The latest import, the one with the highest id, gives the last visit.
+                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == Pdi).OrderByDescending(i => i.ImportId).FirstOrDefault();
 
                 if (myimportdetails != null)
                 {
@@ -379,17 +380,8 @@ namespace CALRORIX
 
 
 
-                        // Seeded from an element of the array rather than from a constant, so the
-                        // comparison against every element decides the result.
-                        float minApp = ArrPress[UsedDaysin - 1];
-                        for (int i = 0; i < UsedDaysin; i++)
-                        {
-                            if (ArrPress[i] < minApp)
-                            {
-                                minApp = ArrPress[i];
-                            }
-
-                        }
+                        // The median of the day pressures; daysUsed > 0 here.
+                        float minApp = MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The caption is rewritten to match the unit setting, so the on-screen
@@ -403,15 +395,7 @@ namespace CALRORIX
                             PressMedianTxt.Content = (minApp * hpa).ToString();
                         }
 
-                        float minLeak = ArrLeak[LeakUsedDay - 1];
-                        for (int i = 0; i < LeakUsedDay; i++)
-                        {
-                            if (ArrLeak[i] < minLeak)
-                            {
-                                minLeak = ArrLeak[i];
-                            }
-
-                        }
+                        float minLeak = MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) ";
@@ -489,6 +473,17 @@ namespace CALRORIX
             int frequencyOfMostCommonValue = frequencyMap[mostCommonValue];
 
             return mostCommonValue;
+        }
+
+        /// <summary>
+        /// Returns the median: the middle value in sorted order, or the mean of the two middle
+        /// values for an even count. For example, {10.2, 10.6} gives 10.4.
+        /// </summary>
+        public float MedianCalc(float[] myarray)
+        {
+            float[] sorted = myarray.OrderBy(v => v).ToArray();
+            int mid = sorted.Length / 2;
+            return sorted.Length % 2 == 1 ? sorted[mid] : (sorted[mid - 1] + sorted[mid]) / 2;
         }
         
         /// <summary>
@@ -773,15 +768,7 @@ namespace CALRORIX
                         }
 
 
-                        float minApp = ArrPress[UsedDaysin - 1];
-                        for (int i = 0; i < UsedDaysin; i++)
-                        {
-                            if (ArrPress[i] < minApp)
-                            {
-                                minApp = ArrPress[i];
-                            }
-
-                        }
+                        float minApp = MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The period captions end in a colon, unlike the full-history captions
@@ -798,15 +785,7 @@ namespace CALRORIX
 
 
 
-                        float minLeak = ArrLeak[LeakUsedDay - 1];
-                        for (int i = 0; i < LeakUsedDay; i++)
-                        {
-                            if (ArrLeak[i] < minLeak)
-                            {
-                                minLeak = ArrLeak[i];
-                            }
-
-                        }
+                        float minLeak = MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) :";

@@ -80,11 +80,29 @@ namespace CALRORIX.Tests
             Assert.Equal("0", report.UsedLTfourLBL.Content);
             Assert.Equal("4.3", report.AHITxtbox.Content);
             Assert.Equal("10.6", report.PressureMaxTxt.Content);
-            Assert.Equal("10.2", report.PressMedianTxt.Content);
+            Assert.Equal("10.4", report.PressMedianTxt.Content);
             Assert.Equal("12", report.LeakMaxTxt.Content);
-            Assert.Equal("10", report.LeakMedianTxt.Content);
+            Assert.Equal("11", report.LeakMedianTxt.Content);
             Assert.Equal(250, report.AvaPlot1.Height);
             Assert.Equal(250, report.AvaPlot6.Height);
+            window.Close();
+        }
+
+        /// <summary>A patient imported twice: the report's last visit is the later import's date.</summary>
+        [AvaloniaFact]
+        public void ReportLastVisitIsTheLatestImport()
+        {
+            var patient = AddSampleCardPatient("REP-VISIT");
+            using (var db = new DataContext())
+            {
+                db.ImportTable.Add(new NewImportcsvs.ImportTab { ImportDate = "01-01-2099 10:00:00 AM", PatientId = patient.Id });
+                db.SaveChanges();
+            }
+            var window = new D_MasterWindow();
+            window.Show();
+            var report = OpenReport(window, patient);
+
+            Assert.Equal("01-01-2099", report.VisitLBL.Content);
             window.Close();
         }
 
@@ -138,6 +156,8 @@ namespace CALRORIX.Tests
             Assert.Equal("2", report.DaysUsedLBL.Content);
             Assert.Equal(new DateTime(2024, 1, 15, 22, 0, 0), PatientReportUC.sdate);
             Assert.Equal(new DateTime(2024, 1, 16, 21, 30, 0), PatientReportUC.edate);
+            Assert.Equal("10.4", report.PressMedianTxt.Content);
+            Assert.Equal("11", report.LeakMedianTxt.Content);
 
             File.Delete("PatientReport.pdf");
             SilentOpener();
