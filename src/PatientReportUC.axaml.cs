@@ -521,8 +521,7 @@ namespace CALRORIX
                                 Console.WriteLine(ModeNames);
                             }
                             // Is null when no ModeConfig Id equals the stored Mode, and the label
-                            // then shows nothing. RenderToPDF later calls ToString on this label's
-                            // Content.
+                            // then shows nothing. RenderToPDF then prints an empty mode too.
                             string modename = ModeNames.FirstOrDefault(m => m.Id == lastRow.Mode)?.ModeName;
 
 
@@ -1061,6 +1060,7 @@ namespace CALRORIX
                         plt2.FillColor = System.Drawing.ColorTranslator.FromHtml("#35375A");
                         if (GlobalUnit.GetPunit() == 1)
                         {
+                            presslab.Text = "(hPa)";
                             for (int i = 0; i < pressureValues.Length; i++)
                             {
                                 pressureValues[i] *= hpa;
@@ -1551,9 +1551,9 @@ namespace CALRORIX
         /// </summary>
         private void GeneratePDF_Click(object sender, RoutedEventArgs e)
         {
+            // Without the grid there is nothing to scale the pages from, so no PDF is made.
             if (contentGrid == null)
             {
-                GeneratePDF_Click(sender, e);
                 return;
             }
             // Each page is set to A4, PdfSharp 1.x's default size; PdfSharp 6 takes Letter in some
@@ -1963,7 +1963,7 @@ namespace CALRORIX
 
             double textY1 = textY + 500;
             gfx.DrawString("Pressure", blockFont1, PdfSharp.Drawing.XBrushes.Black, textX + 35, textY1);
-            gfx.DrawString("(cmH2O)", blockFont1, PdfSharp.Drawing.XBrushes.Gray, textX + 30, textY1 + 35);
+            gfx.DrawString(GlobalUnit.GetPunit() == 1 ? "(hPa)" : "(cmH2O)", blockFont1, PdfSharp.Drawing.XBrushes.Gray, textX + 30, textY1 + 35);
 
             // Draw the rectangle as a dot indicator
             double dotSize1 = 28; // Adjust as needed
@@ -1988,7 +1988,7 @@ namespace CALRORIX
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(dotColor2), dotRect2);
 
             double textY3 = textY2 + 400;
-            gfx.DrawString("Leak (L/min)", blockFont1, PdfSharp.Drawing.XBrushes.Black, textX, textY3);
+            gfx.DrawString(GlobalUnit.GetLunit() == 1 ? "Leak (L/sec)" : "Leak (L/min)", blockFont1, PdfSharp.Drawing.XBrushes.Black, textX, textY3);
             gfx.DrawString("Hours", blockFont1, PdfSharp.Drawing.XBrushes.Gray, textX + 30, textY3 + 35);
 
             double dotSize3 = 28; // Adjust as needed
@@ -2196,7 +2196,7 @@ namespace CALRORIX
             double Q2ndcoloum_x = 200;
             gfx.DrawString("Therapy Mode", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x - 100, Q1stcoloum_y);
             gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 170, Q1stcoloum_y);
-            gfx.DrawString(ModeLBL.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 190, Q1stcoloum_y);
+            gfx.DrawString(Convert.ToString(ModeLBL.Content), boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 190, Q1stcoloum_y);
 
             gfx.DrawString("Max Pressure", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x - 100, Q1stcoloum_y + 50);
             gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 170, Q1stcoloum_y + 50);
@@ -2311,7 +2311,7 @@ namespace CALRORIX
             double Q3rdFcoloum_x = secondFirstcoloum_x - 850;
             double Q3rdFcoloum_y = Q2ndFcoloum_y1 + 300 + 50;
 
-            gfx.DrawString("Leak (L/min)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x, Q3rdFcoloum_y);
+            gfx.DrawString(GlobalUnit.GetLunit() == 1 ? "Leak (L/sec)" : "Leak (L/min)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x, Q3rdFcoloum_y);
 
             XSize xx1 = gfx.MeasureString("Median", boldFont1);
             double temporary1 = xx1.Width;
@@ -2334,7 +2334,7 @@ namespace CALRORIX
             double Q4rdFcoloum_x = secondFirstcoloum_x - 850;
             double Q4rdFcoloum_y = Q3rdFcoloum_y1 + 30 + 0;
 
-            gfx.DrawString("Pressure(cmH2O)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x, Q4rdFcoloum_y + 30);
+            gfx.DrawString(GlobalUnit.GetPunit() == 1 ? "Pressure(hPa)" : "Pressure(cmH2O)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x, Q4rdFcoloum_y + 30);
 
             XSize xx = gfx.MeasureString("Median", boldFont1);
             double temporary = xx.Width;

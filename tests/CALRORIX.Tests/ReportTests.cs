@@ -125,6 +125,63 @@ namespace CALRORIX.Tests
             window.Close();
         }
 
+        /// <summary>A stored mode with no name shows no mode, and the PDF is still written.</summary>
+        [AvaloniaFact]
+        public void GeneratePdfWithAModeOfNoName()
+        {
+            var patient = AddSampleCardPatient("REP-MODE");
+            using (var db = new DataContext())
+            {
+                db.SettingsTable.Single(s => s.PatientId == patient.Id).Mode = 2;
+                db.SaveChanges();
+            }
+            var window = new D_MasterWindow();
+            window.Show();
+            var report = OpenReport(window, patient);
+            File.Delete("PatientReport.pdf");
+            SilentOpener();
+
+            Dialogs.Click(Dialogs.Find(report, "Generate PDF"));
+
+            Assert.Null(report.ModeLBL.Content);
+            using var pdf = PdfSharp.Pdf.IO.PdfReader.Open("PatientReport.pdf", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+            Assert.Equal(3, pdf.PageCount);
+            window.Close();
+        }
+
+        /// <summary>With the hPa and L/sec units the PDF's captions name those units, as the screen does.</summary>
+        [AvaloniaFact]
+        public void GeneratePdfNamesTheChosenUnits()
+        {
+            var patient = AddSampleCardPatient("REP-UNIT");
+            GlobalUnit.SetPunit(1);
+            GlobalUnit.SetLunit(1);
+            try
+            {
+                var window = new D_MasterWindow();
+                window.Show();
+                var report = OpenReport(window, patient);
+                File.Delete("PatientReport.pdf");
+                SilentOpener();
+
+                Dialogs.Click(Dialogs.Find(report, "Generate PDF"));
+
+                Assert.Equal("(hPa)", report.presslab.Text);
+                var text = Process.Start(new ProcessStartInfo("pdftotext", "-l 2 PatientReport.pdf -") { RedirectStandardOutput = true }).StandardOutput.ReadToEnd();
+                Assert.Contains("Leak (L/sec)", text);
+                Assert.Contains("Pressure(hPa)", text);
+                Assert.Contains("(hPa)", text.Replace("Pressure(hPa)", ""));
+                Assert.DoesNotContain("L/min", text);
+                Assert.DoesNotContain("cmH2O", text);
+                window.Close();
+            }
+            finally
+            {
+                GlobalUnit.SetPunit(0);
+                GlobalUnit.SetLunit(0);
+            }
+        }
+
         /// <summary>
         /// A history row's Report opens the report for that import: its settings and its days. Its
         /// Generate PDF writes three A4 pages, and page 1 shows the doctor within the page.
