@@ -2459,6 +2459,7 @@ namespace CALRORIX
 
                 var textBox = new TextBox
                 {
+                    Text = initialComment,
                     Width = 400,
                     Height = 100,
                     Margin = new Thickness(25, 7, 7, 7)
