@@ -110,7 +110,8 @@ namespace CALRORIX
             {
                 patientData = dbContext.Patients.Where(p => p.Id == Pdi).FirstOrDefault();
 
-                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == Pdi).FirstOrDefault();
+                // The latest import, the one with the highest id, gives the last visit.
+                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == Pdi).OrderByDescending(i => i.ImportId).FirstOrDefault();
 
                 if (myimportdetails != null)
                 {
@@ -379,17 +380,8 @@ namespace CALRORIX
 
 
 
-                        // Seeded from an element of the array rather than from a constant, so the
-                        // comparison against every element decides the result.
-                        float minApp = ArrPress[UsedDaysin - 1];
-                        for (int i = 0; i < UsedDaysin; i++)
-                        {
-                            if (ArrPress[i] < minApp)
-                            {
-                                minApp = ArrPress[i];
-                            }
-
-                        }
+                        // The median of the day pressures; daysUsed > 0 here.
+                        float minApp = MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The caption is rewritten to match the unit setting, so the on-screen
@@ -403,15 +395,7 @@ namespace CALRORIX
                             PressMedianTxt.Content = (minApp * hpa).ToString();
                         }
 
-                        float minLeak = ArrLeak[LeakUsedDay - 1];
-                        for (int i = 0; i < LeakUsedDay; i++)
-                        {
-                            if (ArrLeak[i] < minLeak)
-                            {
-                                minLeak = ArrLeak[i];
-                            }
-
-                        }
+                        float minLeak = MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) ";
@@ -490,6 +474,17 @@ namespace CALRORIX
 
             return mostCommonValue;
         }
+
+        /// <summary>
+        /// Returns the median: the middle value in sorted order, or the mean of the two middle
+        /// values for an even count. For example, {10.2, 10.6} gives 10.4.
+        /// </summary>
+        public float MedianCalc(float[] myarray)
+        {
+            float[] sorted = myarray.OrderBy(v => v).ToArray();
+            int mid = sorted.Length / 2;
+            return sorted.Length % 2 == 1 ? sorted[mid] : (sorted[mid - 1] + sorted[mid]) / 2;
+        }
         
         /// <summary>
         /// Fills the therapy settings labels from the last SettingsTable row for this patient, in
@@ -526,8 +521,7 @@ namespace CALRORIX
                                 Console.WriteLine(ModeNames);
                             }
                             // Is null when no ModeConfig Id equals the stored Mode, and the label
-                            // then shows nothing. RenderToPDF later calls ToString on this label's
-                            // Content.
+                            // then shows nothing. RenderToPDF then prints an empty mode too.
                             string modename = ModeNames.FirstOrDefault(m => m.Id == lastRow.Mode)?.ModeName;
 
 
@@ -773,15 +767,7 @@ namespace CALRORIX
                         }
 
 
-                        float minApp = ArrPress[UsedDaysin - 1];
-                        for (int i = 0; i < UsedDaysin; i++)
-                        {
-                            if (ArrPress[i] < minApp)
-                            {
-                                minApp = ArrPress[i];
-                            }
-
-                        }
+                        float minApp = MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The period captions end in a colon, unlike the full-history captions
@@ -798,15 +784,7 @@ namespace CALRORIX
 
 
 
-                        float minLeak = ArrLeak[LeakUsedDay - 1];
-                        for (int i = 0; i < LeakUsedDay; i++)
-                        {
-                            if (ArrLeak[i] < minLeak)
-                            {
-                                minLeak = ArrLeak[i];
-                            }
-
-                        }
+                        float minLeak = MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) :";
@@ -1082,6 +1060,7 @@ namespace CALRORIX
                         plt2.FillColor = System.Drawing.ColorTranslator.FromHtml("#35375A");
                         if (GlobalUnit.GetPunit() == 1)
                         {
+                            presslab.Text = "(hPa)";
                             for (int i = 0; i < pressureValues.Length; i++)
                             {
                                 pressureValues[i] *= hpa;
@@ -1572,9 +1551,9 @@ namespace CALRORIX
         /// </summary>
         private void GeneratePDF_Click(object sender, RoutedEventArgs e)
         {
+            // Without the grid there is nothing to scale the pages from, so no PDF is made.
             if (contentGrid == null)
             {
-                GeneratePDF_Click(sender, e);
                 return;
             }
             // Each page is set to A4, PdfSharp 1.x's default size; PdfSharp 6 takes Letter in some
@@ -1984,7 +1963,7 @@ namespace CALRORIX
 
             double textY1 = textY + 500;
             gfx.DrawString("Pressure", blockFont1, PdfSharp.Drawing.XBrushes.Black, textX + 35, textY1);
-            gfx.DrawString("(cmH2O)", blockFont1, PdfSharp.Drawing.XBrushes.Gray, textX + 30, textY1 + 35);
+            gfx.DrawString(GlobalUnit.GetPunit() == 1 ? "(hPa)" : "(cmH2O)", blockFont1, PdfSharp.Drawing.XBrushes.Gray, textX + 30, textY1 + 35);
 
             // Draw the rectangle as a dot indicator
             double dotSize1 = 28; // Adjust as needed
@@ -2009,7 +1988,7 @@ namespace CALRORIX
             gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(dotColor2), dotRect2);
 
             double textY3 = textY2 + 400;
-            gfx.DrawString("Leak (L/min)", blockFont1, PdfSharp.Drawing.XBrushes.Black, textX, textY3);
+            gfx.DrawString(GlobalUnit.GetLunit() == 1 ? "Leak (L/sec)" : "Leak (L/min)", blockFont1, PdfSharp.Drawing.XBrushes.Black, textX, textY3);
             gfx.DrawString("Hours", blockFont1, PdfSharp.Drawing.XBrushes.Gray, textX + 30, textY3 + 35);
 
             double dotSize3 = 28; // Adjust as needed
@@ -2217,7 +2196,7 @@ namespace CALRORIX
             double Q2ndcoloum_x = 200;
             gfx.DrawString("Therapy Mode", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x - 100, Q1stcoloum_y);
             gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 170, Q1stcoloum_y);
-            gfx.DrawString(ModeLBL.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 190, Q1stcoloum_y);
+            gfx.DrawString(Convert.ToString(ModeLBL.Content), boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 190, Q1stcoloum_y);
 
             gfx.DrawString("Max Pressure", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x - 100, Q1stcoloum_y + 50);
             gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Therapy_x + 170, Q1stcoloum_y + 50);
@@ -2332,7 +2311,7 @@ namespace CALRORIX
             double Q3rdFcoloum_x = secondFirstcoloum_x - 850;
             double Q3rdFcoloum_y = Q2ndFcoloum_y1 + 300 + 50;
 
-            gfx.DrawString("Leak (L/min)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x, Q3rdFcoloum_y);
+            gfx.DrawString(GlobalUnit.GetLunit() == 1 ? "Leak (L/sec)" : "Leak (L/min)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x, Q3rdFcoloum_y);
 
             XSize xx1 = gfx.MeasureString("Median", boldFont1);
             double temporary1 = xx1.Width;
@@ -2355,7 +2334,7 @@ namespace CALRORIX
             double Q4rdFcoloum_x = secondFirstcoloum_x - 850;
             double Q4rdFcoloum_y = Q3rdFcoloum_y1 + 30 + 0;
 
-            gfx.DrawString("Pressure(cmH2O)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x, Q4rdFcoloum_y + 30);
+            gfx.DrawString(GlobalUnit.GetPunit() == 1 ? "Pressure(hPa)" : "Pressure(cmH2O)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x, Q4rdFcoloum_y + 30);
 
             XSize xx = gfx.MeasureString("Median", boldFont1);
             double temporary = xx.Width;
@@ -2480,6 +2459,7 @@ namespace CALRORIX
 
                 var textBox = new TextBox
                 {
+                    Text = initialComment,
                     Width = 400,
                     Height = 100,
                     Margin = new Thickness(25, 7, 7, 7)

@@ -80,11 +80,29 @@ namespace CALRORIX.Tests
             Assert.Equal("0", report.UsedLTfourLBL.Content);
             Assert.Equal("4.3", report.AHITxtbox.Content);
             Assert.Equal("10.6", report.PressureMaxTxt.Content);
-            Assert.Equal("10.2", report.PressMedianTxt.Content);
+            Assert.Equal("10.4", report.PressMedianTxt.Content);
             Assert.Equal("12", report.LeakMaxTxt.Content);
-            Assert.Equal("10", report.LeakMedianTxt.Content);
+            Assert.Equal("11", report.LeakMedianTxt.Content);
             Assert.Equal(250, report.AvaPlot1.Height);
             Assert.Equal(250, report.AvaPlot6.Height);
+            window.Close();
+        }
+
+        /// <summary>A patient imported twice: the report's last visit is the later import's date.</summary>
+        [AvaloniaFact]
+        public void ReportLastVisitIsTheLatestImport()
+        {
+            var patient = AddSampleCardPatient("REP-VISIT");
+            using (var db = new DataContext())
+            {
+                db.ImportTable.Add(new NewImportcsvs.ImportTab { ImportDate = "01-01-2099 10:00:00 AM", PatientId = patient.Id });
+                db.SaveChanges();
+            }
+            var window = new D_MasterWindow();
+            window.Show();
+            var report = OpenReport(window, patient);
+
+            Assert.Equal("01-01-2099", report.VisitLBL.Content);
             window.Close();
         }
 
@@ -105,6 +123,63 @@ namespace CALRORIX.Tests
             Assert.Equal(3, pdf.PageCount);
             Assert.True(File.Exists("chart6.png"));
             window.Close();
+        }
+
+        /// <summary>A stored mode with no name shows no mode, and the PDF is still written.</summary>
+        [AvaloniaFact]
+        public void GeneratePdfWithAModeOfNoName()
+        {
+            var patient = AddSampleCardPatient("REP-MODE");
+            using (var db = new DataContext())
+            {
+                db.SettingsTable.Single(s => s.PatientId == patient.Id).Mode = 2;
+                db.SaveChanges();
+            }
+            var window = new D_MasterWindow();
+            window.Show();
+            var report = OpenReport(window, patient);
+            File.Delete("PatientReport.pdf");
+            SilentOpener();
+
+            Dialogs.Click(Dialogs.Find(report, "Generate PDF"));
+
+            Assert.Null(report.ModeLBL.Content);
+            using var pdf = PdfSharp.Pdf.IO.PdfReader.Open("PatientReport.pdf", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+            Assert.Equal(3, pdf.PageCount);
+            window.Close();
+        }
+
+        /// <summary>With the hPa and L/sec units the PDF's captions name those units, as the screen does.</summary>
+        [AvaloniaFact]
+        public void GeneratePdfNamesTheChosenUnits()
+        {
+            var patient = AddSampleCardPatient("REP-UNIT");
+            GlobalUnit.SetPunit(1);
+            GlobalUnit.SetLunit(1);
+            try
+            {
+                var window = new D_MasterWindow();
+                window.Show();
+                var report = OpenReport(window, patient);
+                File.Delete("PatientReport.pdf");
+                SilentOpener();
+
+                Dialogs.Click(Dialogs.Find(report, "Generate PDF"));
+
+                Assert.Equal("(hPa)", report.presslab.Text);
+                var text = Process.Start(new ProcessStartInfo("pdftotext", "-l 2 PatientReport.pdf -") { RedirectStandardOutput = true }).StandardOutput.ReadToEnd();
+                Assert.Contains("Leak (L/sec)", text);
+                Assert.Contains("Pressure(hPa)", text);
+                Assert.Contains("(hPa)", text.Replace("Pressure(hPa)", ""));
+                Assert.DoesNotContain("L/min", text);
+                Assert.DoesNotContain("cmH2O", text);
+                window.Close();
+            }
+            finally
+            {
+                GlobalUnit.SetPunit(0);
+                GlobalUnit.SetLunit(0);
+            }
         }
 
         /// <summary>
@@ -138,6 +213,8 @@ namespace CALRORIX.Tests
             Assert.Equal("2", report.DaysUsedLBL.Content);
             Assert.Equal(new DateTime(2024, 1, 15, 22, 0, 0), PatientReportUC.sdate);
             Assert.Equal(new DateTime(2024, 1, 16, 21, 30, 0), PatientReportUC.edate);
+            Assert.Equal("10.4", report.PressMedianTxt.Content);
+            Assert.Equal("11", report.LeakMedianTxt.Content);
 
             File.Delete("PatientReport.pdf");
             SilentOpener();
