@@ -381,7 +381,7 @@ namespace CALRORIX
 
 
                         // The median of the day pressures; daysUsed > 0 here.
-                        float minApp = MedianCalc(ArrPress);
+                        float minApp = ReviewStatisticsUC.MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The caption is rewritten to match the unit setting, so the on-screen
@@ -395,7 +395,7 @@ namespace CALRORIX
                             PressMedianTxt.Content = (minApp * hpa).ToString();
                         }
 
-                        float minLeak = MedianCalc(ArrLeak);
+                        float minLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) ";
@@ -475,16 +475,6 @@ namespace CALRORIX
             return mostCommonValue;
         }
 
-        /// <summary>
-        /// Returns the median: the middle value in sorted order, or the mean of the two middle
-        /// values for an even count. For example, {10.2, 10.6} gives 10.4.
-        /// </summary>
-        public float MedianCalc(float[] myarray)
-        {
-            float[] sorted = myarray.OrderBy(v => v).ToArray();
-            int mid = sorted.Length / 2;
-            return sorted.Length % 2 == 1 ? sorted[mid] : (sorted[mid - 1] + sorted[mid]) / 2;
-        }
         
         /// <summary>
         /// Fills the therapy settings labels from the last SettingsTable row for this patient, in
@@ -767,7 +757,7 @@ namespace CALRORIX
                         }
 
 
-                        float minApp = MedianCalc(ArrPress);
+                        float minApp = ReviewStatisticsUC.MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The period captions end in a colon, unlike the full-history captions
@@ -784,7 +774,7 @@ namespace CALRORIX
 
 
 
-                        float minLeak = MedianCalc(ArrLeak);
+                        float minLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) :";

@@ -78,7 +78,7 @@ namespace CALRORIX
         /// The middle value of the sorted readings, or the mean of the two middle ones when the
         /// count is even. Example: {8, 12, 9} returns 9, {8, 9, 10, 12} returns 9.5.
         /// </summary>
-        public float MedianCalc(float[] myarray)
+        public static float MedianCalc(float[] myarray)
         {
             float[] sorted = myarray.OrderBy(v => v).ToArray();
             int mid = sorted.Length / 2;
