@@ -125,9 +125,12 @@ namespace CALRORIX.Tests
             window.Close();
         }
 
-        /// <summary>A stored mode with no name shows no mode, and the PDF is still written.</summary>
+        /// <summary>
+        /// A stored mode with no name shows no mode, and the PDF is still written. With the hPa and
+        /// L/sec units the PDF's captions name those units, as the screen does.
+        /// </summary>
         [AvaloniaFact]
-        public void GeneratePdfWithAModeOfNoName()
+        public void GeneratePdfWithAModeOfNoNameNamesTheChosenUnits()
         {
             var patient = AddSampleCardPatient("REP-MODE");
             using (var db = new DataContext())
@@ -135,25 +138,6 @@ namespace CALRORIX.Tests
                 db.SettingsTable.Single(s => s.PatientId == patient.Id).Mode = 2;
                 db.SaveChanges();
             }
-            var window = new D_MasterWindow();
-            window.Show();
-            var report = OpenReport(window, patient);
-            File.Delete("PatientReport.pdf");
-            SilentOpener();
-
-            Dialogs.Click(Dialogs.Find(report, "Generate PDF"));
-
-            Assert.Null(report.ModeLBL.Content);
-            using var pdf = PdfSharp.Pdf.IO.PdfReader.Open("PatientReport.pdf", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
-            Assert.Equal(3, pdf.PageCount);
-            window.Close();
-        }
-
-        /// <summary>With the hPa and L/sec units the PDF's captions name those units, as the screen does.</summary>
-        [AvaloniaFact]
-        public void GeneratePdfNamesTheChosenUnits()
-        {
-            var patient = AddSampleCardPatient("REP-UNIT");
             GlobalUnit.SetPunit(1);
             GlobalUnit.SetLunit(1);
             try
@@ -166,6 +150,9 @@ namespace CALRORIX.Tests
 
                 Dialogs.Click(Dialogs.Find(report, "Generate PDF"));
 
+                Assert.Null(report.ModeLBL.Content);
+                using (var pdf = PdfSharp.Pdf.IO.PdfReader.Open("PatientReport.pdf", PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+                    Assert.Equal(3, pdf.PageCount);
                 Assert.Equal("(hPa)", report.presslab.Text);
                 var text = Process.Start(new ProcessStartInfo("pdftotext", "-l 2 PatientReport.pdf -") { RedirectStandardOutput = true }).StandardOutput.ReadToEnd();
                 Assert.Contains("Leak (L/sec)", text);
