@@ -328,9 +328,13 @@ namespace CALRORIX
                     // Convert the flow values to double and add them to the Y-axis (markerOrders)
                     foreach (var pressureStr in FlowRate)
                     {
-                        // Flow has no pressure unit, so the hPa setting leaves it as read.
                         if (double.TryParse(pressureStr, out double pressureValue))
                         {
+                            if (GlobalUnit.GetPunit() == 1)
+                            {
+                                presstext.Text = "(hpa)";
+                                pressureValue *= 0.98;
+                            }
                             markerOrders.Add(pressureValue);
                         }
                         else

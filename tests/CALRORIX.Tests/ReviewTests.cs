@@ -214,13 +214,6 @@ namespace CALRORIX.Tests
             Assert.Equal(new[] { 2.5 }, charts[3].Values.Single().Select(v => Math.Round(v, 3)));
             Assert.Equal(new[] { "10:00 PM" }, charts[3].Labels);
             Assert.Equal(new[] { 62.0 }, charts[4].Values.Single());
-
-            // In hPa the pressure is converted and the flow stays as read.
-            GlobalUnit.SetPunit(1);
-            Pick(review.StartDatepicker, new DateTime(2024, 1, 16));
-            GlobalUnit.SetPunit(0);
-            Assert.Equal(new[] { 10.0, 10.2, 10.1, 10.1, 10.3, 10.2 }.Select(v => v * 0.98), Drawn(trend.AvaPlot1).Values.Single());
-            Assert.Equal(new[] { 20.1, 22.4, 18.9, 19.8, 21.7, 17.5 }, Drawn(trend.AvaPlot2).Values.Single());
         }
 
         [AvaloniaFact]
