@@ -173,8 +173,10 @@ namespace CALRORIX.Tests
         /// A history row's Report opens the report for that import: its settings and its days. Its
         /// Generate PDF writes three A4 pages, and page 1 shows the doctor within the page.
         /// </summary>
-        [AvaloniaFact]
-        public void HistoryRowReportShowsThatImportAndItsPdf()
+        [AvaloniaTheory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void HistoryRowReportShowsThatImportAndItsPdf(bool dProfile)
         {
             var patient = AddSampleCardPatient("REP-ROW");
             using var db = new DataContext();
@@ -188,8 +190,9 @@ namespace CALRORIX.Tests
             db.SaveChanges();
             var window = new D_MasterWindow();
             window.Show();
-            var profile = new D_PatientProfileUC();
-            profile.ReadPatientDetails(patient.Id);
+            UserControl profile = dProfile ? new D_PatientProfileUC() : new PatientProfileUC();
+            (profile as D_PatientProfileUC)?.ReadPatientDetails(patient.Id);
+            (profile as PatientProfileUC)?.ReadPatientDetails(patient.Id);
             window.panel1.Children.Add(profile);
             Dialogs.Pump();
 
