@@ -34,8 +34,17 @@ public partial class PatientTagHeaderUC : UserControl
         PatientIDLbl.Content = patientData.PatientId;
         PatientAgeLbl.Content = patientData.Age;
         PatientGenderLbl.Content = patientData.Gender;
-        Bitmap bitmap = new Bitmap(patientData.PatientImage);
-        PImage.Source = bitmap;
+        // A missing or unreadable photo is only printed, so the screen that shows this header
+        // still opens, as the profile does.
+        try
+        {
+            Bitmap bitmap = new Bitmap(patientData.PatientImage);
+            PImage.Source = bitmap;
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine(ex.ToString());
+        }
     }
     public void MainPatPageClick(object sender, RoutedEventArgs e)
     {
