@@ -42,8 +42,8 @@ namespace CALRORIX
         public static int modeselect;
         public static string mode;
 
-        public int maxrampcombo = 0;
-        public int minpresscombo = 0;
+        public int maxRampSelections = 0;
+        public int minPressSelections = 0;
         public NewDeviceConfigUC()
         {
             InitializeComponent();
@@ -389,8 +389,8 @@ namespace CALRORIX
 
                 // The counter is never reset here. Only the first selection creates a new child
                 // and fills all its combos; later ones reuse it and refill only the ramp part.
-                maxrampcombo++;
-                if (MaxRampCombo.SelectedIndex > -1 && maxrampcombo == 1)
+                maxRampSelections++;
+                if (MaxRampCombo.SelectedIndex > -1 && maxRampSelections == 1)
                 {
                     maxrmp = int.Parse(MaxRampCombo.SelectedItem.ToString());
 
@@ -400,7 +400,7 @@ namespace CALRORIX
                     childobj.combofills(patientid);
                     
                 }
-                else if(MaxRampCombo.SelectedIndex > -1 && maxrampcombo >1)
+                else if(MaxRampCombo.SelectedIndex > -1 && maxRampSelections >1)
                 {
 
                     maxrmp = int.Parse(MaxRampCombo.SelectedItem.ToString());
@@ -425,9 +425,9 @@ namespace CALRORIX
             {
                 // Same pattern as the ramp counter: the first selection builds a fresh child, and
                 // later ones update the existing child.
-                minpresscombo++;
+                minPressSelections++;
 
-                if (MinPressCombo.SelectedIndex > -1 && minpresscombo == 1)
+                if (MinPressCombo.SelectedIndex > -1 && minPressSelections == 1)
                  {
 
                     minpress = float.Parse(MinPressCombo.SelectedItem.ToString());
@@ -438,7 +438,7 @@ namespace CALRORIX
                     childobj.combofills(patientid);
 
                 }
-                else if (MinPressCombo.SelectedIndex > -1 && minpresscombo > 1)
+                else if (MinPressCombo.SelectedIndex > -1 && minPressSelections > 1)
                 {
 
                     minpress = float.Parse(MinPressCombo.SelectedItem.ToString());
