@@ -7,11 +7,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Data.Common;
-using Microsoft.EntityFrameworkCore;
-using Avalonia.Media;
 using System.IO;
-using Microsoft.VisualBasic;
 
 
 
@@ -550,8 +546,7 @@ namespace CALRORIX
                     Directory.CreateDirectory(csvFolder);
 
                     // Specify the file path
-                    string csvPath1 = Path.Combine(csvFolder, "SETTINGS.csv");
-                    string filePath = csvPath1;
+                    string filePath = Path.Combine(csvFolder, "SETTINGS.csv");
 
                     string[] rows = new[]
                     {
