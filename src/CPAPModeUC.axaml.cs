@@ -74,8 +74,8 @@ namespace CALRORIX
                     Console.WriteLine(MaskNames);
                     // The combo shows only the MaskType strings, while MaskNames keeps the full
                     // rows.
-                    var MaskList2 = MaskNames.Select(m => m.MaskType).ToList();
-                    MaskTypeCombo.ItemsSource = MaskList2;
+                    var MaskList = MaskNames.Select(m => m.MaskType).ToList();
+                    MaskTypeCombo.ItemsSource = MaskList;
                 }
             }
             catch(Exception ex)
@@ -194,7 +194,6 @@ namespace CALRORIX
         {
             try
             {
-                NewDeviceConfigUC ndc = new NewDeviceConfigUC();
                 int targetPatientId = patientid;
                 string targetMode = "CPAP";
 
