@@ -7,11 +7,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Data.Common;
-using Microsoft.EntityFrameworkCore;
-using Avalonia.Media;
 using System.IO;
-using Microsoft.VisualBasic;
 
 
 
@@ -42,8 +38,8 @@ namespace CALRORIX
         public static int modeselect;
         public static string mode;
 
-        public int maxrampcombo = 0;
-        public int minpresscombo = 0;
+        public int maxRampSelections = 0;
+        public int minPressSelections = 0;
         public NewDeviceConfigUC()
         {
             InitializeComponent();
@@ -389,8 +385,8 @@ namespace CALRORIX
 
                 // The counter is never reset here. Only the first selection creates a new child
                 // and fills all its combos; later ones reuse it and refill only the ramp part.
-                maxrampcombo++;
-                if (MaxRampCombo.SelectedIndex > -1 && maxrampcombo == 1)
+                maxRampSelections++;
+                if (MaxRampCombo.SelectedIndex > -1 && maxRampSelections == 1)
                 {
                     maxrmp = int.Parse(MaxRampCombo.SelectedItem.ToString());
 
@@ -400,7 +396,7 @@ namespace CALRORIX
                     childobj.combofills(patientid);
                     
                 }
-                else if(MaxRampCombo.SelectedIndex > -1 && maxrampcombo >1)
+                else if(MaxRampCombo.SelectedIndex > -1 && maxRampSelections >1)
                 {
 
                     maxrmp = int.Parse(MaxRampCombo.SelectedItem.ToString());
@@ -425,9 +421,9 @@ namespace CALRORIX
             {
                 // Same pattern as the ramp counter: the first selection builds a fresh child, and
                 // later ones update the existing child.
-                minpresscombo++;
+                minPressSelections++;
 
-                if (MinPressCombo.SelectedIndex > -1 && minpresscombo == 1)
+                if (MinPressCombo.SelectedIndex > -1 && minPressSelections == 1)
                  {
 
                     minpress = float.Parse(MinPressCombo.SelectedItem.ToString());
@@ -438,7 +434,7 @@ namespace CALRORIX
                     childobj.combofills(patientid);
 
                 }
-                else if (MinPressCombo.SelectedIndex > -1 && minpresscombo > 1)
+                else if (MinPressCombo.SelectedIndex > -1 && minPressSelections > 1)
                 {
 
                     minpress = float.Parse(MinPressCombo.SelectedItem.ToString());
@@ -550,8 +546,7 @@ namespace CALRORIX
                     Directory.CreateDirectory(csvFolder);
 
                     // Specify the file path
-                    string csvPath1 = Path.Combine(csvFolder, "SETTINGS.csv");
-                    string filePath = csvPath1;
+                    string filePath = Path.Combine(csvFolder, "SETTINGS.csv");
 
                     string[] rows = new[]
                     {
