@@ -1,5 +1,3 @@
-using Avalonia.Data.Converters;
-using System.Data.Common;
 using System.ComponentModel.DataAnnotations;
 
 namespace CALRORIX

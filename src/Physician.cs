@@ -1,5 +1,3 @@
-using Avalonia.Controls;
-using System.Net.NetworkInformation;
 using System.ComponentModel.DataAnnotations;
 
 namespace CALRORIX
