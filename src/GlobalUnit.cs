@@ -15,10 +15,10 @@ namespace CALRORIX
         static string trendDate = "";
 
         // setter and getter for the trend date
-        public static void SetTrendDate(string p)
+        public static void SetTrendDate(string date)
         {
 
-            trendDate = p;
+            trendDate = date;
         }
 
         public static string GetTrendDate() => trendDate;
