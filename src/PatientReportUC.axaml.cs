@@ -192,8 +192,7 @@ namespace CALRORIX
 
 
             }
-            int a = 1;
-            return a;
+            return 1;
         }
         
         /// <summary>
@@ -1465,11 +1464,9 @@ namespace CALRORIX
             double textWidth = gfx.MeasureString(p1, font1).Width;
             double textX = (pageWidth - textWidth) / 2;
             double textY = pageHeight - footerY;
-            double posX = footerX;
-            double posY = textY;
 
             // Draw the footer text at the specified position
-            gfx.DrawString(p1, font1, footerColor, posX, posY);
+            gfx.DrawString(p1, font1, footerColor, footerX, textY);
 
         }
 
@@ -1483,12 +1480,11 @@ namespace CALRORIX
             var footerFont = new PdfSharp.Drawing.XFont("Calibri", fontSize);
             var footerColor = PdfSharp.Drawing.XBrushes.Black;
 
-            // Calculate the desired X and Y position
-            double textX = footerX;
+            // Calculate the desired Y position
             double textY = pageHeight - footerY;
 
             // Draw the footer text at the specified position
-            gfx.DrawString(footerText, footerFont, footerColor, textX, textY);
+            gfx.DrawString(footerText, footerFont, footerColor, footerX, textY);
         }
         /// <summary>
         /// Whole years since dob, taking one off when this year's birthday is still ahead. For
@@ -1560,8 +1556,8 @@ namespace CALRORIX
 
 
             // At 72 points per inch, 8.3 in is 597.6 and 11.1 in is 799.2.
-            double pdfPageWidth = (double)PdfSharp.Drawing.XUnit.FromInch(8.3);
-            double pdfPageHeight = (double)PdfSharp.Drawing.XUnit.FromInch(11.1);
+            double pdfPageWidth = PdfSharp.Drawing.XUnit.FromInch(8.3);
+            double pdfPageHeight = PdfSharp.Drawing.XUnit.FromInch(11.1);
             // Calculate scaling factors
 
 
@@ -1578,8 +1574,8 @@ namespace CALRORIX
             gfx.ScaleTransform(scale, scale);
 
             // Calculate offset to center content on the page
-            PdfSharp.Drawing.XUnit offsetX = (XUnit)((pdfPageWidth - (contentGrid.Bounds.Width * scale)) / 2 + 200);
-            PdfSharp.Drawing.XUnit offsetY = (XUnit)((pdfPageHeight - (contentGrid.Bounds.Height * scale)) / 2);
+            PdfSharp.Drawing.XUnit offsetX = (pdfPageWidth - (contentGrid.Bounds.Width * scale)) / 2 + 200;
+            PdfSharp.Drawing.XUnit offsetY = (pdfPageHeight - (contentGrid.Bounds.Height * scale)) / 2;
 
             // Translate content to center it on the page
             gfx.TranslateTransform(offsetX, offsetY);
@@ -1690,7 +1686,7 @@ namespace CALRORIX
             PdfSharp.Drawing.XUnit dateBottomMargin = 50;
             // Puts the date 50 above y = 300, less the height of the measured text. The height
             // comes from the 20-pt font, not dateFont.
-            PdfSharp.Drawing.XUnit dateY = (XUnit)(300 - dateBottomMargin - (gfx3.MeasureString("Date: " + formattedDate, font).Height));
+            PdfSharp.Drawing.XUnit dateY = 300 - dateBottomMargin - (gfx3.MeasureString("Date: " + formattedDate, font).Height);
 
             gfx3.DrawString("Date: " + formattedDate, dateFont, PdfSharp.Drawing.XBrushes.Black, dateX, dateY);
 
