@@ -799,9 +799,8 @@ namespace CALRORIX
                         }
                         else if (GlobalUnit.GetLunit() == 1) //for l/sec
                         {
-                            // Dividing by 60 matches the lsc divisor used for the other leak
-                            // figures.
-                            ComfortLeakTxt.Content = (ComfortCalc(ArrLeak)/60).ToString();
+                            // Divided by lsc, like the other leak figures.
+                            ComfortLeakTxt.Content = (ComfortCalc(ArrLeak)/lsc).ToString();
                         }
 
                     }
@@ -1212,7 +1211,7 @@ namespace CALRORIX
                         leaktxt.Text = "(L/sec)";
                         for (int i = 0; i < leakRateValues.Length; i++)
                         {
-                            leakRateValues[i] /= 60;
+                            leakRateValues[i] /= lsc;
                         }
                     }
                     avaPlot4.Refresh();
@@ -1698,9 +1697,8 @@ namespace CALRORIX
 
             PdfSharp.Drawing.XUnit endX = lineLength;
             PdfSharp.Drawing.XUnit lineThickness = 1;
-            PdfSharp.Drawing.XColor lightBlue1 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
             // Set line color for the top line
-            PdfSharp.Drawing.XPen topLinePen = new PdfSharp.Drawing.XPen(lightBlue1, lineThickness); // Change the color and thickness as needed
+            PdfSharp.Drawing.XPen topLinePen = new PdfSharp.Drawing.XPen(lightBlue, lineThickness); // Change the color and thickness as needed
 
             // Draw the line
             gfx3.DrawLine(topLinePen, startX1, centerY, endX, centerY);
@@ -1864,7 +1862,6 @@ namespace CALRORIX
                      // Item1 is printed as the start date and Item2 as the end date.
                      var aa =vartt.readmycompliance(ptid);
                 double dateY = 350;
-                double dateX11 = 350;
 
                 double rightMargin = 20; // Adjust as needed
                 double rectX = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + aa.Item1, dateTimerFont).Width;
@@ -1874,14 +1871,13 @@ namespace CALRORIX
                 gfx.DrawString("Therapy Start Date: " + aa.Item1, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX1, dateY);
 
 
-                double rightMargin11 = 20; // Adjust as needed
-                double rectX11 = pageWidth - rightMargin11 - gfx.MeasureString("Therapy End Date: " + aa.Item2, dateTimerFont).Width;
+                double rectX11 = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + aa.Item2, dateTimerFont).Width;
                 double dateX111 = rectX11 + 380;
 
 
                 // Both date lines are drawn at y 350. The end date is set 380 to the right of its
                 // right-aligned position.
-                gfx.DrawString("Therapy End Date: " + aa.Item2, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX111, dateX11);
+                gfx.DrawString("Therapy End Date: " + aa.Item2, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX111, dateY);
 
             }
 
@@ -2210,8 +2206,7 @@ namespace CALRORIX
             double rectHeight3 = 65; // Height of the rectangle
 
             // Draw the rectangle
-            PdfSharp.Drawing.XColor lightBlue3 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
-            gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(lightBlue3), rectX3, rectY3, rectWidth3, rectHeight3);
+            gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(lightBlue), rectX3, rectY3, rectWidth3, rectHeight3);
             gfx.DrawString("COMPLIANCE REPORT", boldFont, PdfSharp.Drawing.XBrushes.White, compliance_x + 10, compliance_y + 10);
 
 
@@ -2220,8 +2215,7 @@ namespace CALRORIX
             double Q1stcoloum_x1 = secondFirstcoloum_x - 850;
             double rectY1 = compliance_y + 100;
 
-            PdfSharp.Drawing.XColor lightBlue1 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
-            gfx.DrawString("Usage Condition", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue1), Q1stcoloum_x1, rectY1);
+            gfx.DrawString("Usage Condition", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue), Q1stcoloum_x1, rectY1);
             double Q1stcoloum_y11 = rectY1 + 50;
 
             double Q2ndcoloum_x1 = 200;
@@ -2257,9 +2251,8 @@ namespace CALRORIX
 
             double Q2ndFcoloum_x = secondFirstcoloum_x - 850;
             double Q2ndFcoloum_y = rectY1 + 300;
-            PdfSharp.Drawing.XColor lightBlue11 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
 
-            gfx.DrawString("Therapy Quality", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue11), Q2ndFcoloum_x, Q2ndFcoloum_y + 0);
+            gfx.DrawString("Therapy Quality", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue), Q2ndFcoloum_x, Q2ndFcoloum_y + 0);
            
 
             double Q2ndFcoloum_y1 = Q2ndFcoloum_y + 50;
