@@ -92,26 +92,26 @@ namespace CALRORIX
         /// </summary>
         public void tagHeader(int pId)
         {
-            var u1 =new PatientTagHeaderUC();
-            u1.Read(pId);
-            TagGrid.Children.Add(u1);
+            var header =new PatientTagHeaderUC();
+            header.Read(pId);
+            TagGrid.Children.Add(header);
         }
         /// <summary>
         /// Fills the patient details labels. When myimportdate is empty, it also loads the
         /// settings, the compliance figures and all six charts over the latest import's date range.
-        /// It always returns 1. A patient with Id == Pdi must exist: FirstOrDefault otherwise
+        /// It always returns 1. A patient with Id == patientId must exist: FirstOrDefault otherwise
         /// yields null and the first property read below throws.
         /// </summary>
-        public int patientreport(int Pdi)
+        public int patientreport(int patientId)
         {
 
-            ptid = Pdi;
+            ptid = patientId;
             using (DataContext dbContext = new DataContext())
             {
-                patientData = dbContext.Patients.Where(p => p.Id == Pdi).FirstOrDefault();
+                patientData = dbContext.Patients.Where(p => p.Id == patientId).FirstOrDefault();
 
                 // The latest import, the one with the highest id, gives the last visit.
-                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == Pdi).OrderByDescending(i => i.ImportId).FirstOrDefault();
+                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == patientId).OrderByDescending(i => i.ImportId).FirstOrDefault();
 
                 if (myimportdetails != null)
                 {
@@ -226,7 +226,7 @@ namespace CALRORIX
                     }
                 }
                 float totalAI = 0, totalHI = 0, totalAHI = 0, totalOAI = 0, totalCAI = 0, totalRERA = 0, totalSNI = 0, totalODI = 0, totalAvgUsed = 0;
-                float totMaxApp = 0, matchingAvgUsed = 0;
+                float longestUse = 0, shortestUse = 0;
                 int daysUsed = 0, daysUsedGEfour = 0, UsedLTfour = 0, UsedDaysin = 0, LeakUsedDay = 0;
 
                 using (DataContext db = new DataContext())
@@ -273,7 +273,7 @@ namespace CALRORIX
                     {
                         // Seeds the running minimum with a real row value. A seed of 0 would keep
                         // the shortest use at 0 whenever every day is above 0.
-                        matchingAvgUsed = matchingStrs[0].AvgUsed;
+                        shortestUse = matchingStrs[0].AvgUsed;
                         foreach (var row in matchingStrs)
                         {
                             totalAI += row.AI;
@@ -298,14 +298,14 @@ namespace CALRORIX
 
                             // The maximum starts at 0, so if every day is 0 minutes the longest
                             // use shows as 0.0.
-                            if (totMaxApp < row.AvgUsed)
+                            if (longestUse < row.AvgUsed)
                             {
-                                totMaxApp = row.AvgUsed;
+                                longestUse = row.AvgUsed;
                             }
 
-                            if (matchingAvgUsed > row.AvgUsed)
+                            if (shortestUse > row.AvgUsed)
                             {
-                                matchingAvgUsed = row.AvgUsed;
+                                shortestUse = row.AvgUsed;
                             }
                             ArrPress[UsedDaysin++] = row.Pressure;
                             ArrLeak[LeakUsedDay++] = row.LeakRate;
@@ -332,8 +332,8 @@ namespace CALRORIX
                         UsedLTfourLBL.Content = UsedLTfour.ToString();
                         // Minutes to hours, one decimal place. For example, 510 minutes shows as
                         // "8.5  Hrs".
-                        LongDailyLBL.Content = (totMaxApp / 60).ToString("0.0") + "  Hrs";
-                        ShortDailyLBL.Content = (matchingAvgUsed / 60).ToString("0.0") + "  Hrs";
+                        LongDailyLBL.Content = (longestUse / 60).ToString("0.0") + "  Hrs";
+                        ShortDailyLBL.Content = (shortestUse / 60).ToString("0.0") + "  Hrs";
 
 
                         float maxApp = 0;
@@ -380,30 +380,30 @@ namespace CALRORIX
 
 
                         // The median of the day pressures; daysUsed > 0 here.
-                        float minApp = ReviewStatisticsUC.MedianCalc(ArrPress);
+                        float medianPress = ReviewStatisticsUC.MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The caption is rewritten to match the unit setting, so the on-screen
                             // caption follows the same unit as the value.
                             pressurelab.Content = "Pressure (cmH2O) ";
-                            PressMedianTxt.Content = minApp.ToString();
+                            PressMedianTxt.Content = medianPress.ToString();
                         }
                         else if (GlobalUnit.GetPunit() == 1) //for hpa
                         {
                              pressurelab.Content = "Pressure (hPa) ";
-                            PressMedianTxt.Content = (minApp * hpa).ToString();
+                            PressMedianTxt.Content = (medianPress * hpa).ToString();
                         }
 
-                        float minLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
+                        float medianLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) ";
-                            LeakMedianTxt.Content = minLeak.ToString();
+                            LeakMedianTxt.Content = medianLeak.ToString();
                         }
                         else if (GlobalUnit.GetLunit() == 1) //for l/sec
                         {
                             leaklbl.Content = "Leak (L/sec) ";
-                            LeakMedianTxt.Content = (minLeak/lsc).ToString();
+                            LeakMedianTxt.Content = (medianLeak/lsc).ToString();
                         }
 
                         // ComfortCalc throws on an empty array. It is only reached here because
@@ -624,7 +624,7 @@ namespace CALRORIX
 
                 }
                 float totalAI = 0, totalHI = 0, totalAHI = 0, totalOAI = 0, totalCAI = 0, totalRERA = 0, totalSNI = 0, totalODI = 0, totalAvgUsed = 0;
-                float totMaxApp = 0, matchingAvgUsed = 0;
+                float longestUse = 0, shortestUse = 0;
                 int daysUsed = 0, daysUsedGEfour = 0, UsedLTfour = 0, UsedDaysin = 0, LeakUsedDay = 0;
 
                 using (DataContext db = new DataContext())
@@ -666,7 +666,7 @@ namespace CALRORIX
 
                     if (daysUsed > 0)
                     {
-                        matchingAvgUsed = matchingStrs[0].AvgUsed;
+                        shortestUse = matchingStrs[0].AvgUsed;
                         foreach (var row in matchingStrs)
                         {
 
@@ -688,14 +688,14 @@ namespace CALRORIX
                                 UsedLTfour++;
                             }
 
-                            if (totMaxApp < row.AvgUsed)
+                            if (longestUse < row.AvgUsed)
                             {
-                                totMaxApp = row.AvgUsed;
+                                longestUse = row.AvgUsed;
                             }
 
-                            if (matchingAvgUsed > row.AvgUsed)
+                            if (shortestUse > row.AvgUsed)
                             {
-                                matchingAvgUsed = row.AvgUsed;
+                                shortestUse = row.AvgUsed;
                             }
                             ArrPress[UsedDaysin++] = row.Pressure;
                             ArrLeak[LeakUsedDay++] = row.LeakRate;
@@ -715,8 +715,8 @@ namespace CALRORIX
                         AvgDailyLBL.Content = avghr.ToString("0.0") + "  Hrs";
                         UsedGEfourLBL.Content = daysUsedGEfour.ToString();
                         UsedLTfourLBL.Content = UsedLTfour.ToString();
-                        LongDailyLBL.Content = (totMaxApp / 60).ToString("0.0") + "  Hrs";
-                        ShortDailyLBL.Content = (matchingAvgUsed / 60).ToString("0.0") + "  Hrs";
+                        LongDailyLBL.Content = (longestUse / 60).ToString("0.0") + "  Hrs";
+                        ShortDailyLBL.Content = (shortestUse / 60).ToString("0.0") + "  Hrs";
 
 
                         float maxApp = 0;
@@ -756,33 +756,33 @@ namespace CALRORIX
                         }
 
 
-                        float minApp = ReviewStatisticsUC.MedianCalc(ArrPress);
+                        float medianPress = ReviewStatisticsUC.MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The period captions end in a colon, unlike the full-history captions
                             // in reportcompliance.
                             pressurelab.Content = "Pressure (cmH2O) :";
-                            PressMedianTxt.Content = minApp.ToString();
+                            PressMedianTxt.Content = medianPress.ToString();
                         }
                         else if (GlobalUnit.GetPunit() == 1) //for hpa
                         {
                             pressurelab.Content = "Pressure (hPa) :";
-                            PressMedianTxt.Content = (minApp * hpa).ToString();
+                            PressMedianTxt.Content = (medianPress * hpa).ToString();
                         }
 
 
 
 
-                        float minLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
+                        float medianLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) :";
-                            LeakMedianTxt.Content = minLeak.ToString();
+                            LeakMedianTxt.Content = medianLeak.ToString();
                         }
                         else if (GlobalUnit.GetLunit() == 1) //for l/sec
                         {
                             leaklbl.Content = "Leak (L/sec) :";
-                            LeakMedianTxt.Content = (minLeak / lsc).ToString();
+                            LeakMedianTxt.Content = (medianLeak / lsc).ToString();
                         }
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
@@ -1120,13 +1120,13 @@ namespace CALRORIX
 
                     avaPlot3.Plot.XTicks(xAxisValues, formattedDates.ToArray());
 
-                    double[] healthValues = formattedDates.Select(date =>
+                    double[] usageValues = formattedDates.Select(date =>
                     (double)matchingStrs
                         .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date) // Compare formatted dates
                         .Sum(s => s.TotalDuration)
                         ).ToArray();
 
-                    var plt3 = avaPlot3.Plot.AddBar(healthValues);
+                    var plt3 = avaPlot3.Plot.AddBar(usageValues);
                     plt3.BarWidth = .1;
                     plt3.FillColor = System.Drawing.ColorTranslator.FromHtml("#8AC16D");
 
@@ -1280,12 +1280,12 @@ namespace CALRORIX
                     avaPlot5.Height = 250;
                     double[] xAxisValues = Enumerable.Range(0, formattedDates.Count).Select(i => (double)i).ToArray();
                     avaPlot5.Plot.XTicks(xAxisValues, formattedDates.ToArray());
-                    double[] MaskEventValues = formattedDates.Select(date =>
+                    double[] sessionValues = formattedDates.Select(date =>
                         (double)matchingStrs
                             .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date)
                             .Sum(s => s.SleepDuration)
                     ).ToArray();
-                    var plt5 = avaPlot5.Plot.AddBar(MaskEventValues);
+                    var plt5 = avaPlot5.Plot.AddBar(sessionValues);
                     plt5.BarWidth = .1;
                     plt5.FillColor = System.Drawing.ColorTranslator.FromHtml("#FDAA6F");
 
@@ -1356,12 +1356,12 @@ namespace CALRORIX
                     double[] xAxisValues = Enumerable.Range(0, formattedDates.Count).Select(i => (double)i).ToArray();
                     avaPlot6.Plot.XTicks(xAxisValues, formattedDates.ToArray());
 
-                    double[] healthValues = formattedDates.Select(date =>
+                    double[] pulseRateValues = formattedDates.Select(date =>
                      (double)matchingStrs
                          .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date) // Compare formatted dates
                          .Sum(s => s.PulseRate)
                      ).ToArray();
-                    var plt6 = avaPlot6.Plot.AddBar(healthValues);
+                    var plt6 = avaPlot6.Plot.AddBar(pulseRateValues);
                     plt6.BarWidth = .1;
                     plt6.FillColor = System.Drawing.ColorTranslator.FromHtml("#882568");
 
