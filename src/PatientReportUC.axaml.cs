@@ -1456,16 +1456,16 @@ namespace CALRORIX
         private void RenderFooter(XGraphics gfx, double pageWidth, double pageHeight, int pageNumber, int totalPages, double footerX, double footerY, double fontSize, double textMargin)
         {
 
-            var p1 = $"Page {pageNumber} of {totalPages}";
+            var pageText = $"Page {pageNumber} of {totalPages}";
             var font1 = new PdfSharp.Drawing.XFont("Calibri", fontSize);
             var footerColor = PdfSharp.Drawing.XBrushes.Black;
 
-            double textWidth = gfx.MeasureString(p1, font1).Width;
+            double textWidth = gfx.MeasureString(pageText, font1).Width;
             double textX = (pageWidth - textWidth) / 2;
             double textY = pageHeight - footerY;
 
             // Draw the footer text at the specified position
-            gfx.DrawString(p1, font1, footerColor, footerX, textY);
+            gfx.DrawString(pageText, font1, footerColor, footerX, textY);
 
         }
 
@@ -1729,7 +1729,7 @@ namespace CALRORIX
 
                 if (dr != null)
                 {
-                    string text123 = $"{dr.Name}\n{dr.Specialisation}\n{dr.PhoneNo}\n{dr.Qualification}";
+                    string doctorText = $"{dr.Name}\n{dr.Specialisation}\n{dr.PhoneNo}\n{dr.Qualification}";
                     // Draw labels
                     PdfSharp.Drawing.XFont labelFont = new PdfSharp.Drawing.XFont("Calibri", 40, XFontStyleEx.Bold); 
                     // The doctor block goes on page 1 (gfx), in that page's scaled and translated
@@ -1740,7 +1740,7 @@ namespace CALRORIX
                     PdfSharp.Drawing.XBrush brush = PdfSharp.Drawing.XBrushes.SkyBlue; // You can set the desired brush color
 
                     // Split the text into lines
-                    string[] lines = text123.Split('\n');
+                    string[] lines = doctorText.Split('\n');
 
                     // Initialize the vertical position
                     double yPos = 50;
@@ -1765,11 +1765,11 @@ namespace CALRORIX
 
             string fullName = FullnameLBL.Content?.ToString() ?? "";
             string gender = GenderLBL.Content?.ToString() ?? "";
-            string string1 = (DobLBL.Content?.ToString() ?? string.Empty);
+            string dobText = (DobLBL.Content?.ToString() ?? string.Empty);
 
             // A DOB of "--" or any unparsable text falls back to DateTime.MinValue. CalculateAge
             // then returns the current year minus 1.
-            if (!DateTime.TryParse(string1, out DateTime dob))
+            if (!DateTime.TryParse(dobText, out DateTime dob))
             {
                 dob = DateTime.MinValue; // Set a default value if parsing fails
             }
@@ -1857,27 +1857,27 @@ namespace CALRORIX
             }
             if (!renderOnFirstPage)
             {
-                var vartt = new PatientProfileUC();
+                var profile = new PatientProfileUC();
                      // A separate PatientProfileUC is created only to read the therapy dates.
                      // Item1 is printed as the start date and Item2 as the end date.
-                     var aa =vartt.readmycompliance(ptid);
+                     var therapyDates =profile.readmycompliance(ptid);
                 double dateY = 350;
 
                 double rightMargin = 20; // Adjust as needed
-                double rectX = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + aa.Item1, dateTimerFont).Width;
+                double rectX = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + therapyDates.Item1, dateTimerFont).Width;
                 double dateX1 = rectX - 0;
 
 
-                gfx.DrawString("Therapy Start Date: " + aa.Item1, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX1, dateY);
+                gfx.DrawString("Therapy Start Date: " + therapyDates.Item1, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX1, dateY);
 
 
-                double rectX11 = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + aa.Item2, dateTimerFont).Width;
+                double rectX11 = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + therapyDates.Item2, dateTimerFont).Width;
                 double dateX111 = rectX11 + 380;
 
 
                 // Both date lines are drawn at y 350. The end date is set 380 to the right of its
                 // right-aligned position.
-                gfx.DrawString("Therapy End Date: " + aa.Item2, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX111, dateY);
+                gfx.DrawString("Therapy End Date: " + therapyDates.Item2, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX111, dateY);
 
             }
 
@@ -2292,20 +2292,19 @@ namespace CALRORIX
 
             gfx.DrawString(GlobalUnit.GetLunit() == 1 ? "Leak (L/sec)" : "Leak (L/min)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x, Q3rdFcoloum_y);
 
-            XSize xx1 = gfx.MeasureString("Median", boldFont1);
-            double temporary1 = xx1.Width;
+            double leakMedianWidth = gfx.MeasureString("Median", boldFont1).Width;
 
             double Q3rdFcoloum_y1 = Q3rdFcoloum_y + 0;
-            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 170, Q3rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 260, Q3rdFcoloum_y1);
-            gfx.DrawString(LeakMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 280, Q3rdFcoloum_y1);
+            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 170, Q3rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 260, Q3rdFcoloum_y1);
+            gfx.DrawString(LeakMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 280, Q3rdFcoloum_y1);
 
-            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 420, Q3rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 620, Q3rdFcoloum_y1);
-            gfx.DrawString(ComfortLeakTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 640, Q3rdFcoloum_y1);
-            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 820, Q3rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 1020, Q3rdFcoloum_y1);
-            gfx.DrawString(LeakMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 1040, Q3rdFcoloum_y1);
+            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 420, Q3rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 620, Q3rdFcoloum_y1);
+            gfx.DrawString(ComfortLeakTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 640, Q3rdFcoloum_y1);
+            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 820, Q3rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 1020, Q3rdFcoloum_y1);
+            gfx.DrawString(LeakMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 1040, Q3rdFcoloum_y1);
 
 
 
@@ -2315,21 +2314,20 @@ namespace CALRORIX
 
             gfx.DrawString(GlobalUnit.GetPunit() == 1 ? "Pressure(hPa)" : "Pressure(cmH2O)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x, Q4rdFcoloum_y + 30);
 
-            XSize xx = gfx.MeasureString("Median", boldFont1);
-            double temporary = xx.Width;
+            double pressMedianWidth = gfx.MeasureString("Median", boldFont1).Width;
 
             double Q4rdFcoloum_y1 = Q4rdFcoloum_y + 30;
-            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 170, Q4rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 260, Q4rdFcoloum_y1);
-            gfx.DrawString(PressMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 280, Q4rdFcoloum_y1);
+            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 170, Q4rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 260, Q4rdFcoloum_y1);
+            gfx.DrawString(PressMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 280, Q4rdFcoloum_y1);
 
 
-            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 420, Q4rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 620, Q4rdFcoloum_y1);
-            gfx.DrawString(ComfortPressTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 640, Q4rdFcoloum_y1);
-            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 820, Q4rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 1020, Q4rdFcoloum_y1);
-            gfx.DrawString(PressureMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 1040, Q4rdFcoloum_y1);
+            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 420, Q4rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 620, Q4rdFcoloum_y1);
+            gfx.DrawString(ComfortPressTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 640, Q4rdFcoloum_y1);
+            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 820, Q4rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 1020, Q4rdFcoloum_y1);
+            gfx.DrawString(PressureMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 1040, Q4rdFcoloum_y1);
 
 
 
