@@ -51,9 +51,9 @@ public partial class PatientTagHeaderUC : UserControl
         var control = (Control)sender;
         // Requires this control to sit inside a D_MasterWindow containing a Panel named "panel1".
         var window = control.GetVisualRoot() as D_MasterWindow;
-        var profile = window.FindControl<Panel>("panel1");
-        D_PatientProfileUC Pofilepage = new D_PatientProfileUC();
-        Pofilepage.ReadPatientDetails(patid);
-        profile.Children.Add(Pofilepage);
+        var panel = window.FindControl<Panel>("panel1");
+        D_PatientProfileUC profilePage = new D_PatientProfileUC();
+        profilePage.ReadPatientDetails(patid);
+        panel.Children.Add(profilePage);
     }
 }
