@@ -469,8 +469,6 @@ namespace CALRORIX
 
             mostCommonValue = frequencyMap.OrderByDescending(kv => kv.Value).First().Key;
 
-            int frequencyOfMostCommonValue = frequencyMap[mostCommonValue];
-
             return mostCommonValue;
         }
 
@@ -1460,8 +1458,6 @@ namespace CALRORIX
             var font1 = new PdfSharp.Drawing.XFont("Calibri", fontSize);
             var footerColor = PdfSharp.Drawing.XBrushes.Black;
 
-            double textWidth = gfx.MeasureString(pageText, font1).Width;
-            double textX = (pageWidth - textWidth) / 2;
             double textY = pageHeight - footerY;
 
             // Draw the footer text at the specified position
