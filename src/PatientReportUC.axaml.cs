@@ -92,26 +92,26 @@ namespace CALRORIX
         /// </summary>
         public void tagHeader(int pId)
         {
-            var u1 =new PatientTagHeaderUC();
-            u1.Read(pId);
-            TagGrid.Children.Add(u1);
+            var header =new PatientTagHeaderUC();
+            header.Read(pId);
+            TagGrid.Children.Add(header);
         }
         /// <summary>
         /// Fills the patient details labels. When myimportdate is empty, it also loads the
         /// settings, the compliance figures and all six charts over the latest import's date range.
-        /// It always returns 1. A patient with Id == Pdi must exist: FirstOrDefault otherwise
+        /// It always returns 1. A patient with Id == patientId must exist: FirstOrDefault otherwise
         /// yields null and the first property read below throws.
         /// </summary>
-        public int patientreport(int Pdi)
+        public int patientreport(int patientId)
         {
 
-            ptid = Pdi;
+            ptid = patientId;
             using (DataContext dbContext = new DataContext())
             {
-                patientData = dbContext.Patients.Where(p => p.Id == Pdi).FirstOrDefault();
+                patientData = dbContext.Patients.Where(p => p.Id == patientId).FirstOrDefault();
 
                 // The latest import, the one with the highest id, gives the last visit.
-                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == Pdi).OrderByDescending(i => i.ImportId).FirstOrDefault();
+                var myimportdetails = dbContext.ImportTable?.Where(i => i.PatientId == patientId).OrderByDescending(i => i.ImportId).FirstOrDefault();
 
                 if (myimportdetails != null)
                 {
@@ -192,8 +192,7 @@ namespace CALRORIX
 
 
             }
-            int a = 1;
-            return a;
+            return 1;
         }
         
         /// <summary>
@@ -227,7 +226,7 @@ namespace CALRORIX
                     }
                 }
                 float totalAI = 0, totalHI = 0, totalAHI = 0, totalOAI = 0, totalCAI = 0, totalRERA = 0, totalSNI = 0, totalODI = 0, totalAvgUsed = 0;
-                float totMaxApp = 0, matchingAvgUsed = 0;
+                float longestUse = 0, shortestUse = 0;
                 int daysUsed = 0, daysUsedGEfour = 0, UsedLTfour = 0, UsedDaysin = 0, LeakUsedDay = 0;
 
                 using (DataContext db = new DataContext())
@@ -274,7 +273,7 @@ namespace CALRORIX
                     {
                         // Seeds the running minimum with a real row value. A seed of 0 would keep
                         // the shortest use at 0 whenever every day is above 0.
-                        matchingAvgUsed = matchingStrs[0].AvgUsed;
+                        shortestUse = matchingStrs[0].AvgUsed;
                         foreach (var row in matchingStrs)
                         {
                             totalAI += row.AI;
@@ -299,14 +298,14 @@ namespace CALRORIX
 
                             // The maximum starts at 0, so if every day is 0 minutes the longest
                             // use shows as 0.0.
-                            if (totMaxApp < row.AvgUsed)
+                            if (longestUse < row.AvgUsed)
                             {
-                                totMaxApp = row.AvgUsed;
+                                longestUse = row.AvgUsed;
                             }
 
-                            if (matchingAvgUsed > row.AvgUsed)
+                            if (shortestUse > row.AvgUsed)
                             {
-                                matchingAvgUsed = row.AvgUsed;
+                                shortestUse = row.AvgUsed;
                             }
                             ArrPress[UsedDaysin++] = row.Pressure;
                             ArrLeak[LeakUsedDay++] = row.LeakRate;
@@ -333,8 +332,8 @@ namespace CALRORIX
                         UsedLTfourLBL.Content = UsedLTfour.ToString();
                         // Minutes to hours, one decimal place. For example, 510 minutes shows as
                         // "8.5  Hrs".
-                        LongDailyLBL.Content = (totMaxApp / 60).ToString("0.0") + "  Hrs";
-                        ShortDailyLBL.Content = (matchingAvgUsed / 60).ToString("0.0") + "  Hrs";
+                        LongDailyLBL.Content = (longestUse / 60).ToString("0.0") + "  Hrs";
+                        ShortDailyLBL.Content = (shortestUse / 60).ToString("0.0") + "  Hrs";
 
 
                         float maxApp = 0;
@@ -381,30 +380,30 @@ namespace CALRORIX
 
 
                         // The median of the day pressures; daysUsed > 0 here.
-                        float minApp = ReviewStatisticsUC.MedianCalc(ArrPress);
+                        float medianPress = ReviewStatisticsUC.MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The caption is rewritten to match the unit setting, so the on-screen
                             // caption follows the same unit as the value.
                             pressurelab.Content = "Pressure (cmH2O) ";
-                            PressMedianTxt.Content = minApp.ToString();
+                            PressMedianTxt.Content = medianPress.ToString();
                         }
                         else if (GlobalUnit.GetPunit() == 1) //for hpa
                         {
                              pressurelab.Content = "Pressure (hPa) ";
-                            PressMedianTxt.Content = (minApp * hpa).ToString();
+                            PressMedianTxt.Content = (medianPress * hpa).ToString();
                         }
 
-                        float minLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
+                        float medianLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) ";
-                            LeakMedianTxt.Content = minLeak.ToString();
+                            LeakMedianTxt.Content = medianLeak.ToString();
                         }
                         else if (GlobalUnit.GetLunit() == 1) //for l/sec
                         {
                             leaklbl.Content = "Leak (L/sec) ";
-                            LeakMedianTxt.Content = (minLeak/lsc).ToString();
+                            LeakMedianTxt.Content = (medianLeak/lsc).ToString();
                         }
 
                         // ComfortCalc throws on an empty array. It is only reached here because
@@ -469,8 +468,6 @@ namespace CALRORIX
             }
 
             mostCommonValue = frequencyMap.OrderByDescending(kv => kv.Value).First().Key;
-
-            int frequencyOfMostCommonValue = frequencyMap[mostCommonValue];
 
             return mostCommonValue;
         }
@@ -625,7 +622,7 @@ namespace CALRORIX
 
                 }
                 float totalAI = 0, totalHI = 0, totalAHI = 0, totalOAI = 0, totalCAI = 0, totalRERA = 0, totalSNI = 0, totalODI = 0, totalAvgUsed = 0;
-                float totMaxApp = 0, matchingAvgUsed = 0;
+                float longestUse = 0, shortestUse = 0;
                 int daysUsed = 0, daysUsedGEfour = 0, UsedLTfour = 0, UsedDaysin = 0, LeakUsedDay = 0;
 
                 using (DataContext db = new DataContext())
@@ -667,7 +664,7 @@ namespace CALRORIX
 
                     if (daysUsed > 0)
                     {
-                        matchingAvgUsed = matchingStrs[0].AvgUsed;
+                        shortestUse = matchingStrs[0].AvgUsed;
                         foreach (var row in matchingStrs)
                         {
 
@@ -689,14 +686,14 @@ namespace CALRORIX
                                 UsedLTfour++;
                             }
 
-                            if (totMaxApp < row.AvgUsed)
+                            if (longestUse < row.AvgUsed)
                             {
-                                totMaxApp = row.AvgUsed;
+                                longestUse = row.AvgUsed;
                             }
 
-                            if (matchingAvgUsed > row.AvgUsed)
+                            if (shortestUse > row.AvgUsed)
                             {
-                                matchingAvgUsed = row.AvgUsed;
+                                shortestUse = row.AvgUsed;
                             }
                             ArrPress[UsedDaysin++] = row.Pressure;
                             ArrLeak[LeakUsedDay++] = row.LeakRate;
@@ -716,8 +713,8 @@ namespace CALRORIX
                         AvgDailyLBL.Content = avghr.ToString("0.0") + "  Hrs";
                         UsedGEfourLBL.Content = daysUsedGEfour.ToString();
                         UsedLTfourLBL.Content = UsedLTfour.ToString();
-                        LongDailyLBL.Content = (totMaxApp / 60).ToString("0.0") + "  Hrs";
-                        ShortDailyLBL.Content = (matchingAvgUsed / 60).ToString("0.0") + "  Hrs";
+                        LongDailyLBL.Content = (longestUse / 60).ToString("0.0") + "  Hrs";
+                        ShortDailyLBL.Content = (shortestUse / 60).ToString("0.0") + "  Hrs";
 
 
                         float maxApp = 0;
@@ -757,33 +754,33 @@ namespace CALRORIX
                         }
 
 
-                        float minApp = ReviewStatisticsUC.MedianCalc(ArrPress);
+                        float medianPress = ReviewStatisticsUC.MedianCalc(ArrPress);
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
                             // The period captions end in a colon, unlike the full-history captions
                             // in reportcompliance.
                             pressurelab.Content = "Pressure (cmH2O) :";
-                            PressMedianTxt.Content = minApp.ToString();
+                            PressMedianTxt.Content = medianPress.ToString();
                         }
                         else if (GlobalUnit.GetPunit() == 1) //for hpa
                         {
                             pressurelab.Content = "Pressure (hPa) :";
-                            PressMedianTxt.Content = (minApp * hpa).ToString();
+                            PressMedianTxt.Content = (medianPress * hpa).ToString();
                         }
 
 
 
 
-                        float minLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
+                        float medianLeak = ReviewStatisticsUC.MedianCalc(ArrLeak);
                         if (GlobalUnit.GetLunit() == 0)  //for l/min
                         {
                             leaklbl.Content = "Leak (L/min) :";
-                            LeakMedianTxt.Content = minLeak.ToString();
+                            LeakMedianTxt.Content = medianLeak.ToString();
                         }
                         else if (GlobalUnit.GetLunit() == 1) //for l/sec
                         {
                             leaklbl.Content = "Leak (L/sec) :";
-                            LeakMedianTxt.Content = (minLeak / lsc).ToString();
+                            LeakMedianTxt.Content = (medianLeak / lsc).ToString();
                         }
                         if (GlobalUnit.GetPunit() == 0)  //for cmh20
                         {
@@ -800,9 +797,8 @@ namespace CALRORIX
                         }
                         else if (GlobalUnit.GetLunit() == 1) //for l/sec
                         {
-                            // Dividing by 60 matches the lsc divisor used for the other leak
-                            // figures.
-                            ComfortLeakTxt.Content = (ComfortCalc(ArrLeak)/60).ToString();
+                            // Divided by lsc, like the other leak figures.
+                            ComfortLeakTxt.Content = (ComfortCalc(ArrLeak)/lsc).ToString();
                         }
 
                     }
@@ -1122,13 +1118,13 @@ namespace CALRORIX
 
                     avaPlot3.Plot.XTicks(xAxisValues, formattedDates.ToArray());
 
-                    double[] healthValues = formattedDates.Select(date =>
+                    double[] usageValues = formattedDates.Select(date =>
                     (double)matchingStrs
                         .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date) // Compare formatted dates
                         .Sum(s => s.TotalDuration)
                         ).ToArray();
 
-                    var plt3 = avaPlot3.Plot.AddBar(healthValues);
+                    var plt3 = avaPlot3.Plot.AddBar(usageValues);
                     plt3.BarWidth = .1;
                     plt3.FillColor = System.Drawing.ColorTranslator.FromHtml("#8AC16D");
 
@@ -1213,7 +1209,7 @@ namespace CALRORIX
                         leaktxt.Text = "(L/sec)";
                         for (int i = 0; i < leakRateValues.Length; i++)
                         {
-                            leakRateValues[i] /= 60;
+                            leakRateValues[i] /= lsc;
                         }
                     }
                     avaPlot4.Refresh();
@@ -1282,12 +1278,12 @@ namespace CALRORIX
                     avaPlot5.Height = 250;
                     double[] xAxisValues = Enumerable.Range(0, formattedDates.Count).Select(i => (double)i).ToArray();
                     avaPlot5.Plot.XTicks(xAxisValues, formattedDates.ToArray());
-                    double[] MaskEventValues = formattedDates.Select(date =>
+                    double[] sessionValues = formattedDates.Select(date =>
                         (double)matchingStrs
                             .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date)
                             .Sum(s => s.SleepDuration)
                     ).ToArray();
-                    var plt5 = avaPlot5.Plot.AddBar(MaskEventValues);
+                    var plt5 = avaPlot5.Plot.AddBar(sessionValues);
                     plt5.BarWidth = .1;
                     plt5.FillColor = System.Drawing.ColorTranslator.FromHtml("#FDAA6F");
 
@@ -1358,12 +1354,12 @@ namespace CALRORIX
                     double[] xAxisValues = Enumerable.Range(0, formattedDates.Count).Select(i => (double)i).ToArray();
                     avaPlot6.Plot.XTicks(xAxisValues, formattedDates.ToArray());
 
-                    double[] healthValues = formattedDates.Select(date =>
+                    double[] pulseRateValues = formattedDates.Select(date =>
                      (double)matchingStrs
                          .Where(s => DateTime.Parse(s.DateTimeMarked).ToString("MM/dd") == date) // Compare formatted dates
                          .Sum(s => s.PulseRate)
                      ).ToArray();
-                    var plt6 = avaPlot6.Plot.AddBar(healthValues);
+                    var plt6 = avaPlot6.Plot.AddBar(pulseRateValues);
                     plt6.BarWidth = .1;
                     plt6.FillColor = System.Drawing.ColorTranslator.FromHtml("#882568");
 
@@ -1458,18 +1454,14 @@ namespace CALRORIX
         private void RenderFooter(XGraphics gfx, double pageWidth, double pageHeight, int pageNumber, int totalPages, double footerX, double footerY, double fontSize, double textMargin)
         {
 
-            var p1 = $"Page {pageNumber} of {totalPages}";
+            var pageText = $"Page {pageNumber} of {totalPages}";
             var font1 = new PdfSharp.Drawing.XFont("Calibri", fontSize);
             var footerColor = PdfSharp.Drawing.XBrushes.Black;
 
-            double textWidth = gfx.MeasureString(p1, font1).Width;
-            double textX = (pageWidth - textWidth) / 2;
             double textY = pageHeight - footerY;
-            double posX = footerX;
-            double posY = textY;
 
             // Draw the footer text at the specified position
-            gfx.DrawString(p1, font1, footerColor, posX, posY);
+            gfx.DrawString(pageText, font1, footerColor, footerX, textY);
 
         }
 
@@ -1483,12 +1475,11 @@ namespace CALRORIX
             var footerFont = new PdfSharp.Drawing.XFont("Calibri", fontSize);
             var footerColor = PdfSharp.Drawing.XBrushes.Black;
 
-            // Calculate the desired X and Y position
-            double textX = footerX;
+            // Calculate the desired Y position
             double textY = pageHeight - footerY;
 
             // Draw the footer text at the specified position
-            gfx.DrawString(footerText, footerFont, footerColor, textX, textY);
+            gfx.DrawString(footerText, footerFont, footerColor, footerX, textY);
         }
         /// <summary>
         /// Whole years since dob, taking one off when this year's birthday is still ahead. For
@@ -1560,8 +1551,8 @@ namespace CALRORIX
 
 
             // At 72 points per inch, 8.3 in is 597.6 and 11.1 in is 799.2.
-            double pdfPageWidth = (double)PdfSharp.Drawing.XUnit.FromInch(8.3);
-            double pdfPageHeight = (double)PdfSharp.Drawing.XUnit.FromInch(11.1);
+            double pdfPageWidth = PdfSharp.Drawing.XUnit.FromInch(8.3);
+            double pdfPageHeight = PdfSharp.Drawing.XUnit.FromInch(11.1);
             // Calculate scaling factors
 
 
@@ -1578,8 +1569,8 @@ namespace CALRORIX
             gfx.ScaleTransform(scale, scale);
 
             // Calculate offset to center content on the page
-            PdfSharp.Drawing.XUnit offsetX = (XUnit)((pdfPageWidth - (contentGrid.Bounds.Width * scale)) / 2 + 200);
-            PdfSharp.Drawing.XUnit offsetY = (XUnit)((pdfPageHeight - (contentGrid.Bounds.Height * scale)) / 2);
+            PdfSharp.Drawing.XUnit offsetX = (pdfPageWidth - (contentGrid.Bounds.Width * scale)) / 2 + 200;
+            PdfSharp.Drawing.XUnit offsetY = (pdfPageHeight - (contentGrid.Bounds.Height * scale)) / 2;
 
             // Translate content to center it on the page
             gfx.TranslateTransform(offsetX, offsetY);
@@ -1690,7 +1681,7 @@ namespace CALRORIX
             PdfSharp.Drawing.XUnit dateBottomMargin = 50;
             // Puts the date 50 above y = 300, less the height of the measured text. The height
             // comes from the 20-pt font, not dateFont.
-            PdfSharp.Drawing.XUnit dateY = (XUnit)(300 - dateBottomMargin - (gfx3.MeasureString("Date: " + formattedDate, font).Height));
+            PdfSharp.Drawing.XUnit dateY = 300 - dateBottomMargin - (gfx3.MeasureString("Date: " + formattedDate, font).Height);
 
             gfx3.DrawString("Date: " + formattedDate, dateFont, PdfSharp.Drawing.XBrushes.Black, dateX, dateY);
 
@@ -1702,9 +1693,8 @@ namespace CALRORIX
 
             PdfSharp.Drawing.XUnit endX = lineLength;
             PdfSharp.Drawing.XUnit lineThickness = 1;
-            PdfSharp.Drawing.XColor lightBlue1 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
             // Set line color for the top line
-            PdfSharp.Drawing.XPen topLinePen = new PdfSharp.Drawing.XPen(lightBlue1, lineThickness); // Change the color and thickness as needed
+            PdfSharp.Drawing.XPen topLinePen = new PdfSharp.Drawing.XPen(lightBlue, lineThickness); // Change the color and thickness as needed
 
             // Draw the line
             gfx3.DrawLine(topLinePen, startX1, centerY, endX, centerY);
@@ -1735,7 +1725,7 @@ namespace CALRORIX
 
                 if (dr != null)
                 {
-                    string text123 = $"{dr.Name}\n{dr.Specialisation}\n{dr.PhoneNo}\n{dr.Qualification}";
+                    string doctorText = $"{dr.Name}\n{dr.Specialisation}\n{dr.PhoneNo}\n{dr.Qualification}";
                     // Draw labels
                     PdfSharp.Drawing.XFont labelFont = new PdfSharp.Drawing.XFont("Calibri", 40, XFontStyleEx.Bold); 
                     // The doctor block goes on page 1 (gfx), in that page's scaled and translated
@@ -1746,7 +1736,7 @@ namespace CALRORIX
                     PdfSharp.Drawing.XBrush brush = PdfSharp.Drawing.XBrushes.SkyBlue; // You can set the desired brush color
 
                     // Split the text into lines
-                    string[] lines = text123.Split('\n');
+                    string[] lines = doctorText.Split('\n');
 
                     // Initialize the vertical position
                     double yPos = 50;
@@ -1771,11 +1761,11 @@ namespace CALRORIX
 
             string fullName = FullnameLBL.Content?.ToString() ?? "";
             string gender = GenderLBL.Content?.ToString() ?? "";
-            string string1 = (DobLBL.Content?.ToString() ?? string.Empty);
+            string dobText = (DobLBL.Content?.ToString() ?? string.Empty);
 
             // A DOB of "--" or any unparsable text falls back to DateTime.MinValue. CalculateAge
             // then returns the current year minus 1.
-            if (!DateTime.TryParse(string1, out DateTime dob))
+            if (!DateTime.TryParse(dobText, out DateTime dob))
             {
                 dob = DateTime.MinValue; // Set a default value if parsing fails
             }
@@ -1863,29 +1853,27 @@ namespace CALRORIX
             }
             if (!renderOnFirstPage)
             {
-                var vartt = new PatientProfileUC();
+                var profile = new PatientProfileUC();
                      // A separate PatientProfileUC is created only to read the therapy dates.
                      // Item1 is printed as the start date and Item2 as the end date.
-                     var aa =vartt.readmycompliance(ptid);
+                     var therapyDates =profile.readmycompliance(ptid);
                 double dateY = 350;
-                double dateX11 = 350;
 
                 double rightMargin = 20; // Adjust as needed
-                double rectX = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + aa.Item1, dateTimerFont).Width;
+                double rectX = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + therapyDates.Item1, dateTimerFont).Width;
                 double dateX1 = rectX - 0;
 
 
-                gfx.DrawString("Therapy Start Date: " + aa.Item1, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX1, dateY);
+                gfx.DrawString("Therapy Start Date: " + therapyDates.Item1, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX1, dateY);
 
 
-                double rightMargin11 = 20; // Adjust as needed
-                double rectX11 = pageWidth - rightMargin11 - gfx.MeasureString("Therapy End Date: " + aa.Item2, dateTimerFont).Width;
+                double rectX11 = pageWidth - rightMargin - gfx.MeasureString("Therapy End Date: " + therapyDates.Item2, dateTimerFont).Width;
                 double dateX111 = rectX11 + 380;
 
 
                 // Both date lines are drawn at y 350. The end date is set 380 to the right of its
                 // right-aligned position.
-                gfx.DrawString("Therapy End Date: " + aa.Item2, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX111, dateX11);
+                gfx.DrawString("Therapy End Date: " + therapyDates.Item2, dateTimerFont, PdfSharp.Drawing.XBrushes.Black, dateX111, dateY);
 
             }
 
@@ -2214,8 +2202,7 @@ namespace CALRORIX
             double rectHeight3 = 65; // Height of the rectangle
 
             // Draw the rectangle
-            PdfSharp.Drawing.XColor lightBlue3 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
-            gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(lightBlue3), rectX3, rectY3, rectWidth3, rectHeight3);
+            gfx.DrawRectangle(new PdfSharp.Drawing.XSolidBrush(lightBlue), rectX3, rectY3, rectWidth3, rectHeight3);
             gfx.DrawString("COMPLIANCE REPORT", boldFont, PdfSharp.Drawing.XBrushes.White, compliance_x + 10, compliance_y + 10);
 
 
@@ -2224,8 +2211,7 @@ namespace CALRORIX
             double Q1stcoloum_x1 = secondFirstcoloum_x - 850;
             double rectY1 = compliance_y + 100;
 
-            PdfSharp.Drawing.XColor lightBlue1 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
-            gfx.DrawString("Usage Condition", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue1), Q1stcoloum_x1, rectY1);
+            gfx.DrawString("Usage Condition", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue), Q1stcoloum_x1, rectY1);
             double Q1stcoloum_y11 = rectY1 + 50;
 
             double Q2ndcoloum_x1 = 200;
@@ -2261,9 +2247,8 @@ namespace CALRORIX
 
             double Q2ndFcoloum_x = secondFirstcoloum_x - 850;
             double Q2ndFcoloum_y = rectY1 + 300;
-            PdfSharp.Drawing.XColor lightBlue11 = PdfSharp.Drawing.XColor.FromArgb(100, 181, 246); // RGB values for a light blue color
 
-            gfx.DrawString("Therapy Quality", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue11), Q2ndFcoloum_x, Q2ndFcoloum_y + 0);
+            gfx.DrawString("Therapy Quality", boldFont, new PdfSharp.Drawing.XSolidBrush(lightBlue), Q2ndFcoloum_x, Q2ndFcoloum_y + 0);
            
 
             double Q2ndFcoloum_y1 = Q2ndFcoloum_y + 50;
@@ -2303,20 +2288,19 @@ namespace CALRORIX
 
             gfx.DrawString(GlobalUnit.GetLunit() == 1 ? "Leak (L/sec)" : "Leak (L/min)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x, Q3rdFcoloum_y);
 
-            XSize xx1 = gfx.MeasureString("Median", boldFont1);
-            double temporary1 = xx1.Width;
+            double leakMedianWidth = gfx.MeasureString("Median", boldFont1).Width;
 
             double Q3rdFcoloum_y1 = Q3rdFcoloum_y + 0;
-            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 170, Q3rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 260, Q3rdFcoloum_y1);
-            gfx.DrawString(LeakMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 280, Q3rdFcoloum_y1);
+            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 170, Q3rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 260, Q3rdFcoloum_y1);
+            gfx.DrawString(LeakMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 280, Q3rdFcoloum_y1);
 
-            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 420, Q3rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 620, Q3rdFcoloum_y1);
-            gfx.DrawString(ComfortLeakTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 640, Q3rdFcoloum_y1);
-            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 820, Q3rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 1020, Q3rdFcoloum_y1);
-            gfx.DrawString(LeakMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + temporary1 + 1040, Q3rdFcoloum_y1);
+            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 420, Q3rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 620, Q3rdFcoloum_y1);
+            gfx.DrawString(ComfortLeakTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 640, Q3rdFcoloum_y1);
+            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 820, Q3rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 1020, Q3rdFcoloum_y1);
+            gfx.DrawString(LeakMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q3rdFcoloum_x + leakMedianWidth + 1040, Q3rdFcoloum_y1);
 
 
 
@@ -2326,21 +2310,20 @@ namespace CALRORIX
 
             gfx.DrawString(GlobalUnit.GetPunit() == 1 ? "Pressure(hPa)" : "Pressure(cmH2O)", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x, Q4rdFcoloum_y + 30);
 
-            XSize xx = gfx.MeasureString("Median", boldFont1);
-            double temporary = xx.Width;
+            double pressMedianWidth = gfx.MeasureString("Median", boldFont1).Width;
 
             double Q4rdFcoloum_y1 = Q4rdFcoloum_y + 30;
-            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 170, Q4rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 260, Q4rdFcoloum_y1);
-            gfx.DrawString(PressMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 280, Q4rdFcoloum_y1);
+            gfx.DrawString("Median", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 170, Q4rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 260, Q4rdFcoloum_y1);
+            gfx.DrawString(PressMedianTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 280, Q4rdFcoloum_y1);
 
 
-            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 420, Q4rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 620, Q4rdFcoloum_y1);
-            gfx.DrawString(ComfortPressTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 640, Q4rdFcoloum_y1);
-            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 820, Q4rdFcoloum_y1);
-            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 1020, Q4rdFcoloum_y1);
-            gfx.DrawString(PressureMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + temporary + 1040, Q4rdFcoloum_y1);
+            gfx.DrawString("95%", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 420, Q4rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 620, Q4rdFcoloum_y1);
+            gfx.DrawString(ComfortPressTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 640, Q4rdFcoloum_y1);
+            gfx.DrawString("Maximum", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 820, Q4rdFcoloum_y1);
+            gfx.DrawString(":", boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 1020, Q4rdFcoloum_y1);
+            gfx.DrawString(PressureMaxTxt.Content.ToString(), boldFont1, PdfSharp.Drawing.XBrushes.Black, Q4rdFcoloum_x + pressMedianWidth + 1040, Q4rdFcoloum_y1);
 
 
 
