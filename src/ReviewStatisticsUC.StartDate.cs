@@ -96,12 +96,12 @@ namespace CALRORIX
                             var PULpress = new int[totalCount];
                             var RESPpress = new int[totalCount];
 
-                            // Step 2: Perform calculations based on the filtered data
+                            // Perform calculations based on the filtered data
 
                             if (totalCount > 0) {
                                 // The minimum is seeded from the first row so it is not stuck at
                                 // its initial 0.
-                                minimumusedPerday = (float)combinedResult[0].AvgUsed;
+                                minimumusedPerday = combinedResult[0].AvgUsed;
 
                                 foreach (var item in combinedResult)
                                 {
@@ -113,7 +113,7 @@ namespace CALRORIX
                                     totalRERA += item.RERA;
                                     totalSNI += item.SNI;
                                     totalODI += item.ODI;
-                                    totalAvgUsed += (float)item.AvgUsed;
+                                    totalAvgUsed += item.AvgUsed;
                                     // AvgUsed is in minutes, and 240 minutes is four hours. Every
                                     // row is counted in exactly one of the two day counts.
                                     if(item.AvgUsed >= 240){
@@ -123,15 +123,15 @@ namespace CALRORIX
                                         dayCountLTfour++;
                                     }
                                     if(maximumusedPerday < item.AvgUsed){
-                                        maximumusedPerday = (float)item.AvgUsed;
+                                        maximumusedPerday = item.AvgUsed;
                                     }
                                     if(minimumusedPerday > item.AvgUsed){
-                                        minimumusedPerday = (float)item.AvgUsed;
+                                        minimumusedPerday = item.AvgUsed;
                                     }
-                                    Mpress[xpress++] = (float)item.Pressure;
-                                    Lpress[xleak++] = (float)item.LeakRate;
-                                    PULpress[xpulse++] = (int)item.PulseRate;
-                                    RESPpress[xresp++] = (int)item.RespRate;
+                                    Mpress[xpress++] = item.Pressure;
+                                    Lpress[xleak++] = item.LeakRate;
+                                    PULpress[xpulse++] = item.PulseRate;
+                                    RESPpress[xresp++] = item.RespRate;
                                 }
                                 AITxtBox.Text = totalAI.ToString();
                                 HITxtbox.Text = totalHI.ToString();
@@ -311,8 +311,7 @@ namespace CALRORIX
                 catch (Exception ex) {
                 // Any failure, including a date parse error or a database error, stops the update
                 // part way. Fields already written keep their new values.
-                var ErrorMsg = ex;
-                 Console.WriteLine("Error ==>" + ErrorMsg);
+                 Console.WriteLine("Error ==>" + ex);
                
               }
             }
