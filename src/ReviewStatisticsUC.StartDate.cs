@@ -42,10 +42,10 @@ namespace CALRORIX
                         int totalcountday = 0;
                         int dayCountGTfour = 0;
                         int dayCountLTfour = 0;
-                        int xpress = 0;
-                        int xleak = 0;
-                        int xpulse = 0;
-                        int xresp = 0;
+                        int pressindex = 0;
+                        int leakindex = 0;
+                        int pulseindex = 0;
+                        int respindex = 0;
 
                         using (DataContext cont = new DataContext())
                         {
@@ -87,7 +87,7 @@ namespace CALRORIX
                             )
                             .ToList();
 
-                            // The arrays are sized to the row count. After the loop each x counter
+                            // The arrays are sized to the row count. After the loop each index counter
                             // equals totalCount, so the later loops cover exactly the filled
                             // slots.
                             var totalCount = combinedResult.Count;
@@ -128,10 +128,10 @@ namespace CALRORIX
                                     if(minimumusedPerday > item.AvgUsed){
                                         minimumusedPerday = item.AvgUsed;
                                     }
-                                    Mpress[xpress++] = item.Pressure;
-                                    Lpress[xleak++] = item.LeakRate;
-                                    PULpress[xpulse++] = item.PulseRate;
-                                    RESPpress[xresp++] = item.RespRate;
+                                    Mpress[pressindex++] = item.Pressure;
+                                    Lpress[leakindex++] = item.LeakRate;
+                                    PULpress[pulseindex++] = item.PulseRate;
+                                    RESPpress[respindex++] = item.RespRate;
                                 }
                                 AITxtBox.Text = totalAI.ToString();
                                 HITxtbox.Text = totalHI.ToString();
@@ -153,7 +153,7 @@ namespace CALRORIX
                             // The maximum starts at 0, so if every value is at or below 0 the
                             // result shows 0.
                             float maxpress = 0;
-                            for(int ix = 0; ix < xpress; ix++){
+                            for(int ix = 0; ix < pressindex; ix++){
                                     if(Mpress[ix] > maxpress){
                                         maxpress = Mpress[ix];
                                     }
@@ -167,7 +167,7 @@ namespace CALRORIX
                             }
 
                             float maxleak = 0;
-                            for(int ix1 = 0; ix1 < xleak; ix1++){
+                            for(int ix1 = 0; ix1 < leakindex; ix1++){
                                 if(Lpress[ix1] > maxleak){
                                     maxleak = Lpress[ix1];
                                 }
@@ -181,24 +181,24 @@ namespace CALRORIX
                             }
                             // The median pressure is written to PressMedianTxt; totalCount > 0
                             // here, so the array is not empty.
-                            float presstotal = MedianCalc(Mpress);
+                            float pressmedian = MedianCalc(Mpress);
                             if(GlobalUnit.GetPunit() == 0){
                                 PressureLBL.Content = "Pressure (cmH2O) :";
-                                PressMedianTxt.Text = presstotal.ToString();
+                                PressMedianTxt.Text = pressmedian.ToString();
                             }else if(GlobalUnit.GetPunit() == 1){
                                 PressureLBL.Content = "Pressure (hPa) :";
-                                PressMedianTxt.Text = (presstotal * hpa).ToString();
+                                PressMedianTxt.Text = (pressmedian * hpa).ToString();
                             }
 
 
                             // This is the median leak value, shown in LeakMedianTxt.
-                            float leaktotal = MedianCalc(Lpress);
+                            float leakmedian = MedianCalc(Lpress);
                             if(GlobalUnit.GetLunit() == 0){
                                 LeakLBL.Content = "Leak (L/min) :";
-                                LeakMedianTxt.Text = leaktotal.ToString();
+                                LeakMedianTxt.Text = leakmedian.ToString();
                             }else if(GlobalUnit.GetLunit() == 1){
                                 LeakLBL.Content = "Leak (L/sec) :";
-                                LeakMedianTxt.Text = (leaktotal / lsc).ToString();
+                                LeakMedianTxt.Text = (leakmedian / lsc).ToString();
                             }
                             if (GlobalUnit.GetPunit() == 0){
                                 ComfortPressTxt.Text = ComfortCalc(Mpress).ToString();
@@ -212,25 +212,25 @@ namespace CALRORIX
                             }
                             // This is the smallest pulse. A minimum of 0 is shown as "--", as are
                             // the average and maximum below when they are 0.
-                            int pulsetotal = PULpress[xpulse - 1];
-                            for(int ix4 = 0; ix4 < xpulse; ix4++){
-                                if(PULpress[ix4] < pulsetotal){
-                                    pulsetotal = PULpress[ix4];
+                            int pulsemin = PULpress[pulseindex - 1];
+                            for(int ix4 = 0; ix4 < pulseindex; ix4++){
+                                if(PULpress[ix4] < pulsemin){
+                                    pulsemin = PULpress[ix4];
                                 }
                             }
-                            if(pulsetotal != 0){
-                                PulseMinimumTxt.Text = pulsetotal.ToString();
+                            if(pulsemin != 0){
+                                PulseMinimumTxt.Text = pulsemin.ToString();
                             }else{
                                 PulseMinimumTxt.Text = "--";
                             }
 
                             int averagevalpul = 0;
-                            for(int ix4 = 0; ix4 < xpulse; ix4++){
+                            for(int ix4 = 0; ix4 < pulseindex; ix4++){
                                 averagevalpul += PULpress[ix4];
                             }
                             // Integer division truncates. For example, pulses 70 and 71 sum to
                             // 141, and 141 / 2 gives 70.
-                            averagevalpul = averagevalpul / xpulse;
+                            averagevalpul = averagevalpul / pulseindex;
                             if(averagevalpul != 0){
                                 AvgPulseTxt.Text = averagevalpul.ToString();
                             }else{
@@ -238,7 +238,7 @@ namespace CALRORIX
                             }    
 
                             int maxpulse = 0;
-                            for(int ix4 = 0; ix4 < xpulse; ix4++){
+                            for(int ix4 = 0; ix4 < pulseindex; ix4++){
                                 if(PULpress[ix4] > maxpulse){
                                     maxpulse = PULpress[ix4];
                                 }
@@ -251,31 +251,31 @@ namespace CALRORIX
 
                             // This is the smallest respiration rate, seeded from the last element
                             // and shown as "--" when it is 0.
-                            int resptotal = RESPpress[xresp - 1];
-                            for(int ix5 = 0; ix5 < xresp; ix5++){
-                                if(RESPpress[ix5] < resptotal){
-                                    resptotal = RESPpress[ix5];
+                            int respmin = RESPpress[respindex - 1];
+                            for(int ix5 = 0; ix5 < respindex; ix5++){
+                                if(RESPpress[ix5] < respmin){
+                                    respmin = RESPpress[ix5];
                                 }
                             }
-                            if(resptotal != 0){
-                                RespMinimumTxt.Text = resptotal.ToString();
+                            if(respmin != 0){
+                                RespMinimumTxt.Text = respmin.ToString();
                             }else{
                                 RespMinimumTxt.Text = "--";
                             }
 
                             int ave = 0;
-                            for(int ix5 = 0; ix5 < xresp; ix5++){
+                            for(int ix5 = 0; ix5 < respindex; ix5++){
                                 ave += RESPpress[ix5];
                             }
                             // Like the pulse average, this truncates toward zero.
-                            ave = ave / xresp;
+                            ave = ave / respindex;
                             if(ave != 0){
                                 AvgRespTxt.Text = ave.ToString();
                             }else{
                                 AvgRespTxt.Text = "--";
                             }
                             int maxresp = 0;
-                            for(int ix5 = 0; ix5 < xresp; ix5++){
+                            for(int ix5 = 0; ix5 < respindex; ix5++){
                                 if(RESPpress[ix5] > maxresp){
                                     maxresp = RESPpress[ix5];
                                 }
