@@ -70,13 +70,12 @@ public partial class ReviewStatisticsUC : UserControl
                         float[] Leakarray = new float[dayCount];
                         int[] Pulsearray = new int[dayCount];
                         int[] Resparray = new int[dayCount];
-                        var firstQuery = importdates;
                         if (dayCount > 0)
                         {
                             // The shortest use is seeded from the first row rather than zero, so
                             // the minimum search can go below it.
                             mintime = importdates[0].AvgUsed;
-                            foreach (var importquery in firstQuery)
+                            foreach (var importquery in importdates)
                             {
                                 totalai += importquery.AI;
                                 totalhi += importquery.HI;
@@ -149,30 +148,30 @@ public partial class ReviewStatisticsUC : UserControl
 
 
                             // The median is taken over every kept day; dayCount is above zero.
-                            var minPressure = MedianCalc(Pressurearray);
+                            var medianPressure = MedianCalc(Pressurearray);
                             // The labels are set only on this path, so the headings follow the
                             // chosen unit. A unit code other than 0 or 1 leaves both the label and
                             // the value unchanged.
                             if (GlobalUnit.GetPunit() == 0)
                             {
                                 PressureLBL.Content = "Pressure (cmH2O) :";
-                                PressMedianTxt.Text = minPressure.ToString();
+                                PressMedianTxt.Text = medianPressure.ToString();
                             }
                             else if (GlobalUnit.GetPunit() == 1)
                             {
                                 PressureLBL.Content = "Pressure (hPa) :";
-                                PressMedianTxt.Text = (minPressure * hpa).ToString();
+                                PressMedianTxt.Text = (medianPressure * hpa).ToString();
                             }
-                            var minleak = MedianCalc(Leakarray);
+                            var medianleak = MedianCalc(Leakarray);
                             if (GlobalUnit.GetLunit() == 0)
                             {
                                 LeakLBL.Content = "Leak (L/min) :";
-                                LeakMedianTxt.Text = minleak.ToString();
+                                LeakMedianTxt.Text = medianleak.ToString();
                             }
                             else if (GlobalUnit.GetLunit() == 1)
                             {
                                 LeakLBL.Content = "Leak (L/sec) :";
-                                LeakMedianTxt.Text = (minleak / lsc).ToString();
+                                LeakMedianTxt.Text = (medianleak / lsc).ToString();
                             }
 
                             // ComfortCalc receives the whole array, with one entry for every kept
@@ -189,18 +188,18 @@ public partial class ReviewStatisticsUC : UserControl
 
                             // This loop keeps the smallest pulse value, and that value is shown in
                             // PulseMinimumTxt.
-                            var maxpulse = Pulsearray[pulseindex - 1];
+                            var minpulse = Pulsearray[pulseindex - 1];
                             for (var p = 0; p < pulseindex; p++)
-                                if (Pulsearray[p] < maxpulse)
-                                    maxpulse = Pulsearray[p];
+                                if (Pulsearray[p] < minpulse)
+                                    minpulse = Pulsearray[p];
 
-                            var smallp = 0;
+                            var avgpulse = 0;
                             for (var p = 0; p < pulseindex; p++)
-                                smallp += Pulsearray[p];
+                                avgpulse += Pulsearray[p];
 
                             // This is integer division, so the mean is truncated. For example, 60
                             // + 61 = 121, and 121 / 2 = 60.
-                            smallp /= pulseindex;
+                            avgpulse /= pulseindex;
 
                             var bigp = 0;
                             for (var p = 0; p < pulseindex; p++)
@@ -208,12 +207,12 @@ public partial class ReviewStatisticsUC : UserControl
                                     bigp = Pulsearray[p];
 
                             // A result of zero is shown as "--" instead of a number.
-                            if (maxpulse != 0)
-                                PulseMinimumTxt.Text = maxpulse.ToString();
+                            if (minpulse != 0)
+                                PulseMinimumTxt.Text = minpulse.ToString();
                             else
                                 PulseMinimumTxt.Text = "--";
-                            if (smallp != 0)
-                                AvgPulseTxt.Text = smallp.ToString();
+                            if (avgpulse != 0)
+                                AvgPulseTxt.Text = avgpulse.ToString();
                             else
                                 AvgPulseTxt.Text = "--";
                             if (bigp != 0)
@@ -221,27 +220,27 @@ public partial class ReviewStatisticsUC : UserControl
                             else
                                 PulseMaxTxt.Text = "--";
 
-                            var maxresp = Resparray[respindex - 1];
+                            var minresp = Resparray[respindex - 1];
                             for (var p = 0; p < respindex; p++)
-                                if (Resparray[p] < maxresp)
-                                    maxresp = Resparray[p];
-                            var smallr = 0;
+                                if (Resparray[p] < minresp)
+                                    minresp = Resparray[p];
+                            var avgresp = 0;
                             for (var p = 0; p < respindex; p++)
-                                smallr += Resparray[p];
+                                avgresp += Resparray[p];
 
-                            smallr /= respindex;
+                            avgresp /= respindex;
 
                             var bigr = 0;
                             for (var p = 0; p < respindex; p++)
                                 if (Resparray[p] > bigr)
                                     bigr = Resparray[p];
 
-                            if (maxresp != 0)
-                                RespMinimumTxt.Text = maxresp.ToString();
+                            if (minresp != 0)
+                                RespMinimumTxt.Text = minresp.ToString();
                             else
                                 RespMinimumTxt.Text = "--";
-                            if (smallr != 0)
-                                AvgRespTxt.Text = smallr.ToString();
+                            if (avgresp != 0)
+                                AvgRespTxt.Text = avgresp.ToString();
                             else
                                 AvgRespTxt.Text = "--";
                             if (bigr != 0)
