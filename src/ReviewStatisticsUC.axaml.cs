@@ -52,13 +52,13 @@ namespace CALRORIX
         }
 
         /// <summary>
-        /// Counts how many days between value2 and value3 appear in the stored timestamps and
+        /// Counts how many days between startDate and endDate appear in the stored timestamps and
         /// records their positions in selectedindices.
         /// </summary>
-        public void SubscribeToData(int value1, DateTime value2,DateTime value3)
+        public void SubscribeToData(int days, DateTime startDate,DateTime endDate)
         {
-            daysused = value1;
-            sd = value2;ed= value3;int j = 0;
+            daysused = days;
+            sd = startDate;ed= endDate;int j = 0;
             int sel = 0;
             int cnt = 0;
             // Each step adds one day, so both sd and ed are included. A day only counts when it
@@ -76,7 +76,7 @@ namespace CALRORIX
                
             }
             
-            // The value1 passed in is replaced by the number of matching days.
+            // The days count passed in is replaced by the number of matching days.
             daysused = cnt;
         }
 
@@ -291,28 +291,28 @@ namespace CALRORIX
                         }
                         // The median needs at least one record, which the cnt > 0 check
                         // guarantees.
-                        float minvalue = MedianCalc(framps);
+                        float medianvalue = MedianCalc(framps);
                         if (GlobalUnit.GetPunit() == 0)
                         {
                             PressureLBL.Content = "Pressure (cmH2O) :";
-                            PressMedianTxt.Text = minvalue.ToString();
+                            PressMedianTxt.Text = medianvalue.ToString();
                         }
                         else if (GlobalUnit.GetPunit() == 1)
                         {
                             PressureLBL.Content = "Pressure (hPa) :";
-                            PressMedianTxt.Text = (minvalue * hpa).ToString();
+                            PressMedianTxt.Text = (medianvalue * hpa).ToString();
                         }
-                        float lminvalue = MedianCalc(flr);
+                        float lmedianvalue = MedianCalc(flr);
                         if (GlobalUnit.GetLunit() == 0)
                         {
                             LeakLBL.Content = "Leak (L/min) :";
-                            LeakMedianTxt.Text = lminvalue.ToString();
+                            LeakMedianTxt.Text = lmedianvalue.ToString();
                         }
                         else if (GlobalUnit.GetLunit() == 1)
 
                         {
                             LeakLBL.Content = "Leak (L/sec) :";
-                            LeakMedianTxt.Text = (lminvalue / lsc).ToString();
+                            LeakMedianTxt.Text = (lmedianvalue / lsc).ToString();
                         }
                         if (GlobalUnit.GetPunit() == 0)
                         {
@@ -658,28 +658,28 @@ namespace CALRORIX
                                 {
                                     PulseMaxTxt.Text = "--";
                                 }
-                                float minvalue = MedianCalc(framps1);
+                                float medianvalue = MedianCalc(framps1);
                                 if (GlobalUnit.GetPunit() == 0)
                                 {
                                     PressureLBL.Content = "Pressure (cmH2O) :";
-                                    PressMedianTxt.Text = minvalue.ToString();
+                                    PressMedianTxt.Text = medianvalue.ToString();
                                 }
                                 else if (GlobalUnit.GetPunit() == 1)
                                 {
                                     PressureLBL.Content = "Pressure (hPa) :";
-                                    PressMedianTxt.Text = (minvalue * hpa).ToString();
+                                    PressMedianTxt.Text = (medianvalue * hpa).ToString();
                                 }
-                                float lminvalue = MedianCalc(flr1);
+                                float lmedianvalue = MedianCalc(flr1);
                                 if (GlobalUnit.GetLunit() == 0)
                                 {
                                     LeakLBL.Content = "Leak (L/min) :";
-                                    LeakMedianTxt.Text = lminvalue.ToString();
+                                    LeakMedianTxt.Text = lmedianvalue.ToString();
                                 }
                                 else if (GlobalUnit.GetLunit() == 1)
 
                                 {
                                     LeakLBL.Content = "Leak (L/sec) :";
-                                    LeakMedianTxt.Text = (lminvalue / lsc).ToString();
+                                    LeakMedianTxt.Text = (lmedianvalue / lsc).ToString();
                                 }
                                 if (GlobalUnit.GetPunit() == 0)
                                 {
