@@ -312,30 +312,30 @@ namespace CALRORIX
                     }
 
                     // Split the FlowRate by semicolons to get the Y-axis values
-                    var FlowRate = LI.FlowRate.Split(';');
+                    var flowValues = LI.FlowRate.Split(';');
 
                     // Parse DateTimeMarked and assign the same date to all marker points from FlowRate
                     DateTime markedDate;
                     if (DateTime.TryParseExact(LI.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture, DateTimeStyles.None, out markedDate))
                     {
                         // Add the same date to match the number of values in FlowRate
-                        for (int i = 0; i < FlowRate.Length; i++)
+                        for (int i = 0; i < flowValues.Length; i++)
                         {
                             dates.Add(markedDate.ToString("HH:mm ")); // Format the time as hour:minute
                         }
                     }
 
                     // Convert the flow values to double and add them to the Y-axis (markerOrders)
-                    foreach (var pressureStr in FlowRate)
+                    foreach (var flowStr in flowValues)
                     {
-                        if (double.TryParse(pressureStr, out double pressureValue))
+                        if (double.TryParse(flowStr, out double flowValue))
                         {
                             if (GlobalUnit.GetPunit() == 1)
                             {
                                 presstext.Text = "(hpa)";
-                                pressureValue *= 0.98;
+                                flowValue *= 0.98;
                             }
-                            markerOrders.Add(pressureValue);
+                            markerOrders.Add(flowValue);
                         }
                         else
                         {
@@ -478,12 +478,10 @@ namespace CALRORIX
                     // date order.
                     var latestEntries = latestDateEntry.Value; // Entries for the latest date
 
-                    List<STR> str = latestEntries;
-
                     var dates = new List<string>();
                     var markers = new List<double>();
 
-                    foreach (var entry in str)
+                    foreach (var entry in latestEntries)
                     {
 
                         DateTime date = DateTime.ParseExact(entry.DateTimeMarked, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date;
@@ -676,16 +674,16 @@ namespace CALRORIX
                         }
                     }
 
-                    double[] dataY3 = markers.ToArray();
+                    double[] dataY4 = markers.ToArray();
 
 
                     var AvaPlot4 = this.Find<AvaPlot>("AvaPlot4");
                     AvaPlot4.Plot.Clear();
                     AvaPlot4.Configuration.ScrollWheelZoom = false;
                     // One X index per distinct label. Each label adds exactly one marker, so xs
-                    // and dataY3 match in length.
+                    // and dataY4 match in length.
                     double[] xs = Enumerable.Range(0, hours.Count).Select(i => (double)i).ToArray();
-                    var scatterPlot = AvaPlot4.Plot.AddScatter(xs, dataY3, color: System.Drawing.ColorTranslator.FromHtml("#AF9582"), markerSize: 5F, lineWidth: 1F, markerShape: MarkerShape.filledCircle);
+                    var scatterPlot = AvaPlot4.Plot.AddScatter(xs, dataY4, color: System.Drawing.ColorTranslator.FromHtml("#AF9582"), markerSize: 5F, lineWidth: 1F, markerShape: MarkerShape.filledCircle);
 
                     // Customize the line width
                     scatterPlot.LineWidth = 2;
@@ -851,14 +849,14 @@ namespace CALRORIX
                         }
                     }
 
-                    double[] dataY3 = markers.ToArray();
+                    double[] dataY5 = markers.ToArray();
 
 
                     var AvaPlot5 = this.Find<AvaPlot>("AvaPlot5");
                     AvaPlot5.Plot.Clear();
                     AvaPlot5.Configuration.ScrollWheelZoom = false;
                     double[] xs = Enumerable.Range(0, hours.Count).Select(i => (double)i).ToArray();
-                    var scatterPlot = AvaPlot5.Plot.AddScatter(xs, dataY3, color: System.Drawing.ColorTranslator.FromHtml("#882568"), markerSize: 5F, lineWidth: 1F, markerShape: MarkerShape.filledCircle);
+                    var scatterPlot = AvaPlot5.Plot.AddScatter(xs, dataY5, color: System.Drawing.ColorTranslator.FromHtml("#882568"), markerSize: 5F, lineWidth: 1F, markerShape: MarkerShape.filledCircle);
 
                     // Customize the line width
                     scatterPlot.LineWidth = 2;
