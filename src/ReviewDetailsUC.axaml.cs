@@ -27,7 +27,7 @@ public partial class ReviewDetailsUC : UserControl
     {
         // generate some random data
         var plt = new ScottPlot.Plot(600,400);
-        double[] values1 = ScottPlot.DataGen.RandomWalk(100_0000);
+        double[] values1 = ScottPlot.DataGen.RandomWalk(1_000_000);
         // At 48000 samples per second, 1,000,000 points span about 20.8 seconds.
         plt.AddSignal(values1, 48000);
 
@@ -39,10 +39,10 @@ public partial class ReviewDetailsUC : UserControl
         
         // Find needs the names loaded by InitializeComponent, so graph3 must run after it;
         // "AvaPlot3" must match the XAML Name.
-        var avaPlot2 = this.Find<ScottPlot.Avalonia.AvaPlot>("AvaPlot3");
-        avaPlot2.Plot.AddScatter(scoresX, scoresY, markerSize: 5);
+        var avaPlot3 = this.Find<ScottPlot.Avalonia.AvaPlot>("AvaPlot3");
+        avaPlot3.Plot.AddScatter(scoresX, scoresY, markerSize: 5);
         // Added points show only after Refresh.
-        avaPlot2.Refresh();
+        avaPlot3.Refresh();
         
     }
 }
