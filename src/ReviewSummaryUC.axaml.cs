@@ -63,8 +63,7 @@ namespace CALRORIX
                     foreach (var import in importList)
                     {
                         // Access the properties of each row as needed
-                        int Id = import.ImportId;
-                        latestImportIds.Add(Id);
+                        latestImportIds.Add(import.ImportId);
                     }
                     Console.WriteLine(latestImportIds);
                 }
@@ -87,10 +86,6 @@ namespace CALRORIX
                     {
                         endDate = endDate.AddDays(1);
                         
-                    }
-                    else
-                    {
-                        endDate = endDate;
                     }
                     // AsEnumerable loads the whole STRDaySumTable into memory, because
                     // DateTime.ParseExact on the stored text cannot be turned into SQL. The join and
@@ -223,10 +218,6 @@ namespace CALRORIX
                         endDate = endDate.AddDays(1);
                         
                     }
-                    else
-                    {
-                        endDate = endDate;
-                    }
                     int lastMatchingImportId = dataContext.STRDaySumTable
                         .AsEnumerable()
                         .Join(dataContext.ImportTable,
@@ -334,10 +325,6 @@ namespace CALRORIX
                         endDate = endDate.AddDays(1);
                         
                     }
-                    else
-                    {
-                        endDate = endDate;
-                    }
                     int lastMatchingImportId = dataContext.STRDaySumTable
                         .AsEnumerable()
                         .Join(dataContext.ImportTable,
@@ -433,10 +420,6 @@ namespace CALRORIX
                     {
                         endDate = endDate.AddDays(1);
                         
-                    }
-                    else
-                    {
-                        endDate = endDate;
                     }
                     int lastMatchingImportId = dataContext.STRDaySumTable
                         .AsEnumerable()
@@ -542,10 +525,6 @@ namespace CALRORIX
                         endDate = endDate.AddDays(1);
                         
                     }
-                    else
-                    {
-                        endDate = endDate;
-                    }
                     int lastMatchingImportId = dataContext.STRDaySumTable
                         .AsEnumerable()
                         .Join(dataContext.ImportTable,
@@ -636,10 +615,6 @@ namespace CALRORIX
                     {
                         endDate = endDate.AddDays(1);
                         
-                    }
-                    else
-                    {
-                        endDate = endDate;
                     }
                     int lastMatchingImportId = dataContext.STRDaySumTable
                         .AsEnumerable()
