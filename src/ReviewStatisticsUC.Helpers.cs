@@ -69,9 +69,7 @@ namespace CALRORIX
             // Readings only match on exact float equality, so 8.0 and 8.01 are counted apart. An
             // empty array makes First() throw. Example: {8, 9, 9} returns 9.
             var mostfrequent = comfortcounts.OrderByDescending(kv => kv.Value).First();
-            float number=mostfrequent.Key;
-            int value = comfortcounts[number];
-            return number;
+            return mostfrequent.Key;
         }
 
         /// <summary>
@@ -105,7 +103,7 @@ namespace CALRORIX
             ODITxtbox = this.FindControl<TextBox>("ODITxtbox");
             RERATxtbox = this.FindControl<TextBox>("RERATxtbox");
             SNITxtbox = this.FindControl<TextBox>("SNITxtbox");
-            PressureLBL=this.FindControl<Label>("PressureLBL"); ;
+            PressureLBL=this.FindControl<Label>("PressureLBL");
             LeakLBL = this.FindControl<Label>("LeakLBL");
             PressMedianTxt = this.FindControl<TextBox>("PressMedianTxt");
             LeakMedianTxt = this.FindControl<TextBox>("LeakMedianTxt");

@@ -142,7 +142,7 @@ namespace CALRORIX
                 }
                 float ai = 0, hi = 0, ahi = 0, oai = 0, odi = 0, cai = 0, rera = 0, sni = 0;
                 float total = 0, max = 0, min = 0;
-                int dgt4 = 0, dlt4 = 0, cnt = 0, cnt1 = 0, cnt2 = 0, cnt3 = 0, cnt4 = 0; ;
+                int dgt4 = 0, dlt4 = 0, cnt = 0, cnt1 = 0, cnt2 = 0, cnt3 = 0, cnt4 = 0;
                 using (var context = new DataContext())
                 {
                     // FirstOrDefault returns 0 when none of the patient's imports has day records.
