@@ -91,10 +91,10 @@ namespace CALRORIX
                             // equals totalCount, so the later loops cover exactly the filled
                             // slots.
                             var totalCount = combinedResult.Count;
-                            var Mpress = new float[totalCount];
-                            var Lpress = new float[totalCount];
-                            var PULpress = new int[totalCount];
-                            var RESPpress = new int[totalCount];
+                            var Pressurearray = new float[totalCount];
+                            var Leakarray = new float[totalCount];
+                            var Pulsearray = new int[totalCount];
+                            var Resparray = new int[totalCount];
 
                             // Perform calculations based on the filtered data
 
@@ -128,10 +128,10 @@ namespace CALRORIX
                                     if(minimumusedPerday > item.AvgUsed){
                                         minimumusedPerday = item.AvgUsed;
                                     }
-                                    Mpress[pressindex++] = item.Pressure;
-                                    Lpress[leakindex++] = item.LeakRate;
-                                    PULpress[pulseindex++] = item.PulseRate;
-                                    RESPpress[respindex++] = item.RespRate;
+                                    Pressurearray[pressindex++] = item.Pressure;
+                                    Leakarray[leakindex++] = item.LeakRate;
+                                    Pulsearray[pulseindex++] = item.PulseRate;
+                                    Resparray[respindex++] = item.RespRate;
                                 }
                                 AITxtBox.Text = totalAI.ToString();
                                 HITxtbox.Text = totalHI.ToString();
@@ -154,8 +154,8 @@ namespace CALRORIX
                             // result shows 0.
                             float maxpress = 0;
                             for(int ix = 0; ix < pressindex; ix++){
-                                    if(Mpress[ix] > maxpress){
-                                        maxpress = Mpress[ix];
+                                    if(Pressurearray[ix] > maxpress){
+                                        maxpress = Pressurearray[ix];
                                     }
                             }
                             // Punit 0 shows the value as stored, and 1 multiplies it by hpa. Any
@@ -168,8 +168,8 @@ namespace CALRORIX
 
                             float maxleak = 0;
                             for(int ix1 = 0; ix1 < leakindex; ix1++){
-                                if(Lpress[ix1] > maxleak){
-                                    maxleak = Lpress[ix1];
+                                if(Leakarray[ix1] > maxleak){
+                                    maxleak = Leakarray[ix1];
                                 }
                             }
                             // Lunit 0 shows the leak as stored, and 1 divides it by lsc. Any other
@@ -181,7 +181,7 @@ namespace CALRORIX
                             }
                             // The median pressure is written to PressMedianTxt; totalCount > 0
                             // here, so the array is not empty.
-                            float pressmedian = MedianCalc(Mpress);
+                            float pressmedian = MedianCalc(Pressurearray);
                             if(GlobalUnit.GetPunit() == 0){
                                 PressureLBL.Content = "Pressure (cmH2O) :";
                                 PressMedianTxt.Text = pressmedian.ToString();
@@ -192,7 +192,7 @@ namespace CALRORIX
 
 
                             // This is the median leak value, shown in LeakMedianTxt.
-                            float leakmedian = MedianCalc(Lpress);
+                            float leakmedian = MedianCalc(Leakarray);
                             if(GlobalUnit.GetLunit() == 0){
                                 LeakLBL.Content = "Leak (L/min) :";
                                 LeakMedianTxt.Text = leakmedian.ToString();
@@ -201,21 +201,21 @@ namespace CALRORIX
                                 LeakMedianTxt.Text = (leakmedian / lsc).ToString();
                             }
                             if (GlobalUnit.GetPunit() == 0){
-                                ComfortPressTxt.Text = ComfortCalc(Mpress).ToString();
+                                ComfortPressTxt.Text = ComfortCalc(Pressurearray).ToString();
                             }else if(GlobalUnit.GetPunit() == 1){
-                                ComfortPressTxt.Text = (ComfortCalc(Mpress) * hpa).ToString();
+                                ComfortPressTxt.Text = (ComfortCalc(Pressurearray) * hpa).ToString();
                             }
                             if(GlobalUnit.GetLunit() == 0){
-                                ComfortLeakTxt.Text = ComfortCalc(Lpress).ToString();
+                                ComfortLeakTxt.Text = ComfortCalc(Leakarray).ToString();
                             }else if(GlobalUnit.GetLunit() == 1){
-                                ComfortLeakTxt.Text = (ComfortCalc(Lpress) / lsc).ToString();
+                                ComfortLeakTxt.Text = (ComfortCalc(Leakarray) / lsc).ToString();
                             }
                             // This is the smallest pulse. A minimum of 0 is shown as "--", as are
                             // the average and maximum below when they are 0.
-                            int pulsemin = PULpress[pulseindex - 1];
+                            int pulsemin = Pulsearray[pulseindex - 1];
                             for(int ix4 = 0; ix4 < pulseindex; ix4++){
-                                if(PULpress[ix4] < pulsemin){
-                                    pulsemin = PULpress[ix4];
+                                if(Pulsearray[ix4] < pulsemin){
+                                    pulsemin = Pulsearray[ix4];
                                 }
                             }
                             if(pulsemin != 0){
@@ -226,7 +226,7 @@ namespace CALRORIX
 
                             int averagevalpul = 0;
                             for(int ix4 = 0; ix4 < pulseindex; ix4++){
-                                averagevalpul += PULpress[ix4];
+                                averagevalpul += Pulsearray[ix4];
                             }
                             // Integer division truncates. For example, pulses 70 and 71 sum to
                             // 141, and 141 / 2 gives 70.
@@ -239,8 +239,8 @@ namespace CALRORIX
 
                             int maxpulse = 0;
                             for(int ix4 = 0; ix4 < pulseindex; ix4++){
-                                if(PULpress[ix4] > maxpulse){
-                                    maxpulse = PULpress[ix4];
+                                if(Pulsearray[ix4] > maxpulse){
+                                    maxpulse = Pulsearray[ix4];
                                 }
                             }            
                             if(maxpulse != 0){
@@ -251,10 +251,10 @@ namespace CALRORIX
 
                             // This is the smallest respiration rate, seeded from the last element
                             // and shown as "--" when it is 0.
-                            int respmin = RESPpress[respindex - 1];
+                            int respmin = Resparray[respindex - 1];
                             for(int ix5 = 0; ix5 < respindex; ix5++){
-                                if(RESPpress[ix5] < respmin){
-                                    respmin = RESPpress[ix5];
+                                if(Resparray[ix5] < respmin){
+                                    respmin = Resparray[ix5];
                                 }
                             }
                             if(respmin != 0){
@@ -265,7 +265,7 @@ namespace CALRORIX
 
                             int ave = 0;
                             for(int ix5 = 0; ix5 < respindex; ix5++){
-                                ave += RESPpress[ix5];
+                                ave += Resparray[ix5];
                             }
                             // Like the pulse average, this truncates toward zero.
                             ave = ave / respindex;
@@ -276,8 +276,8 @@ namespace CALRORIX
                             }
                             int maxresp = 0;
                             for(int ix5 = 0; ix5 < respindex; ix5++){
-                                if(RESPpress[ix5] > maxresp){
-                                    maxresp = RESPpress[ix5];
+                                if(Resparray[ix5] > maxresp){
+                                    maxresp = Resparray[ix5];
                                 }
                             }
                             if(maxresp != 0){
