@@ -42,10 +42,10 @@ namespace CALRORIX
                         int totalcountday = 0;
                         int dayCountGTfour = 0;
                         int dayCountLTfour = 0;
-                        int xpress = 0;
-                        int xleak = 0;
-                        int xpulse = 0;
-                        int xresp = 0;
+                        int pressindex = 0;
+                        int leakindex = 0;
+                        int pulseindex = 0;
+                        int respindex = 0;
 
                         using (DataContext cont = new DataContext())
                         {
@@ -87,21 +87,21 @@ namespace CALRORIX
                             )
                             .ToList();
 
-                            // The arrays are sized to the row count. After the loop each x counter
+                            // The arrays are sized to the row count. After the loop each index counter
                             // equals totalCount, so the later loops cover exactly the filled
                             // slots.
                             var totalCount = combinedResult.Count;
-                            var Mpress = new float[totalCount];
-                            var Lpress = new float[totalCount];
-                            var PULpress = new int[totalCount];
-                            var RESPpress = new int[totalCount];
+                            var Pressurearray = new float[totalCount];
+                            var Leakarray = new float[totalCount];
+                            var Pulsearray = new int[totalCount];
+                            var Resparray = new int[totalCount];
 
-                            // Step 2: Perform calculations based on the filtered data
+                            // Perform calculations based on the filtered data
 
                             if (totalCount > 0) {
                                 // The minimum is seeded from the first row so it is not stuck at
                                 // its initial 0.
-                                minimumusedPerday = (float)combinedResult[0].AvgUsed;
+                                minimumusedPerday = combinedResult[0].AvgUsed;
 
                                 foreach (var item in combinedResult)
                                 {
@@ -113,7 +113,7 @@ namespace CALRORIX
                                     totalRERA += item.RERA;
                                     totalSNI += item.SNI;
                                     totalODI += item.ODI;
-                                    totalAvgUsed += (float)item.AvgUsed;
+                                    totalAvgUsed += item.AvgUsed;
                                     // AvgUsed is in minutes, and 240 minutes is four hours. Every
                                     // row is counted in exactly one of the two day counts.
                                     if(item.AvgUsed >= 240){
@@ -123,15 +123,15 @@ namespace CALRORIX
                                         dayCountLTfour++;
                                     }
                                     if(maximumusedPerday < item.AvgUsed){
-                                        maximumusedPerday = (float)item.AvgUsed;
+                                        maximumusedPerday = item.AvgUsed;
                                     }
                                     if(minimumusedPerday > item.AvgUsed){
-                                        minimumusedPerday = (float)item.AvgUsed;
+                                        minimumusedPerday = item.AvgUsed;
                                     }
-                                    Mpress[xpress++] = (float)item.Pressure;
-                                    Lpress[xleak++] = (float)item.LeakRate;
-                                    PULpress[xpulse++] = (int)item.PulseRate;
-                                    RESPpress[xresp++] = (int)item.RespRate;
+                                    Pressurearray[pressindex++] = item.Pressure;
+                                    Leakarray[leakindex++] = item.LeakRate;
+                                    Pulsearray[pulseindex++] = item.PulseRate;
+                                    Resparray[respindex++] = item.RespRate;
                                 }
                                 AITxtBox.Text = totalAI.ToString();
                                 HITxtbox.Text = totalHI.ToString();
@@ -153,9 +153,9 @@ namespace CALRORIX
                             // The maximum starts at 0, so if every value is at or below 0 the
                             // result shows 0.
                             float maxpress = 0;
-                            for(int ix = 0; ix < xpress; ix++){
-                                    if(Mpress[ix] > maxpress){
-                                        maxpress = Mpress[ix];
+                            for(int ix = 0; ix < pressindex; ix++){
+                                    if(Pressurearray[ix] > maxpress){
+                                        maxpress = Pressurearray[ix];
                                     }
                             }
                             // Punit 0 shows the value as stored, and 1 multiplies it by hpa. Any
@@ -167,9 +167,9 @@ namespace CALRORIX
                             }
 
                             float maxleak = 0;
-                            for(int ix1 = 0; ix1 < xleak; ix1++){
-                                if(Lpress[ix1] > maxleak){
-                                    maxleak = Lpress[ix1];
+                            for(int ix1 = 0; ix1 < leakindex; ix1++){
+                                if(Leakarray[ix1] > maxleak){
+                                    maxleak = Leakarray[ix1];
                                 }
                             }
                             // Lunit 0 shows the leak as stored, and 1 divides it by lsc. Any other
@@ -181,56 +181,56 @@ namespace CALRORIX
                             }
                             // The median pressure is written to PressMedianTxt; totalCount > 0
                             // here, so the array is not empty.
-                            float presstotal = MedianCalc(Mpress);
+                            float pressmedian = MedianCalc(Pressurearray);
                             if(GlobalUnit.GetPunit() == 0){
                                 PressureLBL.Content = "Pressure (cmH2O) :";
-                                PressMedianTxt.Text = presstotal.ToString();
+                                PressMedianTxt.Text = pressmedian.ToString();
                             }else if(GlobalUnit.GetPunit() == 1){
                                 PressureLBL.Content = "Pressure (hPa) :";
-                                PressMedianTxt.Text = (presstotal * hpa).ToString();
+                                PressMedianTxt.Text = (pressmedian * hpa).ToString();
                             }
 
 
                             // This is the median leak value, shown in LeakMedianTxt.
-                            float leaktotal = MedianCalc(Lpress);
+                            float leakmedian = MedianCalc(Leakarray);
                             if(GlobalUnit.GetLunit() == 0){
                                 LeakLBL.Content = "Leak (L/min) :";
-                                LeakMedianTxt.Text = leaktotal.ToString();
+                                LeakMedianTxt.Text = leakmedian.ToString();
                             }else if(GlobalUnit.GetLunit() == 1){
                                 LeakLBL.Content = "Leak (L/sec) :";
-                                LeakMedianTxt.Text = (leaktotal / lsc).ToString();
+                                LeakMedianTxt.Text = (leakmedian / lsc).ToString();
                             }
                             if (GlobalUnit.GetPunit() == 0){
-                                ComfortPressTxt.Text = ComfortCalc(Mpress).ToString();
+                                ComfortPressTxt.Text = ComfortCalc(Pressurearray).ToString();
                             }else if(GlobalUnit.GetPunit() == 1){
-                                ComfortPressTxt.Text = (ComfortCalc(Mpress) * hpa).ToString();
+                                ComfortPressTxt.Text = (ComfortCalc(Pressurearray) * hpa).ToString();
                             }
                             if(GlobalUnit.GetLunit() == 0){
-                                ComfortLeakTxt.Text = ComfortCalc(Lpress).ToString();
+                                ComfortLeakTxt.Text = ComfortCalc(Leakarray).ToString();
                             }else if(GlobalUnit.GetLunit() == 1){
-                                ComfortLeakTxt.Text = (ComfortCalc(Lpress) / lsc).ToString();
+                                ComfortLeakTxt.Text = (ComfortCalc(Leakarray) / lsc).ToString();
                             }
                             // This is the smallest pulse. A minimum of 0 is shown as "--", as are
                             // the average and maximum below when they are 0.
-                            int pulsetotal = PULpress[xpulse - 1];
-                            for(int ix4 = 0; ix4 < xpulse; ix4++){
-                                if(PULpress[ix4] < pulsetotal){
-                                    pulsetotal = PULpress[ix4];
+                            int pulsemin = Pulsearray[pulseindex - 1];
+                            for(int ix4 = 0; ix4 < pulseindex; ix4++){
+                                if(Pulsearray[ix4] < pulsemin){
+                                    pulsemin = Pulsearray[ix4];
                                 }
                             }
-                            if(pulsetotal != 0){
-                                PulseMinimumTxt.Text = pulsetotal.ToString();
+                            if(pulsemin != 0){
+                                PulseMinimumTxt.Text = pulsemin.ToString();
                             }else{
                                 PulseMinimumTxt.Text = "--";
                             }
 
                             int averagevalpul = 0;
-                            for(int ix4 = 0; ix4 < xpulse; ix4++){
-                                averagevalpul += PULpress[ix4];
+                            for(int ix4 = 0; ix4 < pulseindex; ix4++){
+                                averagevalpul += Pulsearray[ix4];
                             }
                             // Integer division truncates. For example, pulses 70 and 71 sum to
                             // 141, and 141 / 2 gives 70.
-                            averagevalpul = averagevalpul / xpulse;
+                            averagevalpul = averagevalpul / pulseindex;
                             if(averagevalpul != 0){
                                 AvgPulseTxt.Text = averagevalpul.ToString();
                             }else{
@@ -238,9 +238,9 @@ namespace CALRORIX
                             }    
 
                             int maxpulse = 0;
-                            for(int ix4 = 0; ix4 < xpulse; ix4++){
-                                if(PULpress[ix4] > maxpulse){
-                                    maxpulse = PULpress[ix4];
+                            for(int ix4 = 0; ix4 < pulseindex; ix4++){
+                                if(Pulsearray[ix4] > maxpulse){
+                                    maxpulse = Pulsearray[ix4];
                                 }
                             }            
                             if(maxpulse != 0){
@@ -251,33 +251,33 @@ namespace CALRORIX
 
                             // This is the smallest respiration rate, seeded from the last element
                             // and shown as "--" when it is 0.
-                            int resptotal = RESPpress[xresp - 1];
-                            for(int ix5 = 0; ix5 < xresp; ix5++){
-                                if(RESPpress[ix5] < resptotal){
-                                    resptotal = RESPpress[ix5];
+                            int respmin = Resparray[respindex - 1];
+                            for(int ix5 = 0; ix5 < respindex; ix5++){
+                                if(Resparray[ix5] < respmin){
+                                    respmin = Resparray[ix5];
                                 }
                             }
-                            if(resptotal != 0){
-                                RespMinimumTxt.Text = resptotal.ToString();
+                            if(respmin != 0){
+                                RespMinimumTxt.Text = respmin.ToString();
                             }else{
                                 RespMinimumTxt.Text = "--";
                             }
 
                             int ave = 0;
-                            for(int ix5 = 0; ix5 < xresp; ix5++){
-                                ave += RESPpress[ix5];
+                            for(int ix5 = 0; ix5 < respindex; ix5++){
+                                ave += Resparray[ix5];
                             }
                             // Like the pulse average, this truncates toward zero.
-                            ave = ave / xresp;
+                            ave = ave / respindex;
                             if(ave != 0){
                                 AvgRespTxt.Text = ave.ToString();
                             }else{
                                 AvgRespTxt.Text = "--";
                             }
                             int maxresp = 0;
-                            for(int ix5 = 0; ix5 < xresp; ix5++){
-                                if(RESPpress[ix5] > maxresp){
-                                    maxresp = RESPpress[ix5];
+                            for(int ix5 = 0; ix5 < respindex; ix5++){
+                                if(Resparray[ix5] > maxresp){
+                                    maxresp = Resparray[ix5];
                                 }
                             }
                             if(maxresp != 0){
@@ -311,8 +311,7 @@ namespace CALRORIX
                 catch (Exception ex) {
                 // Any failure, including a date parse error or a database error, stops the update
                 // part way. Fields already written keep their new values.
-                var ErrorMsg = ex;
-                 Console.WriteLine("Error ==>" + ErrorMsg);
+                 Console.WriteLine("Error ==>" + ex);
                
               }
             }
