@@ -122,7 +122,7 @@ namespace CALRORIX
         }
 
 
-        //step 2 and step 3  insert data into combobox
+        //insert data into combobox
         public void Insert_val_toCombobox()
         {
 
@@ -481,7 +481,7 @@ namespace CALRORIX
             
         }
 
-        //step 4 create a photos folder
+        //create a photos folder
         public void createFolder()
         {   try{
             // Relative, so it resolves against the process's current directory, the same base the
@@ -505,7 +505,7 @@ namespace CALRORIX
 
 
 
-        //step 6 weight enter
+        //weight enter
         public void Weight_enter(object sender, RoutedEventArgs e)
         {try{
             // Must run before CalculateBMI, which parses the "<number> kg" form this produces.
@@ -519,7 +519,7 @@ namespace CALRORIX
             }
         }
 
-        //step 7 height enter
+        //height enter
         public void Height_enter(object sender, RoutedEventArgs e)
         {try{
             UpdateTextBoxWithUnit(HeightText, "cm");
@@ -554,7 +554,7 @@ namespace CALRORIX
 
 
 
-    //step 8 calculate bmi
+    //calculate bmi
         private void CalculateBMI()
         {  
            // BMI = weight in kg / (height in m)². For 70 kg at 175 cm: 70 / (1.75 × 1.75) = 70 /
