@@ -20,7 +20,6 @@ using CsvHelper.Configuration;
 using System.Linq.Expressions;
 using System.Reflection.Emit;
 using System.Text.RegularExpressions;
-using Avalonia.Media.Imaging;
 
 
 
