@@ -110,12 +110,12 @@ public partial class NewPatientWindow : Window
         var date1 = Convert.ToDateTime(dob);
         var date2 = Convert.ToDateTime(curr);
         TimeSpan result =  (date2.Subtract(date1));
-        TimeSpan d3 = date2 - date1;
+        TimeSpan diff = date2 - date1;
         // Whole calendar years, one less while this year's birthday is still ahead.
         int age = date2.Year - date1.Year;
         if (date1.AddYears(age) > date2) age--;
         AgeText.Text = age.ToString();
-        System.Console.WriteLine(result.ToString() + " "+ d3.ToString());
+        System.Console.WriteLine(result.ToString() + " "+ diff.ToString());
     }
     private async void UploadButton_Click(object sender, RoutedEventArgs e)
     {
@@ -181,7 +181,7 @@ public partial class NewPatientWindow : Window
              
             var firstName = FirstnameText.Text;
             var lastName = LastnameText.Text;
-            var psslId =PatientidText.Text;
+            var patientId =PatientidText.Text;
             var group = "";
             if(GroupCombo.SelectedItem !=null){
                 var selectedGroup = (Avalonia.Controls.ComboBoxItem)GroupCombo.SelectedItem;
@@ -211,7 +211,7 @@ public partial class NewPatientWindow : Window
                  blood = selectedBlood.Content.ToString();
             }
             
-            var rimg =  destinationPath.ToString();
+            var patientImage =  destinationPath.ToString();
             var address = AddressText.Text;
             var city = CityText.Text;
             var statee = StateText.Text;
@@ -222,13 +222,13 @@ public partial class NewPatientWindow : Window
             var phone2 = Convert.ToInt64(Phone2Text.Text);
             var email= EmailText.Text;
             var iCompany = insCompanyText.Text;
-            var iCompany1 = insNumberText.Text;
+            var iNumber = insNumberText.Text;
             File.Copy(sourcePath,destinationPath);
             // Every value has already been read into a local, so clearing the boxes here does not
             // change what is saved.
             clearboxes();
-            if(firstName!=null && lastName!=null && psslId!=null ) {
-                ctx.Patients.Add(new Patient() {Title = title.ToString(),FirstName = firstName, LastName = lastName,PatientId=psslId,GroupName = group.ToString(), Age=age,PatientImage = rimg,Gender = gender,Dob=dob,Height=height, Weight=weight, BMI = bmi,BloodGroup=blood,Address=address,City=city,State=statee, Country=countryy,Postcode = postcode ,Phone1=phone1,Phone2=phone2, Email=email, InsuranceCompany =iCompany, InsuranceNumber = iCompany1});
+            if(firstName!=null && lastName!=null && patientId!=null ) {
+                ctx.Patients.Add(new Patient() {Title = title.ToString(),FirstName = firstName, LastName = lastName,PatientId=patientId,GroupName = group.ToString(), Age=age,PatientImage = patientImage,Gender = gender,Dob=dob,Height=height, Weight=weight, BMI = bmi,BloodGroup=blood,Address=address,City=city,State=statee, Country=countryy,Postcode = postcode ,Phone1=phone1,Phone2=phone2, Email=email, InsuranceCompany =iCompany, InsuranceNumber = iNumber});
                 ctx.SaveChanges();
                 setup("Record Added");
                 Refresh();
