@@ -1261,7 +1261,7 @@ string lastName = LastnameText.Text?.Trim();
             patientUc.Read();
 
         }
-        private void setup(string title)
+        private void setup(string message)
         {
             Window popupWindow = new Window
             {
@@ -1278,7 +1278,7 @@ string lastName = LastnameText.Text?.Trim();
             };            
             var textBlock = new Avalonia.Controls.TextBlock
             {
-                Text = title,
+                Text = message,
                 VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center,
                 HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center,
                 TextAlignment = Avalonia.Media.TextAlignment.Center

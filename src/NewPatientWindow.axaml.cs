@@ -242,7 +242,7 @@ public partial class NewPatientWindow : Window
     /// Shows a window owned by this one and centred over it. Show returns at once without waiting
     /// for it to close.
     /// </summary>
-    private void setup(string title)
+    private void setup(string message)
     {
             var messageWindow = new Window(); //Create a new window
             messageWindow.Height = 200;
@@ -256,7 +256,7 @@ public partial class NewPatientWindow : Window
             componentGrid.VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center;
 
             var messageTextBlock = new TextBlock();
-            messageTextBlock.Text = title;
+            messageTextBlock.Text = message;
             messageTextBlock.VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center;
             messageTextBlock.HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center;
             messageTextBlock.TextAlignment = Avalonia.Media.TextAlignment.Center;
