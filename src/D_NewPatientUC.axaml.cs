@@ -43,7 +43,7 @@ namespace CALRORIX
      public string gender = null;
       private string selectedF=null;
         private Patient patientData = new Patient();
-        private string patatientImageFromdb="";
+        private string patientImageFromdb="";
         private string idGot = "";
         public string pubnewdate;
         private string destinationPath;
@@ -1842,7 +1842,7 @@ public void newimport()
            // all text fields are already filled.
            var bitmap = new Avalonia.Media.Imaging.Bitmap(patientData.PatientImage);
            PImage.Source = bitmap;
-           patatientImageFromdb=patientData.PatientImage;
+           patientImageFromdb=patientData.PatientImage;
 
 
             
@@ -2006,7 +2006,7 @@ public void newimport()
     }
     else
     {
-        destinationPath= patatientImageFromdb;
+        destinationPath= patientImageFromdb;
     }
 
                 using (var context = new DataContext())
