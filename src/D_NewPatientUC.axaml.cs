@@ -2162,10 +2162,9 @@ else
 public  void gotoPatientUc()
 {   try
         {   
-           Control ucp=(Control)this;
             // Navigation needs the root to be D_MasterWindow with a "panel1" panel; otherwise the
             // null dereference is caught and logged and nothing changes.
-            var parentWindow = ucp?.GetVisualRoot() as D_MasterWindow;
+            var parentWindow = this.GetVisualRoot() as D_MasterWindow;
             var layoutPanel = parentWindow.FindControl<Panel>("panel1");
             // The new list is added to panel1; this control is not removed from it.
             PatientUC pUC=new PatientUC();
@@ -2180,8 +2179,7 @@ public  void gotoPatientUc()
 {    
     try
         {
-             Control ucp=(Control)this;
-            var parentWindow = ucp?.GetVisualRoot() as D_MasterWindow;
+            var parentWindow = this.GetVisualRoot() as D_MasterWindow;
             
             var layoutPanel = parentWindow.FindControl<Panel>("panel1");
             D_PatientProfileUC patientprofileUC = new D_PatientProfileUC();
