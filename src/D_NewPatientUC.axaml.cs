@@ -20,7 +20,6 @@ using CsvHelper.Configuration;
 using System.Linq.Expressions;
 using System.Reflection.Emit;
 using System.Text.RegularExpressions;
-using Avalonia.Media.Imaging;
 
 
 
@@ -44,7 +43,7 @@ namespace CALRORIX
      public string gender = null;
       private string selectedF=null;
         private Patient patientData = new Patient();
-        private string patatientImageFromdb="";
+        private string patientImageFromdb="";
         private string idGot = "";
         public string pubnewdate;
         private string destinationPath;
@@ -122,7 +121,7 @@ namespace CALRORIX
         }
 
 
-        //step 2 and step 3  insert data into combobox
+        //insert data into combobox
         public void Insert_val_toCombobox()
         {
 
@@ -481,7 +480,7 @@ namespace CALRORIX
             
         }
 
-        //step 4 create a photos folder
+        //create a photos folder
         public void createFolder()
         {   try{
             // Relative, so it resolves against the process's current directory, the same base the
@@ -505,7 +504,7 @@ namespace CALRORIX
 
 
 
-        //step 6 weight enter
+        //weight enter
         public void Weight_enter(object sender, RoutedEventArgs e)
         {try{
             // Must run before CalculateBMI, which parses the "<number> kg" form this produces.
@@ -519,7 +518,7 @@ namespace CALRORIX
             }
         }
 
-        //step 7 height enter
+        //height enter
         public void Height_enter(object sender, RoutedEventArgs e)
         {try{
             UpdateTextBoxWithUnit(HeightText, "cm");
@@ -554,7 +553,7 @@ namespace CALRORIX
 
 
 
-    //step 8 calculate bmi
+    //calculate bmi
         private void CalculateBMI()
         {  
            // BMI = weight in kg / (height in m)². For 70 kg at 175 cm: 70 / (1.75 × 1.75) = 70 /
@@ -1262,7 +1261,7 @@ string lastName = LastnameText.Text?.Trim();
             patientUc.Read();
 
         }
-        private void setup(string title)
+        private void setup(string message)
         {
             Window popupWindow = new Window
             {
@@ -1279,7 +1278,7 @@ string lastName = LastnameText.Text?.Trim();
             };            
             var textBlock = new Avalonia.Controls.TextBlock
             {
-                Text = title,
+                Text = message,
                 VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center,
                 HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center,
                 TextAlignment = Avalonia.Media.TextAlignment.Center
@@ -1843,7 +1842,7 @@ public void newimport()
            // all text fields are already filled.
            var bitmap = new Avalonia.Media.Imaging.Bitmap(patientData.PatientImage);
            PImage.Source = bitmap;
-           patatientImageFromdb=patientData.PatientImage;
+           patientImageFromdb=patientData.PatientImage;
 
 
             
@@ -2007,7 +2006,7 @@ public void newimport()
     }
     else
     {
-        destinationPath= patatientImageFromdb;
+        destinationPath= patientImageFromdb;
     }
 
                 using (var context = new DataContext())
@@ -2163,10 +2162,9 @@ else
 public  void gotoPatientUc()
 {   try
         {   
-           Control ucp=(Control)this;
             // Navigation needs the root to be D_MasterWindow with a "panel1" panel; otherwise the
             // null dereference is caught and logged and nothing changes.
-            var parentWindow = ucp?.GetVisualRoot() as D_MasterWindow;
+            var parentWindow = this.GetVisualRoot() as D_MasterWindow;
             var layoutPanel = parentWindow.FindControl<Panel>("panel1");
             // The new list is added to panel1; this control is not removed from it.
             PatientUC pUC=new PatientUC();
@@ -2181,8 +2179,7 @@ public  void gotoPatientUc()
 {    
     try
         {
-             Control ucp=(Control)this;
-            var parentWindow = ucp?.GetVisualRoot() as D_MasterWindow;
+            var parentWindow = this.GetVisualRoot() as D_MasterWindow;
             
             var layoutPanel = parentWindow.FindControl<Panel>("panel1");
             D_PatientProfileUC patientprofileUC = new D_PatientProfileUC();
