@@ -351,7 +351,7 @@ namespace CALRORIX
                 if (DatabasePatients.Count > 0)
                 {
                     MyDataGrid.ItemsSource = GetPage(_currentPage);
-                    this.totalPage = (DatabasePatients.Count / 8) + 1;
+                    this.totalPage = (DatabasePatients.Count / PageSize) + 1;
                     pageNumberLBL.Content = "Page " + (_currentPage + 1).ToString() + "/" + this.totalPage.ToString();
                 }
             }
@@ -522,7 +522,7 @@ namespace CALRORIX
                     D_NewPatientUC newPatient = new D_NewPatientUC();
                     Button btn = (Button)sender;
                     String param = btn.Tag.ToString();
-                    if ((string)param != null)
+                    if (param != null)
                     {
                         newPatient.PatientDetailsForEdit(param);
                     }
@@ -689,7 +689,7 @@ namespace CALRORIX
                 DatabasePatients = GetPatientsForGroup(context, (string)GroupViewCombo.SelectedItem);
             }
             _currentPage = 0;
-            this.totalPage = (DatabasePatients.Count / 8) + 1;
+            this.totalPage = (DatabasePatients.Count / PageSize) + 1;
             MyDataGrid.ItemsSource = GetPage(_currentPage);
             pageNumberLBL.Content = "Page 1/" + this.totalPage.ToString();
             CheckGridEmpty(DatabasePatients);
