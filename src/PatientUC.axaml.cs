@@ -225,9 +225,7 @@ namespace CALRORIX
             mainWindow.Close();
             if (result == MessageBox.MessageBoxResult.Yes)
             {
-                List<Patient> dbpat = DatabasePatients;
-                List<int> idlist = new List<int>();
-                idlist = idlists;
+                List<int> idlist = idlists;
                 Console.WriteLine(idlist.Count);
                 using (DataContext context = new DataContext())
                 {
@@ -541,7 +539,7 @@ namespace CALRORIX
         /// </summary>
         public async Task<MessageBox.MessageBoxResult> ShowPopupMessage(string message, bool showPatientPopup = false)
         {
-            var result = await Dispatcher.UIThread.InvokeAsync(async () =>
+            return await Dispatcher.UIThread.InvokeAsync(async () =>
             {
                 var msgbox = new MessageBox();
 
@@ -566,7 +564,6 @@ namespace CALRORIX
                     return MessageBox.MessageBoxResult.Cancel; //not cool, cancel for nothing found dude!
                 }
             },priority: DispatcherPriority.MaxValue);
-            return result;
         }
 
         public async void DeleteButton_Click(object sender, RoutedEventArgs args)
@@ -633,9 +630,6 @@ namespace CALRORIX
             if (selectedRow != null)
             {
                 var row = (Patient)selectedRow;
-                var cell1Value = row.Id;
-                var cell2Value = row.FirstName;
-                var cell3Value = row.Age;
 
                 var control = (Control)sender;
                 var mainWindow = control.GetVisualRoot() as D_MasterWindow;
@@ -646,7 +640,7 @@ namespace CALRORIX
                     panel1.Children.Remove(existingPatientUC);
                 }
                 var profileUC = new D_PatientProfileUC();
-                profileUC.ReadPatientDetails(cell1Value);
+                profileUC.ReadPatientDetails(row.Id);
                 panel1.Children.Add(profileUC);
                 profileUC.Focus();
 
@@ -659,9 +653,6 @@ namespace CALRORIX
             if (selectedRow != null)
             {
                 var row = (Patient)selectedRow;
-                var cell1Value = row.Id;
-                var cell2Value = row.FirstName;
-                var cell3Value = row.Age;
 
                 var control = (Control)sender;
                 var mainWindow = control.GetVisualRoot() as D_MasterWindow;
@@ -672,7 +663,7 @@ namespace CALRORIX
                     panel1.Children.Remove(existingPatientUC);
                 }
                 var profileUC = new PatientProfileUC();
-                profileUC.ReadPatientDetails(cell1Value);
+                profileUC.ReadPatientDetails(row.Id);
                 panel1.Children.Add(profileUC);
                 profileUC.Focus();
             }
