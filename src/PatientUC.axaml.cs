@@ -138,11 +138,11 @@ namespace CALRORIX
                     {
                         foreach (Patient pat in dbpats)
                         {
-                            foreach (int ids in idlist)
+                            foreach (int id in idlist)
                             {
-                                if (pat.Id == ids)
+                                if (pat.Id == id)
                                 {
-                                    var rowtodleete = context.Patients.Where(r => r.Id == ids).FirstOrDefault();
+                                    var rowtodleete = context.Patients.Where(r => r.Id == id).FirstOrDefault();
                                     var patid = rowtodleete.PatientId;
                                     if (rowtodleete != null)
                                     {
@@ -235,11 +235,11 @@ namespace CALRORIX
                     {
                         foreach (Patient pat in dbpats)
                         {
-                            foreach (int ids in idlist)
+                            foreach (int id in idlist)
                             {
-                                if (pat.Id == ids)
+                                if (pat.Id == id)
                                 {
-                                    var recordToUpdate = context.Patients.Where(r => r.Id == ids).FirstOrDefault();
+                                    var recordToUpdate = context.Patients.Where(r => r.Id == id).FirstOrDefault();
                                     if (recordToUpdate != null)
                                     {
                                         // Group membership is stored as the group's name text, not
