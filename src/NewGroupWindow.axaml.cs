@@ -19,7 +19,7 @@ public partial class NewGroupWindow : Window
 {
     private int totalPage;
     /// <summary>
-    /// Read divides by a literal 5 when counting pages, so that value and PageSize must stay equal.
+    /// Read counts pages by PageSize, and GetPage cuts them by it.
     /// </summary>
     private const int PageSize = 5;
     public List<Group> DatabaseGroups { get; set; }
@@ -157,13 +157,13 @@ public partial class NewGroupWindow : Window
                     MyDataGrid.ItemsSource = GetPage(0);
                     // Page count is the ceiling of Count / 5: 12 groups give 12 / 5 = 2 with a
                     // remainder, so 3 pages; 10 groups give exactly 2.
-                    if (DatabaseGroups.Count % 5 == 0)
+                    if (DatabaseGroups.Count % PageSize == 0)
                     {
-                        totalPage = DatabaseGroups.Count / 5;
+                        totalPage = DatabaseGroups.Count / PageSize;
                     }
                     else
                     {
-                        totalPage = (DatabaseGroups.Count / 5) + 1;
+                        totalPage = (DatabaseGroups.Count / PageSize) + 1;
                     }
                     pageNumberLBL.Content = "Page " + ((_currentPage + 1).ToString()) + "/" + totalPage.ToString();
                 }
