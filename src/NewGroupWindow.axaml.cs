@@ -188,17 +188,17 @@ public partial class NewGroupWindow : Window
         // selection are cleared, and only the first selected item is set.
         foreach (var removedItem in e.RemovedItems)
         {
-            if (removedItem is Group removedPatient)
+            if (removedItem is Group removedGroup)
             {
-                removedPatient.IsSelected = false;
+                removedGroup.IsSelected = false;
             }
         }
         if (MyDataGrid.SelectedItems.Count > 0)
         {
             // Get the first selected item
-            if (MyDataGrid.SelectedItems[0] is Group selectedPatient)
+            if (MyDataGrid.SelectedItems[0] is Group selectedGroup)
             {
-                selectedPatient.IsSelected = true;
+                selectedGroup.IsSelected = true;
 
                 selectedRow = (Group)MyDataGrid.SelectedItem;
                 if (selectedRow != null)
