@@ -98,7 +98,7 @@ namespace CALRORIX
                     IsVisible = true
                 };
 
-                var result1 = await MessageBox.Show(mainWindow, "New group Created", "Warning", MessageBox.MessageBoxButtons.Ok);
+                await MessageBox.Show(mainWindow, "New group Created", "Warning", MessageBox.MessageBoxButtons.Ok);
                 mainWindow.Close();
             }
             Read();
@@ -338,11 +338,10 @@ namespace CALRORIX
             if (item != null)
             {
                 Group myItem = (Group)item;
-                int id = myItem.Id;
+                groupId = myItem.Id;
                 grpName1 = myItem.GroupName;
                 grpDescription1 = myItem.Description;
 
-                groupId = id;
 
 
 

@@ -7,11 +7,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using static System.Net.Mime.MediaTypeNames;
 using Avalonia.Media;
 using Avalonia.Layout;
 using Avalonia.Media.Imaging;
-using CALRORIX;
 using System.Text.RegularExpressions;
 
 namespace CALRORIX;
@@ -448,7 +446,6 @@ public partial class NewGroupWindow : Window
 
         // Remove spaces from the input text
         string newText = textBox.Text;
-        string grouptextname = GroupnameText.Text;
 
         if (newText != null)
         {
@@ -508,7 +505,6 @@ public partial class NewGroupWindow : Window
 
         // Remove spaces from the input text
         string newText = textBox.Text;
-        string grouptextname = DescriptionText.Text;
 
         if (newText != null)
         {
