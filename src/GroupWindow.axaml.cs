@@ -28,8 +28,8 @@ namespace CALRORIX
         /// These hold the name and description captured at double-tap time. EditButton_Click
         /// compares against them to decide whether update runs.
         /// </summary>
-        private String grpName1;
-        private String grpDescription1;
+        private String originalGroupName;
+        private String originalDescription;
 
         public GroupWindow()
         {
@@ -187,7 +187,7 @@ namespace CALRORIX
 
             // below is just a failsafe, desnt trigger udate function unless changes made to the record
 
-            if (grpName1 != groupName || grpDescription1 != description)
+            if (originalGroupName != groupName || originalDescription != description)
             {
                 update();
 
@@ -339,8 +339,8 @@ namespace CALRORIX
             {
                 Group myItem = (Group)item;
                 groupId = myItem.Id;
-                grpName1 = myItem.GroupName;
-                grpDescription1 = myItem.Description;
+                originalGroupName = myItem.GroupName;
+                originalDescription = myItem.Description;
 
 
 
