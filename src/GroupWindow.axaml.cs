@@ -28,8 +28,8 @@ namespace CALRORIX
         /// These hold the name and description captured at double-tap time. EditButton_Click
         /// compares against them to decide whether update runs.
         /// </summary>
-        private String grpName1;
-        private String grpDescription1;
+        private String originalGroupName;
+        private String originalDescription;
 
         public GroupWindow()
         {
@@ -98,7 +98,7 @@ namespace CALRORIX
                     IsVisible = true
                 };
 
-                var result1 = await MessageBox.Show(mainWindow, "New group Created", "Warning", MessageBox.MessageBoxButtons.Ok);
+                await MessageBox.Show(mainWindow, "New group Created", "Warning", MessageBox.MessageBoxButtons.Ok);
                 mainWindow.Close();
             }
             Read();
@@ -187,7 +187,7 @@ namespace CALRORIX
 
             // below is just a failsafe, desnt trigger udate function unless changes made to the record
 
-            if (grpName1 != groupName || grpDescription1 != description)
+            if (originalGroupName != groupName || originalDescription != description)
             {
                 update();
 
@@ -338,11 +338,10 @@ namespace CALRORIX
             if (item != null)
             {
                 Group myItem = (Group)item;
-                int id = myItem.Id;
-                grpName1 = myItem.GroupName;
-                grpDescription1 = myItem.Description;
+                groupId = myItem.Id;
+                originalGroupName = myItem.GroupName;
+                originalDescription = myItem.Description;
 
-                groupId = id;
 
 
 

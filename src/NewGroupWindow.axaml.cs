@@ -7,11 +7,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using static System.Net.Mime.MediaTypeNames;
 using Avalonia.Media;
 using Avalonia.Layout;
 using Avalonia.Media.Imaging;
-using CALRORIX;
 using System.Text.RegularExpressions;
 
 namespace CALRORIX;
@@ -19,7 +17,7 @@ public partial class NewGroupWindow : Window
 {
     private int totalPage;
     /// <summary>
-    /// Read divides by a literal 5 when counting pages, so that value and PageSize must stay equal.
+    /// Read counts pages by PageSize, and GetPage cuts them by it.
     /// </summary>
     private const int PageSize = 5;
     public List<Group> DatabaseGroups { get; set; }
@@ -157,13 +155,13 @@ public partial class NewGroupWindow : Window
                     MyDataGrid.ItemsSource = GetPage(0);
                     // Page count is the ceiling of Count / 5: 12 groups give 12 / 5 = 2 with a
                     // remainder, so 3 pages; 10 groups give exactly 2.
-                    if (DatabaseGroups.Count % 5 == 0)
+                    if (DatabaseGroups.Count % PageSize == 0)
                     {
-                        totalPage = DatabaseGroups.Count / 5;
+                        totalPage = DatabaseGroups.Count / PageSize;
                     }
                     else
                     {
-                        totalPage = (DatabaseGroups.Count / 5) + 1;
+                        totalPage = (DatabaseGroups.Count / PageSize) + 1;
                     }
                     pageNumberLBL.Content = "Page " + ((_currentPage + 1).ToString()) + "/" + totalPage.ToString();
                 }
@@ -188,17 +186,17 @@ public partial class NewGroupWindow : Window
         // selection are cleared, and only the first selected item is set.
         foreach (var removedItem in e.RemovedItems)
         {
-            if (removedItem is Group removedPatient)
+            if (removedItem is Group removedGroup)
             {
-                removedPatient.IsSelected = false;
+                removedGroup.IsSelected = false;
             }
         }
         if (MyDataGrid.SelectedItems.Count > 0)
         {
             // Get the first selected item
-            if (MyDataGrid.SelectedItems[0] is Group selectedPatient)
+            if (MyDataGrid.SelectedItems[0] is Group selectedGroup)
             {
-                selectedPatient.IsSelected = true;
+                selectedGroup.IsSelected = true;
 
                 selectedRow = (Group)MyDataGrid.SelectedItem;
                 if (selectedRow != null)
@@ -448,7 +446,6 @@ public partial class NewGroupWindow : Window
 
         // Remove spaces from the input text
         string newText = textBox.Text;
-        string grouptextname = GroupnameText.Text;
 
         if (newText != null)
         {
@@ -508,7 +505,6 @@ public partial class NewGroupWindow : Window
 
         // Remove spaces from the input text
         string newText = textBox.Text;
-        string grouptextname = DescriptionText.Text;
 
         if (newText != null)
         {
