@@ -5,7 +5,6 @@ using Avalonia.Data.Core.Plugins;
 using Avalonia.Markup.Xaml;
 using Avalonia.Threading;
 using Avalonia.Controls;
-using Avalonia.Controls.ApplicationLifetimes;
 
 using System;
 using System.Linq;
