@@ -72,7 +72,7 @@ namespace CALRORIX
             var res = MessageBoxResult.Ok;
             // If the parent closes first, this closes the still-pending box so the awaiting caller
             // is released.
-            async void Event_Handler(object? _, EventArgs __)
+            async void Parent_Closed(object? _, EventArgs __)
             {
                 if (!msgbox.tcs.Task.IsCompleted)
                     msgbox.Close(true);
@@ -108,7 +108,7 @@ namespace CALRORIX
             msgbox.Owner=parent;
             if (parent != null)
             {
-                parent.Closed += Event_Handler;
+                parent.Closed += Parent_Closed;
             }
             // ShowDialog is not awaited here; the wait happens on tcs.
             if (parent != null)
