@@ -61,7 +61,7 @@ namespace CALRORIX
                     context.SaveChanges();
                 }
 
-                home.docfun(1, 0);
+                home.LoadDoctorPanel(1, 0);
             }
             catch (Exception ex)
             {

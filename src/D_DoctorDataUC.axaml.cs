@@ -34,7 +34,7 @@ namespace CALRORIX
 
         private void EditButton_Click(object sender, RoutedEventArgs e)
         {
-            home.docfun(0, 1);
+            home.LoadDoctorPanel(0, 1);
         }
     }
 }

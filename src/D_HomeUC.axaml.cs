@@ -35,9 +35,9 @@ namespace CALRORIX
         /// The isedit parameter hides the static field, which stays unchanged here; only doctor is
         /// updated.
         /// </summary>
-        public void docfun(int d , int isedit)
+        public void LoadDoctorPanel(int doctorState , int isedit)
         {
-            doctor = d;
+            doctor = doctorState;
             if (doctor == 0)
             {
                 DoctorBlank_Load(isedit);
