@@ -36,14 +36,14 @@ namespace CALRORIX
 
             var msgBroker = new MessageBroker();
             MasterWindow_Load();
-            HomeUC h1 = new HomeUC();
-            PatientUC p1 = new PatientUC();
-            PatientProfileUC p2 = new PatientProfileUC();
+            HomeUC homeUC = new HomeUC();
+            PatientUC patientUC = new PatientUC();
+            PatientProfileUC profileUC = new PatientProfileUC();
 
             // EventType 2 limits the query to volume arrival events, so removing a card does not
             // raise SdCardInsertedEventArrived.
-            WqlEventQuery INSERT = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2");
-            watcher = new ManagementEventWatcher(INSERT);
+            WqlEventQuery query = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2");
+            watcher = new ManagementEventWatcher(query);
             watcher.EventArrived += new EventArrivedEventHandler(SdCardInsertedEventArrived);
             // The watcher starts listening as soon as the window is built, so any volume that
             // arrives from then on reaches the handler.
