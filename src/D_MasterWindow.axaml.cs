@@ -38,7 +38,7 @@ namespace CALRORIX
     {
         private ManagementEventWatcher watcher;
         public static string driveLetterCopy;
-        private D_PatientProfileUC patient1;
+        private D_PatientProfileUC profileView;
         public static bool areRequiredFilesPresent;
         public static bool isIdentificationCsvValid;
 
@@ -279,7 +279,7 @@ namespace CALRORIX
                     if (patientData != null)
                     {
                         UpdateMachineData(selectedPatientId);
-                        patient1.readmyhistory(patientData.Id);
+                        profileView.readmyhistory(patientData.Id);
                     }
                 }
             }

@@ -17,7 +17,7 @@ namespace CALRORIX
         private ManagementEventWatcher watcher;
         public static string driveLetterCopy;
 
-        private PatientProfileUC patient1;
+        private PatientProfileUC profileView;
         private Patient patientData = new Patient();
         private Identification machineData = new Identification();
 
@@ -235,7 +235,7 @@ namespace CALRORIX
                     {
                         // Fetch the machine data
                         UpdateMachineData(selectedPatientId);
-                        patient1.readmyhistory(patientData.Id);
+                        profileView.readmyhistory(patientData.Id);
                     }
                 }
             }
