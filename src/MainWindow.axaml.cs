@@ -43,9 +43,9 @@ namespace CALRORIX
             {
                 InitializeComponent();
 
-                var controlview2 = new ReviewStatisticsUC();
+                var statisticsView = new ReviewStatisticsUC();
                 var panel = this.FindControl<Panel>("ContentPanel");
-                panel.Children.Add(controlview2);
+                panel.Children.Add(statisticsView);
 
                 introTime.Interval = TimeSpan.FromSeconds(4);
                 introTime.Tick += introTime_Tick;
