@@ -53,10 +53,10 @@ namespace CALRORIX
                 if (DatabasePhysicians.Count > 3)
                 {
                     DoctorNameLabel.Content = $"Dr. {DatabasePhysicians[3].FirstName} {DatabasePhysicians[3].LastName}";
-                    string Image = DatabasePhysicians[3].PhysicianImage;
+                    string imagePath = DatabasePhysicians[3].PhysicianImage;
                     // PhysicianImage is loaded as a file path relative to the working directory; the
                     // result replaces the XAML placeholder photo.
-                    Bitmap bitmapImage = new Bitmap(Image);
+                    Bitmap bitmapImage = new Bitmap(imagePath);
                     DoctorImage.Source = bitmapImage;
                 }
 
