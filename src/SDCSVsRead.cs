@@ -73,7 +73,6 @@ namespace CALRORIX
                                     // designator whatever the current culture.
                                     using (var context = new DataContext())
                                     {
-                                        bool setflag = true;
 
                                         // Create a new record
                                         context.BRPTable.Add(new BRP
@@ -160,7 +159,6 @@ namespace CALRORIX
                                     // failure.
                                     using (var context = new DataContext())
                                     {
-                                        bool setflag = true;
                                         // Create a new record
                                         context.EVETable.Add(new EVE
                                         {
@@ -269,7 +267,6 @@ namespace CALRORIX
                                     // 12-hour format as DateTimeMarked.
                                     using (var context = new DataContext())
                                     {
-                                        bool setflag = true;
 
                                         // Create a new record
                                         context.PLDTable.Add(new PLD
@@ -382,7 +379,6 @@ namespace CALRORIX
                                     // assigns the key.
                                     using (var context = new DataContext())
                                     {
-                                        bool setflag = true;
                                         // Create a new record
                                         context.STRDaySumTable.Add(new STR
                                         {
