@@ -446,15 +446,15 @@ namespace CALRORIX
                 string secondPart = parts[1];
 
                 // Merge the date part and the time part into DateTime format
-                NewImportcsvs dt = new();
+                NewImportcsvs importer = new();
                 // The date text is parsed in the dd-MM-yyyy form dateprocess writes; text it
                 // cannot read throws to the caller, which ends that file's row loop.
-                DateTime dateques = DateTime.ParseExact(dt.dateprocess(firstPart), "dd-MM-yyyy", CultureInfo.InvariantCulture);
-                DateTime timeques = DateTime.Parse(dt.timeprocess(secondPart));
+                DateTime parsedDate = DateTime.ParseExact(importer.dateprocess(firstPart), "dd-MM-yyyy", CultureInfo.InvariantCulture);
+                DateTime parsedTime = DateTime.Parse(importer.timeprocess(secondPart));
 
                 // The date comes from the first part and the hour, minute and second from the
                 // second; fractions of a second are dropped and Kind is Unspecified.
-                mergedDateTime = new DateTime(dateques.Year, dateques.Month, dateques.Day, timeques.Hour, timeques.Minute, timeques.Second);
+                mergedDateTime = new DateTime(parsedDate.Year, parsedDate.Month, parsedDate.Day, parsedTime.Hour, parsedTime.Minute, parsedTime.Second);
 
                 Console.WriteLine("Merged DateTime: " + mergedDateTime.ToString());
             }
