@@ -339,11 +339,11 @@ namespace CALRORIX
                     }
 
                     // Check if the CSV has the "WaveformData" column and parse it
-                    if (csv.TryGetField("WaveformData", out string watrForm))
+                    if (csv.TryGetField("WaveformData", out string waveformData))
                     {
                         // WaveformData is read as one text cell. A value containing commas must be
                         // quoted in the file, or the row splits into extra fields.
-                        pressures.WaveformData = watrForm;
+                        pressures.WaveformData = waveformData;
                     }
                     else
                     {
