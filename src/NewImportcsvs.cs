@@ -216,10 +216,9 @@ namespace CALRORIX
 
 
 
-                                    string passpath = path;
 
 
-                                    fileprocess(lastString, passpath);
+                                    fileprocess(lastString, path);
 
 
                                 }
@@ -281,13 +280,12 @@ namespace CALRORIX
         public void importSettings(int pid, int latestImportId, string settingsCsvPath)
         {
 
-            string settingsPath = settingsCsvPath;
-            Console.WriteLine(settingsPath);
+            Console.WriteLine(settingsCsvPath);
 
 
             try
             {
-                using (var reader = new StreamReader(settingsPath, Encoding.UTF8)) // Specify the encoding here, e.g., UTF-8
+                using (var reader = new StreamReader(settingsCsvPath, Encoding.UTF8)) // Specify the encoding here, e.g., UTF-8
                 {
                     // HasHeaderRecord is false, so every row, the first included, becomes a
                     // settings record.
@@ -375,13 +373,12 @@ namespace CALRORIX
         public void importIdentification(int pid, int latestImportId, string identificationCsvPath)
         {
 
-            string IdentificationPath = identificationCsvPath;
-            Console.WriteLine(IdentificationPath);
+            Console.WriteLine(identificationCsvPath);
 
 
             try
             {
-                using (var reader = new StreamReader(IdentificationPath, Encoding.UTF8)) // Specify the encoding here, e.g., UTF-8
+                using (var reader = new StreamReader(identificationCsvPath, Encoding.UTF8)) // Specify the encoding here, e.g., UTF-8
                 {
                     var config = new CsvHelper.Configuration.CsvConfiguration(System.Globalization.CultureInfo.InvariantCulture)
                     {
