@@ -656,15 +656,15 @@ namespace CALRORIX
                     // Orders by the parsed ImportDate, as its day-first text does not sort by
                     // date. The catch returns "", so a database error makes every file count as
                     // new.
-                    var temp = context.ImportTable
+                    var lastImport = context.ImportTable
                                   .Where(r => r.PatientId == patientId)
                                   .AsEnumerable()
                                   .OrderByDescending(r => DateTime.ParseExact(r.ImportDate, "dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture))
                                   .FirstOrDefault();
 
-                    if (temp != null)
+                    if (lastImport != null)
                     {
-                        returnValue = temp.ImportDate;
+                        returnValue = lastImport.ImportDate;
                         Console.WriteLine(returnValue);
                     }
                 }
