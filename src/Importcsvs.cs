@@ -163,13 +163,12 @@ namespace CALRORIX
                                     // reuse this field after the loop, so they carry the stamp of the
                                     // last day folder handled.
                                     CurrentDate = dt.ToString();
-                                    string Folderpath = newdayfolderName;
 
                                     using (var context = new DataContext())
                                     {
                                         if (CurrentDate != null)
                                         {
-                                            context.ImportDetails.Add(new ImportDetails { CurrentDate = CurrentDate, PatientId = patientId, Folderpath = Folderpath});
+                                            context.ImportDetails.Add(new ImportDetails { CurrentDate = CurrentDate, PatientId = patientId, Folderpath = newdayfolderName});
                                             context.SaveChanges();
                                         }
                                     }
