@@ -41,8 +41,8 @@ namespace CALRORIX
         private string[] timestamparray = new string[35];
         private DateTime[] datetimestamparray = new DateTime[35];
         /// <summary>
-        /// GetPage and the page count in newhistoryread use the literal 4, so they must change
-        /// together with this value.
+        /// Rows per page of the history grid, used by GetPage and the page count in
+        /// newhistoryread.
         /// </summary>
         private const int PageSize = 4;
         /// <summary>
@@ -229,13 +229,13 @@ namespace CALRORIX
                         MyHistoryDataGrid.ItemsSource = GetPage(0);
 
                         // Rounds up: 9 rows give 3 pages, 8 rows give 2.
-                        if (reslist.Count % 4 != 0)
+                        if (reslist.Count % PageSize != 0)
                         {
-                            totalPage = (reslist.Count / 4) + 1;
+                            totalPage = (reslist.Count / PageSize) + 1;
                         }
                         else
                         {
-                            totalPage = (reslist.Count / 4);
+                            totalPage = (reslist.Count / PageSize);
                         }
                         pageNumberLBL.Content = "Page " + (_currentPage + 1).ToString() + " of " + totalPage;
                     }
@@ -322,7 +322,7 @@ namespace CALRORIX
         /// </summary>
         private IEnumerable<HistoryData> GetPage(int pageNumber)
         {
-            return reslist.Skip(pageNumber * 4).Take(4);
+            return reslist.Skip(pageNumber * PageSize).Take(PageSize);
         }
 
 
