@@ -437,8 +437,8 @@ namespace CALRORIX
                     float maxUsed = 0;
                     foreach (var reading in readings)
                     {
-                        totalDuration = totalDuration + (float)reading.TotalDuration;
-                        avgUsedHours = avgUsedHours + (float)reading.AvgUsed;
+                        totalDuration = totalDuration + reading.TotalDuration;
+                        avgUsedHours = avgUsedHours + reading.AvgUsed;
                         if (minUsed > reading.TotalDuration)
                         {
                             minUsed = reading.TotalDuration;
@@ -459,10 +459,10 @@ namespace CALRORIX
                     // Sums AvgUsed, divides by days, then by 60 for hours, e.g. 420 and 480 over 2
                     // days give 450 / 60 = 7.5 Hrs; the decimal separator follows the current
                     // culture.
-                    TherapyAvgUsgTxtbox.Text = $"{((float)avgUsedHours / noofdaysUsed / 60).ToString("0.0")}  Hrs";
+                    TherapyAvgUsgTxtbox.Text = $"{(avgUsedHours / noofdaysUsed / 60).ToString("0.0")}  Hrs";
                     // Minutes to hours, e.g. 510 shows as "8.5  Hrs".
-                    TherapyMaxUsedTxtbox.Text = $"{((float)maxUsed / 60).ToString("0.0")}  Hrs";
-                    TherapyMinUsedTxtbox.Text = $"{((float)minUsed / 60).ToString("0.0")}  Hrs";
+                    TherapyMaxUsedTxtbox.Text = $"{(maxUsed / 60).ToString("0.0")}  Hrs";
+                    TherapyMinUsedTxtbox.Text = $"{(minUsed / 60).ToString("0.0")}  Hrs";
                     
                     //using mode config table to put mode name into the UI.
                     using (DataContext dbsetting = new DataContext())

@@ -184,7 +184,7 @@ namespace CALRORIX
                         {
                             var mode = de.SettingsTable
                                     .Where(setting => setting.ImportId == group.Key)
-                                    .Select(setting => (int)setting.Mode)
+                                    .Select(setting => setting.Mode)
                                     .FirstOrDefault();
 
                             // Fetch the device part name of this import
@@ -198,7 +198,7 @@ namespace CALRORIX
                             var ModeName = de.SettingsTable
                                 .Where(setting => setting.ImportId == group.Key)
                                 .Join(de.ModeConfig,
-                                    setting => (int)setting.Mode,  // Convert Mode to int
+                                    setting => setting.Mode,
                                     modeConfig => modeConfig.Id,   // Assuming ModeConfig's Id is an int
                                     (setting, modeConfig) => modeConfig.ModeName)
                                 .FirstOrDefault();
@@ -423,20 +423,20 @@ namespace CALRORIX
                     var AvgUsed = (float)0;
                     // With no day rows, resdata is empty, so this index throws and the catch
                     // returns two empty strings before any text box changes.
-                    var minUsed = (float)resdata[0].TotalDuration;
+                    var minUsed = resdata[0].TotalDuration;
                     var maxUsed = (float)0;
 
                     foreach (var x in resdata)
                     {
-                        TotalUsed = TotalUsed + (float)x.TotalDuration;
-                        AvgUsed = AvgUsed + (float)x.AvgUsed;
+                        TotalUsed = TotalUsed + x.TotalDuration;
+                        AvgUsed = AvgUsed + x.AvgUsed;
                         if (minUsed > x.TotalDuration)
                         {
-                            minUsed = (float)x.TotalDuration;
+                            minUsed = x.TotalDuration;
                         }
                         if (maxUsed < x.TotalDuration)
                         {
-                            maxUsed = (float)x.TotalDuration;
+                            maxUsed = x.TotalDuration;
                         }
                     }
                     // These are the first and last rows in the order the query returned them,
@@ -465,7 +465,7 @@ namespace CALRORIX
                         .Where(setting => setting.ImportId == lastMatchingImportId)
                         .Join(
                             contextsettings.ModeConfig,
-                            setting => (int)setting.Mode,  // Convert Mode to int
+                            setting => setting.Mode,
                             modeConfig => modeConfig.Id,   // Assuming ModeConfig's Id is an int
                             (setting, modeConfig) => new { Mode = setting.Mode, modeConfig.ModeName }
                         )
