@@ -147,7 +147,7 @@ namespace CALRORIX
             {
                 using (DataContext dbcontext = new DataContext())
                 {
-                    DateTime today = DateTime.Today.Date; ;
+                    DateTime today = DateTime.Today.Date;
                     //read the import Ids using pId
                     List<NewImportcsvs.ImportTab> importdetails = dbcontext.ImportTable
                     .Where(iD => iD.PatientId == pId)
@@ -581,8 +581,7 @@ namespace CALRORIX
                 Console.WriteLine(ex.ToString());
             }
 
-            int result = 1;
-            return result;
+            return 1;
         }
 
         public void ImportDataBtn_Click(object sender, RoutedEventArgs args)
