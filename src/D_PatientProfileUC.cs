@@ -19,7 +19,6 @@ using System.Globalization;
 using Microsoft.Win32;
 using Avalonia.OpenGL;
 using Avalonia.Controls.Presenters;
-using NewImport = CALRORIX.NewImportcsvs;
 using CsvHelper;
 using System.Management;
 using CsvHelper.Configuration.Attributes;

@@ -16,7 +16,6 @@ using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using Avalonia;
 using Avalonia.VisualTree;
-using CALRORIX;
 
 
 namespace CALRORIX
