@@ -114,8 +114,8 @@ namespace CALRORIX
                             // and is only printed, so both history loads still run.
                             try
                             {
-                                Bitmap i= new Bitmap(patientData.PatientImage);
-                                PImagefetch.Source = i;
+                                Bitmap image = new Bitmap(patientData.PatientImage);
+                                PImagefetch.Source = image;
                             }
                             catch (Exception ex){Console.WriteLine(ex.ToString());}
                         }
@@ -460,7 +460,7 @@ namespace CALRORIX
                     // With no settings row or no matching ModeConfig this is null. The next line
                     // then throws, and the method returns empty strings after the usage boxes are
                     // already filled.
-                    var enumType = contextsettings.SettingsTable
+                    var modeSetting = contextsettings.SettingsTable
                         .Where(setting => setting.ImportId == lastMatchingImportId)
                         .Join(
                             contextsettings.ModeConfig,
@@ -469,7 +469,7 @@ namespace CALRORIX
                             (setting, modeConfig) => new { Mode = setting.Mode, modeConfig.ModeName }
                         )
                         .FirstOrDefault();
-                    TherapyModeTxtbox.Text = enumType.ModeName.ToString();
+                    TherapyModeTxtbox.Text = modeSetting.ModeName.ToString();
                 return (startDate, endDate);
             }
             catch (Exception e)
@@ -547,8 +547,8 @@ namespace CALRORIX
                     {
                         try
                         {
-                            Bitmap i = new Bitmap(patientData.PatientImage);
-                            PImagefetch.Source = i;
+                            Bitmap image = new Bitmap(patientData.PatientImage);
+                            PImagefetch.Source = image;
                         }
                         catch (Exception ex){Console.WriteLine(ex.ToString());}
                     }
@@ -586,8 +586,8 @@ namespace CALRORIX
         {
             try
             {
-                NewImportcsvs nm = new NewImportcsvs();
-                nm.GetFolderNames(pId);
+                NewImportcsvs newImport = new NewImportcsvs();
+                newImport.GetFolderNames(pId);
 
                 ReadPatientDetails(pId);
             }
@@ -607,9 +607,9 @@ namespace CALRORIX
                 var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 // New screens are added as children of the window's "panel1" panel.
                 var splitpanel = window.FindControl<Panel>("panel1");
-                var PatientsUC = new NewDeviceConfigUC(pId);
-                PatientsUC.tagHeader(pId);
-                splitpanel.Children.Add(PatientsUC);
+                var deviceConfigUC = new NewDeviceConfigUC(pId);
+                deviceConfigUC.tagHeader(pId);
+                splitpanel.Children.Add(deviceConfigUC);
             }
             catch (Exception e)
             {
@@ -624,11 +624,11 @@ namespace CALRORIX
                 Control currentControl = (Control)sender;
                 var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 var splitpanel = window.FindControl<Panel>("panel1"); 
-                var PatientsUC = new D_NewPatientUC();
+                var newPatientUC = new D_NewPatientUC();
                 // patientData is null after a failed lookup, and this line then throws into the
                 // catch.
-                PatientsUC.PatientDetailsForEdit(patientData.PatientId);
-                splitpanel.Children.Add(PatientsUC); 
+                newPatientUC.PatientDetailsForEdit(patientData.PatientId);
+                splitpanel.Children.Add(newPatientUC); 
             }
             catch (Exception ex)
             {
