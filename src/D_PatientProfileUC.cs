@@ -153,14 +153,14 @@ namespace CALRORIX
                     .ToList();
                     //extract import Id's and stored in list which is used to compare against DaySummary Import Ids.
                     List<int> importiddata = importdetails.Select(iD => iD.ImportId).ToList();
-                    List<SDCSVsRead.STR> DaySummaryIds = dbcontext.STRDaySumTable
+                    List<SDCSVsRead.STR> daySummaries = dbcontext.STRDaySumTable
                         .Where(strDaySum => importiddata.Contains(strDaySum.ImportId))
                         .OrderByDescending(strDaySum => strDaySum.ImportId)
                         .ToList();
 
                     // GroupBy keeps the order in which keys first appear, so groups stay newest
                     // ImportId first, as sorted above.
-                    var DaySummaryGroups = DaySummaryIds
+                    var DaySummaryGroups = daySummaries
                         .GroupBy(strDaySum => strDaySum.ImportId);
 
                     List<HistoryData> recentImportGroups = new List<HistoryData>();
@@ -173,14 +173,14 @@ namespace CALRORIX
                         string minDateTimeMarked = group.First().DateTimeMarked;
                         string maxDateTimeMarked = group.Last().DateTimeMarked;
 
-                        string settingtableDate = importdetails
+                        string importDate = importdetails
                             .First(id => id.ImportId == group.Key).ImportDate;
 
                         // Imports whose ImportDate falls on tomorrow's date are left out of the
-                        // history list. ParseExact reads settingtableDate in the form the import
+                        // history list. ParseExact reads importDate in the form the import
                         // writes and throws on text it cannot read, which ends the whole method in
                         // the catch.
-                        if (DateTime.ParseExact(settingtableDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date != today.AddDays(1))
+                        if (DateTime.ParseExact(importDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date != today.AddDays(1))
                         {
                             int mode = dbcontext.SettingsTable
                                         .Where(setting => setting.ImportId == group.Key)
@@ -212,7 +212,7 @@ namespace CALRORIX
                             recentImportGroups.Add(new HistoryData
                             {
                                 ImportId = group.Key,
-                                ImportDate = settingtableDate,
+                                ImportDate = importDate,
                                 FirstValue = $"{currentmachine} Therapy : {minDay} - {maxDay}",
                                 Mode = modeconfig
                             });
@@ -466,7 +466,7 @@ namespace CALRORIX
                     //using mode config table to put mode name into the UI.
                     using (DataContext dbsetting = new DataContext())
                     {
-                        var SeqMachineSummary = dbsetting.SettingsTable
+                        var modeSetting = dbsetting.SettingsTable
                             .Where(r => r.ImportId == lastMatchingImportId)
                             .Join(dbsetting.ModeConfig, setting => setting.Mode,modeConfig => modeConfig.Id,(setting, modeConfig) => new { Mode = setting.Mode, ModeName = modeConfig.ModeName })
                             .FirstOrDefault();
@@ -474,7 +474,7 @@ namespace CALRORIX
                         // If no settings row joins a mode, FirstOrDefault gives null and this
                         // throws; the catch then returns empty strings although the other boxes
                         // are already filled.
-                        TherapyModeTxtbox.Text = SeqMachineSummary.ModeName.ToString();
+                        TherapyModeTxtbox.Text = modeSetting.ModeName.ToString();
                     }
                 }
                 return (startdate, enddate);
