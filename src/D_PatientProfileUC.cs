@@ -605,10 +605,10 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
+                var clickedButton = (Control)sender;
                 // Only works when hosted in D_MasterWindow; any other root gives null and the next
                 // line throws into the catch.
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 NewDeviceConfigUC therapyDetailsPage = new NewDeviceConfigUC(pId);
                 therapyDetailsPage.tagHeader(pId);
@@ -627,8 +627,8 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                var clickedButton = (Control)sender;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 D_NewPatientUC profileUC = new D_NewPatientUC();
                 profileUC.PatientDetailsForEdit(patientData.PatientId);
@@ -644,8 +644,8 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                var clickedButton = (Control)sender;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 //navigate to ReviewMasterUC
                 ReviewStatisticsUC stat1 = new ReviewStatisticsUC();
@@ -668,8 +668,8 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                var clickedButton = (Control)sender;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 PatientReportUC Reportcontrol = new PatientReportUC();
                 Reportcontrol.tagHeader(pId);
@@ -715,8 +715,8 @@ namespace CALRORIX
                         Console.WriteLine("Start Date: " + startDateStr);
                         Console.WriteLine("End Date: " + endDateStr);
 
-                        var clickedButton3 = (Control)sender;
-                        D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                        var clickedButton = (Control)sender;
+                        D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                         Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                         // Uses the field instance, so the date pickers set below belong to the
                         // control that is shown.
@@ -754,8 +754,8 @@ namespace CALRORIX
                 string stringreport = button.Tag.ToString();
                 if (stringreport != null)
                 {
-                    var clickedButton3 = (Control)sender;
-                    D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                    var clickedButton = (Control)sender;
+                    D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                     Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                     reportcontrol.tagHeader(pId);
                     reportcontrol.reportcompliance(pId);
