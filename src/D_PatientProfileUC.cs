@@ -19,7 +19,6 @@ using System.Globalization;
 using Microsoft.Win32;
 using Avalonia.OpenGL;
 using Avalonia.Controls.Presenters;
-using NewImport = CALRORIX.NewImportcsvs;
 using CsvHelper;
 using System.Management;
 using CsvHelper.Configuration.Attributes;
@@ -147,21 +146,21 @@ namespace CALRORIX
             {
                 using (DataContext dbcontext = new DataContext())
                 {
-                    DateTime today = DateTime.Today.Date; ;
+                    DateTime today = DateTime.Today.Date;
                     //read the import Ids using pId
                     List<NewImportcsvs.ImportTab> importdetails = dbcontext.ImportTable
                     .Where(iD => iD.PatientId == pId)
                     .ToList();
                     //extract import Id's and stored in list which is used to compare against DaySummary Import Ids.
                     List<int> importiddata = importdetails.Select(iD => iD.ImportId).ToList();
-                    List<SDCSVsRead.STR> DaySummaryIds = dbcontext.STRDaySumTable
+                    List<SDCSVsRead.STR> daySummaries = dbcontext.STRDaySumTable
                         .Where(strDaySum => importiddata.Contains(strDaySum.ImportId))
                         .OrderByDescending(strDaySum => strDaySum.ImportId)
                         .ToList();
 
                     // GroupBy keeps the order in which keys first appear, so groups stay newest
                     // ImportId first, as sorted above.
-                    var DaySummaryGroups = DaySummaryIds
+                    var DaySummaryGroups = daySummaries
                         .GroupBy(strDaySum => strDaySum.ImportId);
 
                     List<HistoryData> recentImportGroups = new List<HistoryData>();
@@ -174,14 +173,14 @@ namespace CALRORIX
                         string minDateTimeMarked = group.First().DateTimeMarked;
                         string maxDateTimeMarked = group.Last().DateTimeMarked;
 
-                        string settingtableDate = importdetails
+                        string importDate = importdetails
                             .First(id => id.ImportId == group.Key).ImportDate;
 
                         // Imports whose ImportDate falls on tomorrow's date are left out of the
-                        // history list. ParseExact reads settingtableDate in the form the import
+                        // history list. ParseExact reads importDate in the form the import
                         // writes and throws on text it cannot read, which ends the whole method in
                         // the catch.
-                        if (DateTime.ParseExact(settingtableDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date != today.AddDays(1))
+                        if (DateTime.ParseExact(importDate, "dd-MM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Date != today.AddDays(1))
                         {
                             int mode = dbcontext.SettingsTable
                                         .Where(setting => setting.ImportId == group.Key)
@@ -213,7 +212,7 @@ namespace CALRORIX
                             recentImportGroups.Add(new HistoryData
                             {
                                 ImportId = group.Key,
-                                ImportDate = settingtableDate,
+                                ImportDate = importDate,
                                 FirstValue = $"{currentmachine} Therapy : {minDay} - {maxDay}",
                                 Mode = modeconfig
                             });
@@ -437,8 +436,8 @@ namespace CALRORIX
                     float maxUsed = 0;
                     foreach (var reading in readings)
                     {
-                        totalDuration = totalDuration + (float)reading.TotalDuration;
-                        avgUsedHours = avgUsedHours + (float)reading.AvgUsed;
+                        totalDuration = totalDuration + reading.TotalDuration;
+                        avgUsedHours = avgUsedHours + reading.AvgUsed;
                         if (minUsed > reading.TotalDuration)
                         {
                             minUsed = reading.TotalDuration;
@@ -459,15 +458,15 @@ namespace CALRORIX
                     // Sums AvgUsed, divides by days, then by 60 for hours, e.g. 420 and 480 over 2
                     // days give 450 / 60 = 7.5 Hrs; the decimal separator follows the current
                     // culture.
-                    TherapyAvgUsgTxtbox.Text = $"{((float)avgUsedHours / noofdaysUsed / 60).ToString("0.0")}  Hrs";
+                    TherapyAvgUsgTxtbox.Text = $"{(avgUsedHours / noofdaysUsed / 60).ToString("0.0")}  Hrs";
                     // Minutes to hours, e.g. 510 shows as "8.5  Hrs".
-                    TherapyMaxUsedTxtbox.Text = $"{((float)maxUsed / 60).ToString("0.0")}  Hrs";
-                    TherapyMinUsedTxtbox.Text = $"{((float)minUsed / 60).ToString("0.0")}  Hrs";
+                    TherapyMaxUsedTxtbox.Text = $"{(maxUsed / 60).ToString("0.0")}  Hrs";
+                    TherapyMinUsedTxtbox.Text = $"{(minUsed / 60).ToString("0.0")}  Hrs";
                     
                     //using mode config table to put mode name into the UI.
                     using (DataContext dbsetting = new DataContext())
                     {
-                        var SeqMachineSummary = dbsetting.SettingsTable
+                        var modeSetting = dbsetting.SettingsTable
                             .Where(r => r.ImportId == lastMatchingImportId)
                             .Join(dbsetting.ModeConfig, setting => setting.Mode,modeConfig => modeConfig.Id,(setting, modeConfig) => new { Mode = setting.Mode, ModeName = modeConfig.ModeName })
                             .FirstOrDefault();
@@ -475,7 +474,7 @@ namespace CALRORIX
                         // If no settings row joins a mode, FirstOrDefault gives null and this
                         // throws; the catch then returns empty strings although the other boxes
                         // are already filled.
-                        TherapyModeTxtbox.Text = SeqMachineSummary.ModeName.ToString();
+                        TherapyModeTxtbox.Text = modeSetting.ModeName.ToString();
                     }
                 }
                 return (startdate, enddate);
@@ -581,8 +580,7 @@ namespace CALRORIX
                 Console.WriteLine(ex.ToString());
             }
 
-            int result = 1;
-            return result;
+            return 1;
         }
 
         public void ImportDataBtn_Click(object sender, RoutedEventArgs args)
@@ -607,10 +605,10 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
+                var clickedButton = (Control)sender;
                 // Only works when hosted in D_MasterWindow; any other root gives null and the next
                 // line throws into the catch.
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 NewDeviceConfigUC therapyDetailsPage = new NewDeviceConfigUC(pId);
                 therapyDetailsPage.tagHeader(pId);
@@ -629,8 +627,8 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                var clickedButton = (Control)sender;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 D_NewPatientUC profileUC = new D_NewPatientUC();
                 profileUC.PatientDetailsForEdit(patientData.PatientId);
@@ -646,8 +644,8 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                var clickedButton = (Control)sender;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 //navigate to ReviewMasterUC
                 ReviewStatisticsUC stat1 = new ReviewStatisticsUC();
@@ -670,8 +668,8 @@ namespace CALRORIX
         {
             try
             {
-                var clickedButton3 = (Control)sender;
-                D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                var clickedButton = (Control)sender;
+                D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                 Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                 PatientReportUC Reportcontrol = new PatientReportUC();
                 Reportcontrol.tagHeader(pId);
@@ -717,8 +715,8 @@ namespace CALRORIX
                         Console.WriteLine("Start Date: " + startDateStr);
                         Console.WriteLine("End Date: " + endDateStr);
 
-                        var clickedButton3 = (Control)sender;
-                        D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                        var clickedButton = (Control)sender;
+                        D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                         Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                         // Uses the field instance, so the date pickers set below belong to the
                         // control that is shown.
@@ -756,8 +754,8 @@ namespace CALRORIX
                 string stringreport = button.Tag.ToString();
                 if (stringreport != null)
                 {
-                    var clickedButton3 = (Control)sender;
-                    D_MasterWindow masterWindow = clickedButton3.GetVisualRoot() as D_MasterWindow;
+                    var clickedButton = (Control)sender;
+                    D_MasterWindow masterWindow = clickedButton.GetVisualRoot() as D_MasterWindow;
                     Panel panel1 = masterWindow.FindControl<Panel>("panel1");
                     reportcontrol.tagHeader(pId);
                     reportcontrol.reportcompliance(pId);

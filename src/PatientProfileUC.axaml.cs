@@ -16,7 +16,6 @@ using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using Avalonia;
 using Avalonia.VisualTree;
-using CALRORIX;
 
 
 namespace CALRORIX
@@ -41,8 +40,8 @@ namespace CALRORIX
         private string[] timestamparray = new string[35];
         private DateTime[] datetimestamparray = new DateTime[35];
         /// <summary>
-        /// GetPage and the page count in newhistoryread use the literal 4, so they must change
-        /// together with this value.
+        /// Rows per page of the history grid, used by GetPage and the page count in
+        /// newhistoryread.
         /// </summary>
         private const int PageSize = 4;
         /// <summary>
@@ -115,8 +114,8 @@ namespace CALRORIX
                             // and is only printed, so both history loads still run.
                             try
                             {
-                                Bitmap i= new Bitmap(patientData.PatientImage);
-                                PImagefetch.Source = i;
+                                Bitmap image = new Bitmap(patientData.PatientImage);
+                                PImagefetch.Source = image;
                             }
                             catch (Exception ex){Console.WriteLine(ex.ToString());}
                         }
@@ -184,7 +183,7 @@ namespace CALRORIX
                         {
                             var mode = de.SettingsTable
                                     .Where(setting => setting.ImportId == group.Key)
-                                    .Select(setting => (int)setting.Mode)
+                                    .Select(setting => setting.Mode)
                                     .FirstOrDefault();
 
                             // Fetch the device part name of this import
@@ -198,7 +197,7 @@ namespace CALRORIX
                             var ModeName = de.SettingsTable
                                 .Where(setting => setting.ImportId == group.Key)
                                 .Join(de.ModeConfig,
-                                    setting => (int)setting.Mode,  // Convert Mode to int
+                                    setting => setting.Mode,
                                     modeConfig => modeConfig.Id,   // Assuming ModeConfig's Id is an int
                                     (setting, modeConfig) => modeConfig.ModeName)
                                 .FirstOrDefault();
@@ -229,13 +228,13 @@ namespace CALRORIX
                         MyHistoryDataGrid.ItemsSource = GetPage(0);
 
                         // Rounds up: 9 rows give 3 pages, 8 rows give 2.
-                        if (reslist.Count % 4 != 0)
+                        if (reslist.Count % PageSize != 0)
                         {
-                            totalPage = (reslist.Count / 4) + 1;
+                            totalPage = (reslist.Count / PageSize) + 1;
                         }
                         else
                         {
-                            totalPage = (reslist.Count / 4);
+                            totalPage = (reslist.Count / PageSize);
                         }
                         pageNumberLBL.Content = "Page " + (_currentPage + 1).ToString() + " of " + totalPage;
                     }
@@ -322,7 +321,7 @@ namespace CALRORIX
         /// </summary>
         private IEnumerable<HistoryData> GetPage(int pageNumber)
         {
-            return reslist.Skip(pageNumber * 4).Take(4);
+            return reslist.Skip(pageNumber * PageSize).Take(PageSize);
         }
 
 
@@ -423,20 +422,20 @@ namespace CALRORIX
                     var AvgUsed = (float)0;
                     // With no day rows, resdata is empty, so this index throws and the catch
                     // returns two empty strings before any text box changes.
-                    var minUsed = (float)resdata[0].TotalDuration;
+                    var minUsed = resdata[0].TotalDuration;
                     var maxUsed = (float)0;
 
                     foreach (var x in resdata)
                     {
-                        TotalUsed = TotalUsed + (float)x.TotalDuration;
-                        AvgUsed = AvgUsed + (float)x.AvgUsed;
+                        TotalUsed = TotalUsed + x.TotalDuration;
+                        AvgUsed = AvgUsed + x.AvgUsed;
                         if (minUsed > x.TotalDuration)
                         {
-                            minUsed = (float)x.TotalDuration;
+                            minUsed = x.TotalDuration;
                         }
                         if (maxUsed < x.TotalDuration)
                         {
-                            maxUsed = (float)x.TotalDuration;
+                            maxUsed = x.TotalDuration;
                         }
                     }
                     // These are the first and last rows in the order the query returned them,
@@ -461,16 +460,16 @@ namespace CALRORIX
                     // With no settings row or no matching ModeConfig this is null. The next line
                     // then throws, and the method returns empty strings after the usage boxes are
                     // already filled.
-                    var enumType = contextsettings.SettingsTable
+                    var modeSetting = contextsettings.SettingsTable
                         .Where(setting => setting.ImportId == lastMatchingImportId)
                         .Join(
                             contextsettings.ModeConfig,
-                            setting => (int)setting.Mode,  // Convert Mode to int
+                            setting => setting.Mode,
                             modeConfig => modeConfig.Id,   // Assuming ModeConfig's Id is an int
                             (setting, modeConfig) => new { Mode = setting.Mode, modeConfig.ModeName }
                         )
                         .FirstOrDefault();
-                    TherapyModeTxtbox.Text = enumType.ModeName.ToString();
+                    TherapyModeTxtbox.Text = modeSetting.ModeName.ToString();
                 return (startDate, endDate);
             }
             catch (Exception e)
@@ -548,8 +547,8 @@ namespace CALRORIX
                     {
                         try
                         {
-                            Bitmap i = new Bitmap(patientData.PatientImage);
-                            PImagefetch.Source = i;
+                            Bitmap image = new Bitmap(patientData.PatientImage);
+                            PImagefetch.Source = image;
                         }
                         catch (Exception ex){Console.WriteLine(ex.ToString());}
                     }
@@ -587,8 +586,8 @@ namespace CALRORIX
         {
             try
             {
-                NewImportcsvs nm = new NewImportcsvs();
-                nm.GetFolderNames(pId);
+                NewImportcsvs newImport = new NewImportcsvs();
+                newImport.GetFolderNames(pId);
 
                 ReadPatientDetails(pId);
             }
@@ -608,9 +607,9 @@ namespace CALRORIX
                 var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 // New screens are added as children of the window's "panel1" panel.
                 var splitpanel = window.FindControl<Panel>("panel1");
-                var PatientsUC = new NewDeviceConfigUC(pId);
-                PatientsUC.tagHeader(pId);
-                splitpanel.Children.Add(PatientsUC);
+                var deviceConfigUC = new NewDeviceConfigUC(pId);
+                deviceConfigUC.tagHeader(pId);
+                splitpanel.Children.Add(deviceConfigUC);
             }
             catch (Exception e)
             {
@@ -625,11 +624,11 @@ namespace CALRORIX
                 Control currentControl = (Control)sender;
                 var window = currentControl.GetVisualRoot() as D_MasterWindow;
                 var splitpanel = window.FindControl<Panel>("panel1"); 
-                var PatientsUC = new D_NewPatientUC();
+                var newPatientUC = new D_NewPatientUC();
                 // patientData is null after a failed lookup, and this line then throws into the
                 // catch.
-                PatientsUC.PatientDetailsForEdit(patientData.PatientId);
-                splitpanel.Children.Add(PatientsUC); 
+                newPatientUC.PatientDetailsForEdit(patientData.PatientId);
+                splitpanel.Children.Add(newPatientUC); 
             }
             catch (Exception ex)
             {
