@@ -23,11 +23,11 @@ namespace CALRORIX
             return new Unsubscriber<(int,DateTime,DateTime)>(_observers, observer);
         }
 
-        public void SendMessage(int value1,DateTime value2, DateTime value3)
+        public void SendMessage(int days,DateTime startDate, DateTime endDate)
         {
             foreach (var observer in _observers)
             {
-                observer.OnNext((value1,value2,value3));
+                observer.OnNext((days,startDate,endDate));
             }
             ReviewStatisticsUC rs = new ReviewStatisticsUC();
         }
